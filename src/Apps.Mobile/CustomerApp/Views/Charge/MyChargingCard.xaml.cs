@@ -1,0 +1,9 @@
+namespace CustomerApp.Views.Charge;
+
+public partial class MyChargingCard
+{
+    public MyChargingCard()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,24 @@
+using AsyncAwaitBestPractices;
+using CustomerApp.ViewModels.Charge;
+using CustomerApp.Exceptions;
+using CustomerApp.Helpers;
+using CustomerApp.Services;
+using CustomerApp.Views.Popups;
+using Microsoft.Maui.Controls.Shapes;
+using CustomerApp.Models.Charge;
+
+namespace CustomerApp.Views.Charge;
+
+public partial class SelectChargeDatePopup : BaseModalPopupPage
+{
+    public SelectChargeDatePopup(SelectChargeDateViewModel viewModel)
+    {
+        InitializeComponent();
+        BindingContext = viewModel;
+    }
+
+    private void TapGestureRecognizer_OnTapped(object sender, TappedEventArgs e)
+    {
+        TimePicker.Focus();
+    }
+}

@@ -1,0 +1,9 @@
+namespace CustomerApp.Controls
+{
+    public class UnsafeAreaScrollView : ScrollView
+    {
+        public UnsafeAreaScrollView()
+        {
+        }
+    }
+}

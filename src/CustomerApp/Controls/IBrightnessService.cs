@@ -1,0 +1,9 @@
+namespace CustomerApp.Controls
+{
+    public interface IBrightnessService
+    {
+        void SetBrightness(float factor);
+
+        float GetCurrentBrightness();
+    }
+}

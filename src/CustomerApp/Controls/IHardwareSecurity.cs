@@ -1,0 +1,9 @@
+namespace CustomerApp.Controls
+{
+    public interface IHardwareSecurity
+    {
+        bool IsJailBreaked();
+        bool IsInEmulator();
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace CustomerApp.Controls
+{
+    public interface INavigationActionBarConfig
+    {
+        int AnimationStyle { get; set; }
+    }
+}

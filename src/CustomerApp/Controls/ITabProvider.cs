@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace CustomerApp.Controls
+{
+    public interface ITabProvider
+    {
+        ImageSource ImageSource { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace CustomerApp.Controls
+{
+    public class CustomWebViewPDF:WebView
+    {
+        public CustomWebViewPDF()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace CustomerApp.Controls
+{
+    public class CustomWebview:WebView
+    {
+        public CustomWebview()
+        {
+			
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace CustomerApp.Model
+{
+    class InsuranceDetailModel
+    {
+        public InsuranceDetailModel()
+        {
+        }
+    }
+}

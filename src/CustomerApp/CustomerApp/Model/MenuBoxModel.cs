@@ -1,0 +1,13 @@
+using System;
+using Xamarin.Forms;
+
+namespace CustomerApp.Model
+{
+    class MenuBoxModel
+    {
+        public int Index { get; set; }
+        public string Text { get; set; }
+        public TapGestureRecognizer BoxClick { get; set; }
+        public ImageSource Icon { get; set; }
+    }
+}

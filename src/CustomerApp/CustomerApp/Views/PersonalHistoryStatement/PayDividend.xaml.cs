@@ -1,0 +1,25 @@
+using CustomerApp.Controller;
+using CustomerApp.Helpers.MessageBoxs;
+using CustomerApp.Model;
+using CustomerApp.Model.PersonalHistoryStatement.TransactionDetail;
+using CustomerApp.ViewModels.EApp;
+using CustomerApp.ViewModels.PersonalHistoryStatement;
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.Xaml;
+
+namespace CustomerApp.Views.PersonalHistoryStatement
+{
+  [XamlCompilation(XamlCompilationOptions.Compile)]
+  public partial class PayDividend : ContentPage
+  {
+    public PayDividend(PolicyPayDividend dataObject)
+    {
+      InitializeComponent();
+      On<iOS>().SetUseSafeArea(true);
+      TabMenuModel = MainControl.SetResposiveMainMenu (TabMenuModel, Navigation, "Personal History Statement Detail", this, true, false, false);
+	  TabMenuModel.dataObject = dataObject;
+    }
+  }
+}

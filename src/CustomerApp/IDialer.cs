@@ -1,0 +1,7 @@
+namespace CustomerApp
+{
+    public interface IDialer
+    {
+        void makeCall(string number);
+    }
+}

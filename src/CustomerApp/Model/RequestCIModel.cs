@@ -1,0 +1,7 @@
+namespace CustomerApp.Model
+{
+    class RequestCIModel
+    {
+        public string nameID { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace CustomerApp.PublicClass
+{
+    public interface IBadgeIcon
+    {
+        void SetBadge(int num);
+        void ClearBadge();
+    }
+}

@@ -1,0 +1,7 @@
+namespace CustomerApp.PublicClass
+{
+    public interface ICrossCommand
+    {
+        void GotoAppSetting(string isSetting="");
+    }
+}

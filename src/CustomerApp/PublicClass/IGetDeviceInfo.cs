@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace CustomerApp.PublicClass
+{
+    public interface IGetDeviceInfo
+    {
+        List<string> GetDeviceInfo();
+        bool CheckAndroidSDKVersion();
+    }
+}

@@ -1,0 +1,8 @@
+namespace CustomerApp.PublicClass
+{
+    public interface IStartNotiConfig
+    {
+        void StartNotiConfig();
+        void StopNotiConfig();
+    }
+}

@@ -1,0 +1,5 @@
+namespace CustomerApp.ViewModels.Dashboard;
+
+public abstract partial class BaseCardViewModel : BaseViewModel
+{
+}

@@ -1,0 +1,12 @@
+using CustomerApp.ViewModels;
+
+namespace CustomerApp.Views;
+
+public partial class AddAServicePage : BasePage
+{
+    public AddAServicePage(AddAServiceViewModel vm)
+    {
+        BindingContext = vm;
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,12 @@
+using CustomerApp.ViewModels;
+
+namespace CustomerApp.Views;
+
+public partial class ChangePasswordPage : BasePage
+{
+    public ChangePasswordPage(ChangePasswordViewModel vm)
+    {
+        InitializeComponent();
+        BindingContext = vm;
+    }
+}

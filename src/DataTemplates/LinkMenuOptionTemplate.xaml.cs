@@ -1,0 +1,9 @@
+namespace CustomerApp.DataTemplates;
+
+public partial class LinkMenuOptionTemplate
+{
+    public LinkMenuOptionTemplate()
+    {
+        InitializeComponent();
+    }
+}

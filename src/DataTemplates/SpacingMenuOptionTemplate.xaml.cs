@@ -1,0 +1,9 @@
+namespace CustomerApp.DataTemplates;
+
+public partial class SpacingMenuOptionTemplate
+{
+    public SpacingMenuOptionTemplate()
+    {
+        InitializeComponent();
+    }
+}

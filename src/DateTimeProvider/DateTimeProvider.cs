@@ -1,0 +1,9 @@
+namespace CustomerApp.DateTimeProvider;
+
+public class DateTimeProvider : IDateTimeProvider
+{
+	public DateTime GetNow()
+	{
+		return DateTime.Now;
+	}
+}

@@ -1,0 +1,13 @@
+namespace CustomerApp.Views.Components;
+
+public partial class LoadingView
+{
+    #region Constructors
+
+    public LoadingView()
+    {
+        InitializeComponent();
+    }
+
+    #endregion
+}

@@ -1,0 +1,9 @@
+using CustomerApp.Enums;
+
+namespace CustomerApp.Models.Requests
+{
+    public class ImageRegPayload
+    {
+        public string? ImageData { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace CustomerApp.Models.Requests
+{
+    public record UpdateRegistrationPayload(Guid VehicleId, string PrivateRegistration);
+}

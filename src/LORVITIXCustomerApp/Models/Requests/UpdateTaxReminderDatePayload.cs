@@ -1,0 +1,6 @@
+using System;
+
+namespace CustomerApp.Models.Requests
+{
+	public record UpdateTaxReminderDatePayload(Guid VehicleId, DateTime? DueDate);
+}

@@ -1,0 +1,40 @@
+using System;
+using Plugin.Settings;
+using Rg.Plugins.Popup.Extensions;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using CustomerApp.ViewModels;
+using CustomerApp.Utils;
+using Acr.UserDialogs;
+using CustomerApp.Models;
+
+namespace CustomerApp.Views.InsurancePlan
+{
+    [XamlCompilationAttribute(XamlCompilationOptions.Compile)]
+
+    public partial class educationPopup1 : Rg.Plugins.Popup.Pages.PopupPage
+    {
+        bool FlagClick = true;
+
+        public educationPopup1()
+        {
+            InitializeComponent();
+
+
+            btnClose.GestureRecognizers.Add(new TapGestureRecognizer
+            {
+                Command = new Command(async () =>
+                {
+                    if (FlagClick == true)
+                    {
+                        FlagClick = false;
+
+                        await Navigation.PopAllPopupAsync();
+
+                        FlagClick = true;
+                    }
+                })
+            });
+        }
+    }
+}

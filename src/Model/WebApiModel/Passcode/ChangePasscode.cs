@@ -1,0 +1,16 @@
+using Newtonsoft.Json;
+
+namespace CustomerApp.Model.Passcode
+{
+    public class ChangePasscode
+    {
+        [JsonProperty("CustomerToken")]
+        public string CustomerToken { get; set; }
+        [JsonProperty("Passcode")]
+        public string Passcode { get; set; }
+        [JsonProperty("NewPasscode")]
+        public string NewPasscode { get; set; }
+        [JsonProperty("DeviceInfo")]
+        public DeviceInformation DeviceInfo { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using Newtonsoft.Json;
+
+namespace CustomerApp.Model.Passcode
+{
+    public class UpdatePasscode
+    {
+        [JsonProperty("CustomerToken")]
+        public string CustomerToken { get; set; }
+        [JsonProperty("Passcode")]
+        public string Passcode { get; set; }
+        [JsonProperty("DeviceInfo")]
+        public DeviceInformation DeviceInfo { get; set; }
+    }
+}

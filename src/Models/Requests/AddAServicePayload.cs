@@ -1,0 +1,3 @@
+namespace CustomerApp.Models.Requests;
+
+public record AddAServicePayload(Guid VehicleId, DateTime DateServiced, string MileageAtService, string Source);

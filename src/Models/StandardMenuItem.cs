@@ -1,0 +1,34 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using CustomerApp.Enums;
+
+namespace CustomerApp.Models;
+
+public partial class StandardMenuItem : ObservableObject, IMenuItem<int>
+{
+	[ObservableProperty]
+	private bool _loading;
+
+	[ObservableProperty]
+	private bool _enabled = true;
+
+	public StandardMenuItem(int id,
+							string title,
+							MenuOptionType type,
+							bool loading = false,
+							bool enabled = true)
+	{
+		Id = id;
+		Title = title;
+		Type = type;
+		Loading = loading;
+		Enabled = enabled;
+	}
+
+	public int Id { get; set; }
+
+    public string Title { get; set; }
+
+    public string Icon { get; set; }
+
+	public MenuOptionType Type { get; set; }
+}

@@ -1,0 +1,7 @@
+namespace CustomerApp.Models.User;
+
+public class FinanceCompletePayload
+{
+	public int SmoOrderId { get; set; }
+	public DateTime? DateCompleted { get; set; }
+}

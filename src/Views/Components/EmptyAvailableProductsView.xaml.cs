@@ -1,0 +1,9 @@
+namespace CustomerApp.Views.Components;
+
+public partial class EmptyAvailableProductsView : ContentView
+{
+	public EmptyAvailableProductsView()
+	{
+		InitializeComponent();
+	}
+}

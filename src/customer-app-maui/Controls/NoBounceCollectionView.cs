@@ -1,0 +1,8 @@
+namespace CustomerApp.Controls;
+
+public class NoBounceCollectionView : CollectionView
+{
+	public NoBounceCollectionView()
+	{
+	}
+}

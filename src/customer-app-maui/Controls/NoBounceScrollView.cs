@@ -1,0 +1,8 @@
+namespace CustomerApp.Controls;
+
+public class NoBounceScrollView : ScrollView
+{
+	public NoBounceScrollView()
+	{
+	}
+}

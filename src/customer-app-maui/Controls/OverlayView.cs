@@ -1,0 +1,8 @@
+namespace CustomerApp.Controls;
+
+public class OverlayView : View
+{
+	public OverlayView()
+	{
+	}
+}
