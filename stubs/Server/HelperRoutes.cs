@@ -1,0 +1,62 @@
+// Stand-in for the insurer's open services: hospitals, activities, e-magazine, insurance plan calculators, messages.
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace CustomerApp.Server
+{
+    public partial class Server
+    {
+        static int Age(string birth) { var d = DateTime.Parse(birth); var a = DateTime.Today.Year - d.Year; return d.AddYears(a) > DateTime.Today ? a - 1 : a; }
+
+        void MapHelpers()
+        {
+            Get(EDDY + "hospitals/list/{range}", r => Page(Db["hospitals"], (string)r.RouteValues["range"]));
+            Get(EDDY + "css", r => Db["css"]);
+            Get(EDDY + "activities/list/{range}", r => Page(Db["activities"], (string)r.RouteValues["range"]));
+            Get(EDDY + "activities/Detail/{id}", r => Arr(Db["activities"]).FirstOrDefault(a => S(a, "ID") == (string)r.RouteValues["id"]) ?? throw new ApiError("ไม่พบกิจกรรม"));
+            Get(EDDY + "magazine", r => Arr(Db["magazines"]).Select(m => { var o = m.DeepClone().AsObject(); o["PDFFileUrl"] = Self(S(m, "PDFFileUrl")); return o; }));
+            Get(EDDY + "productrecommendation/list/{type}/{range}", r => Page(new JsonArray(Arr(Db["products"]).Where(p => S(p, "ProductType") == (string)r.RouteValues["type"]).Select(p => p.DeepClone()).ToArray()), (string)r.RouteValues["range"]));
+
+            H("getReward", b => Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" },
+                ACTIVE_ACTIVITY_Collection = Arr(Db["rewards"]).Where(x => S(x, "ACTIVE_FLG") == "Y"), PASSED_ACTIVITY_Collection = Arr(Db["rewards"]).Where(x => S(x, "ACTIVE_FLG") != "Y") }));
+            H("GetFactorCustomerData", b =>
+            {
+                var c = FindCust(b);
+                return c == null ? Hs(new { ProcessResult = new { Successed = false, ErrorMessage = "ไม่พบข้อมูลลูกค้า" } })
+                    : Hs(new { currentAge = Age(S(c, "BIRTH_DT")), sex = S(c, "SEX"), ProcessResult = new { Successed = true, ErrorMessage = "" } });
+            });
+            H("GetAgeRange", b => Hs(new { V_AGE_RANGE_Collection = Db["ageRanges"], ProcessResult = new { Successed = true, ErrorMessage = "" } }));
+            H("GetOccupation", b => Hs(new { V_OCCUPATION_Collection = Db["occupations"], ProcessResult = new { Successed = true, ErrorMessage = "" } }));
+            H("GetRoomRate", b => Hs(new { ROOM_RATE = Db["roomRates"], ProcessResult = new { Successed = true, ErrorMessage = "" } }));
+            H("CalRecommendProduct", b =>
+            {
+                string group = V(b, "PRODUCT_GROUP");
+                int age = int.TryParse(V(b, "AGE"), out var a) ? a : 0;
+                decimal income = decimal.TryParse(V(b, "INCOME_PER_MONTH"), out var i) ? i : 0, given = decimal.TryParse(V(b, "PREMIUM"), out var p) ? p : 0;
+                if (age < 1 || age > 70) return Hs(new { ProcessResult = new { Successed = false, ErrorMessage = "อายุผู้เอาประกันต้องอยู่ระหว่าง 1 - 70 ปี" } });
+                var type = S(Db["productGroups"], group ?? "");
+                var plans = (b?["PLAN_IDs"] as JsonArray)?.Select(x => x.ToString()).ToList();
+                var list = Arr(Db["products"]).Where(x => (type == null || S(x, "ProductType") == type) && (plans == null || plans.Count == 0 || plans.Contains(S(x, "PlanID")))).ToList();
+                decimal yearly = income > 0 ? Math.Round(income * 12 * 0.1m) : 0, ageLoad = 1 + Math.Max(0, age - 30) * 0.02m;
+                var recs = list.Select(x =>
+                {
+                    decimal rate = (decimal)x["RATE"] * ageLoad, prem = given > 0 ? given : yearly > 0 ? yearly : 10000, summ = Math.Round(prem / rate / 1000) * 1000;
+                    return new { PLAN_ID = S(x, "PlanID"), PREMIUM = Math.Round(prem), RECOMMEND_SUMM = summ, OLD_SUMM = 0m, SUMM = summ, Sequene = 0 };
+                }).ToList();
+                return Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" }, V_PRODUCT_RECOMMEND_Collection = recs,
+                    MSG_NOTFOUND = recs.Any() ? null : "ไม่มีแบบประกันที่เข้ากับข้อมูลที่ท่านเลือก", PREMIUM_SAV_RECOMMAND_FIX = yearly, PREMIUM_FAM_RECOMMAND_FIX = yearly,
+                    SUMM_FAM_RECOMMAND_FIX = income * 12 * 5, OLD_HEA_ROOM_RATE = 0, OLD_CIS_SUM = 0 });
+            });
+
+            H("SendMessage", b =>
+            {
+                string msg = V(b, "MESSAGE"), mail = V(b, "EMAIL");
+                if (string.IsNullOrWhiteSpace(msg)) return Hs(Done(false, "กรุณากรอกข้อความ"));
+                if (string.IsNullOrWhiteSpace(mail) || !mail.Contains('@')) return Hs(Done(false, "กรุณากรอกอีเมลให้ถูกต้อง"));
+                List(Db, "messages").Add(new JsonObject { ["NAME_ID"] = V(b, "NAME_ID"), ["FULLNAME"] = V(b, "FULLNAME"), ["EMAIL"] = mail, ["MB_PHONE"] = V(b, "MB_PHONE"), ["MESSAGE"] = msg, ["DATE"] = DateTime.Now.ToString("s") });
+                return Hs(Done());
+            });
+        }
+    }
+}

@@ -1,0 +1,180 @@
+// Stand-in for the insurer's policy services: policies, details, benefits, premiums due and payments, unit-linked funds, e-loan/e-withdraw.
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+
+namespace CustomerApp.Server
+{
+    public partial class Server
+    {
+        JsonObject PolAny(JsonNode b)
+        {
+            var vals = Strs(b).ToHashSet();
+            return Customers.SelectMany(c => Arr(c["policies"])).FirstOrDefault(p => vals.Contains(S(p, "POLICY_ID")) || vals.Contains(S(p, "POLICY"))) ?? throw new ApiError("ไม่พบข้อมูลกรมธรรม์");
+        }
+        JsonObject Owner(JsonObject p) => Customers.First(c => Arr(c["policies"]).Contains(p));
+        static bool Due(JsonObject p) => p["DUE"].AsObject().Any(x => (decimal)x.Value != 0);
+        static bool CanLoan(JsonObject p) => S(p, "E_LOAN_FLG") == "Y" && (decimal)p["CV"] * 0.9m > (decimal)p["LOAN"];
+        static bool CanWithdraw(JsonObject p) => S(p, "E_WITHDRAW_FLG") == "Y" && Arr(p["FUNDS"]).Any();
+
+        static object Core(JsonObject p) => new
+        {
+            POLICY_ID = (long)p["POLICY_ID"], POLICY = S(p, "POLICY"), TITLE = S(p, "TITLE"), PLAN_TITLE = S(p, "TITLE"), PL_CODE = S(p, "PL_CODE"), PL_BLOCK = S(p, "PL_BLOCK"), PRODUCT_TYPE = S(p, "PRODUCT_TYPE"),
+            STATUS = S(p, "STATUS"), STATUS_CODE = S(p, "STATUS_CODE"), SUBSTATUS_CODE = S(p, "SUBSTATUS_CODE"), SUMM = (decimal)p["SUMM"], PREMIUM = (decimal)p["PREMIUM"], P_MODE = S(p, "P_MODE"),
+            ISU_DT = S(p, "ISU_DT"), ISU_DT_STR = ThaiDate(S(p, "ISU_DT")), MAT_DT = S(p, "MAT_DT"), MAT_DT_STR = ThaiDate(S(p, "MAT_DT")), NXTDUE_DT = S(p, "NXTDUE_DT"), NXTDUE_DT_STR = ThaiDate(S(p, "NXTDUE_DT")),
+            PAY_TERM = (int)p["PAY_TERM"], ASS_TERM = (int)p["ASS_TERM"], PAY_PREMIUM_FLG = S(p, "PAY_PREMIUM_FLG")
+        };
+        static object Dues(JsonObject p) => new
+        {
+            PPM = (decimal)p["DUE"]["PPM"], PMI = (decimal)p["DUE"]["PMI"], LNP = (decimal)p["DUE"]["LNP"], LNA = (decimal)p["DUE"]["LNA"], ADH = (decimal)p["DUE"]["ADH"],
+            TOTAL = new[] { "PPM", "PMI", "LNP", "LNA" }.Sum(k => (decimal)p["DUE"][k]), P_MODE_DESC = S(p, "P_MODE_DESC"), POL_YR = (int)p["POL_YR"], POL_LT = (int)p["POL_LT"],
+            ISU_DT = S(p, "ISU_DT"), DESCRIPTION = $"เบี้ยปีที่ {p["POL_YR"]} งวดที่ {p["POL_LT"]} ครบกำหนด {ThaiDate(S(p, "NXTDUE_DT"))}", PREMIUM_NOTIC_TOKEN = S(p, "POLICY_ID"), NXTDUE_DT_STR = ThaiDate(S(p, "NXTDUE_DT"))
+        };
+        object PolicyItem(JsonObject p) => new
+        {
+            CUSTOMER_POLICY_DATA = Core(p), V_PAYMENT_LIST_Collection = Dues(p), E_LOAN_FLG = CanLoan(p) ? "Y" : "N", E_LOAN_VERIFICATION_ID = CanLoan(p) ? "EL" + S(p, "POLICY_ID") : null,
+            E_WITHDRAW_FLG = CanWithdraw(p) ? "Y" : "N", E_WITHDRAW_VERIFICATION_ID = CanWithdraw(p) ? "EW" + S(p, "POLICY_ID") : null
+        };
+        string Benefit(JsonObject p, string group) => string.Join("\n", Arr(p["BENEFITS"]).Where(x => S(x, "GROUP") == group).Select(x => $"{S(x, "TITLE")}: {S(x, "DETAIL")} ({Money(x["AMOUNT"])} บาท)"));
+        object Detail(JsonObject p)
+        {
+            var r = new JsonObject { ["ProcessResult"] = new JsonObject { ["Successed"] = true, ["ErrorMessage"] = "" } };
+            foreach (var kv in JsonSerializerNode(Core(p)).AsObject()) r[kv.Key] = kv.Value?.DeepClone();
+            foreach (var g in new[] { "DEATH", "MATURITY", "DEVIDEND", "PENSION", "BNS", "PE_RIDER" })
+            {
+                var t = Benefit(p, g);
+                r[g + "_DETAIL"] = t; r[g + "_DETAIL_ALL"] = t; r[g + "_DETAIL_POPUP"] = t == "" ? "" : "Y";
+            }
+            r["SPECIAL_BONUS_DETAIL"] = ""; r["PAR_DETAIL_ALL"] = ""; r["STR_SUMM_DTL"] = Money(p["SUMM"]) + " บาท"; r["DISPLAY_HL"] = "Y"; r["RDPLAN_ID"] = S(p, "PL_CODE");
+            r["SUMM"] = Money(p["SUMM"]); r["PREMIUM"] = Money(p["PREMIUM"]); r["CV"] = Money(p["CV"]); r["LOAN"] = Money(p["LOAN"]); r["DEBT"] = Money(p["DEBT"]); r["DEPOSIT"] = Money(p["DEPOSIT"]);
+            r["MAX_PAY_YR"] = S(p, "MAX_PAY_YR"); r["NEW_POL_YR"] = S(p, "POL_YR"); r["PAY_BENFEIT_OPTION"] = S(p, "PAY_BENFEIT_OPTION"); r["InsuranceUNLUnPay_FLG"] = S(p, "PRODUCT_TYPE") == "UL" && Due(p) ? "Y" : "N";
+            r["AGENT_DETAIL"] = p["AGENT"]?.DeepClone();
+            r["Docs_Eloan"] = new JsonObject { ["isvalid"] = CanLoan(p), ["verificationId"] = CanLoan(p) ? "EL" + S(p, "POLICY_ID") : null };
+            r["Docs_Ewithdraw"] = new JsonObject { ["isvalid"] = CanWithdraw(p), ["verificationId"] = CanWithdraw(p) ? "EW" + S(p, "POLICY_ID") : null };
+            r["V_PAYMENT_LIST_Collection"] = JsonSerializerNode(Dues(p));
+            return r;
+        }
+        static JsonNode JsonSerializerNode(object o) => System.Text.Json.JsonSerializer.SerializeToNode(o, Opt);
+        object Coverage(JsonObject c, Func<JsonObject, bool> which)
+        {
+            var pols = Arr(c["policies"]).Where(which).ToList();
+            object Group(string g) { var l = pols.SelectMany(p => Arr(p["COVERAGES"]).Where(x => S(x, "COV_GROUP") == g).Select(x => (p, x))).ToList();
+                return l.Count == 0 ? null : new { GROUP_NAME = S(l[0].x, "GROUP_NAME"), COV_GROUP = g, SUM_BENEFIT = l.Sum(y => (decimal)y.x["BENEFIT"]), SUM_BENEFIT_DISPLAY = Money(l.Sum(y => (decimal)y.x["BENEFIT"])) + " บาท",
+                    POLICY_LIST = l.Select((y, i) => new { TITLE = S(y.p, "TITLE"), POLICY_NO = S(y.p, "POLICY"), POLICY_ID = (long)y.p["POLICY_ID"], BENEFIT = (decimal)y.x["BENEFIT"], BENEFIT_DISPLAY = Money(y.x["BENEFIT"]) + " บาท", SEQ = i + 1 }) }; }
+            return new { POLICY = pols.Count == 1 ? S(pols[0], "POLICY") : null, TITLE = pols.Count == 1 ? S(pols[0], "TITLE") : null, LIFE_GROUP = Group("LIFE_GROUP"), PENSION_GROUP = Group("PENSION_GROUP"), CI_GROUP = Group("CI_GROUP"),
+                TPD_GROUP = Group("TPD_GROUP"), IPD_GROUP = Group("IPD_GROUP"), DAILY_HOSPITAL_CASH_GROUP = Group("DAILY_HOSPITAL_CASH_GROUP") };
+        }
+        JsonObject FundInfo(string code) => Arr(Db["funds"]).FirstOrDefault(f => S(f, "FUND_CODE") == code) ?? throw new ApiError("ไม่พบกองทุน " + code);
+        JsonObject FundOut(JsonObject f) { var o = f.DeepClone().AsObject(); o["FACT_SHEET"] = Self(S(f, "FACT_SHEET")); return o; }
+        JsonObject Fund(JsonObject f)
+        {
+            var o = FundOut(FundInfo(S(f, "FUND_CODE")));
+            o["PROPORTION"] = (double)f["ALLOCATION"]; o["UNIT"] = (decimal)f["UNITS"]; o["NAV_DT"] = ThaiDate(S(f, "NAV_DT"));
+            o["FUND_VALUE"] = Math.Round((decimal)f["UNITS"] * (decimal)o["NAV"], 2);
+            return o;
+        }
+
+        void MapPolicies()
+        {
+            G("GetDataPolicy", b => { var c = Token(b); return Arr(c["policies"]).Any() ? Arr(c["policies"]).Select(PolicyItem) : throw new ApiError("ไม่พบข้อมูลกรมธรรม์"); });
+            G("GetDataPolicyDetail", b => { var c = Cust(new JsonObject { ["t"] = V(b, "CustomerToken") }); return Detail(Pol(new JsonObject { ["p"] = V(b, "PolicyToken") }, c)); });
+            G("GetDataPolicyBenefitCoverage", b => Coverage(Token(b), p => true));
+            G("GetDataPolicyBenefitCoverageByPolicy", b =>
+            {
+                var c = Cust(new JsonObject { ["t"] = V(b, "CustomerToken") });
+                var p = Pol(new JsonObject { ["p"] = V(b, "Token") }, c);
+                return Coverage(c, x => x == p);
+            });
+            G("GetDataLifeDocument", b =>
+            {
+                var p = Pol(new JsonObject { ["p"] = V(b, "Token") }, Cust(new JsonObject { ["t"] = V(b, "CustomerToken") }));
+                return new[] { new { DocumentToken = "LIFE-" + S(p, "POLICY_ID"), FileName = $"สัญญากรมธรรม์ {S(p, "POLICY")}.pdf" } };
+            });
+            G("GetDataRiderDocument", b =>
+            {
+                var p = Pol(new JsonObject { ["p"] = V(b, "PolicyToken") }, Cust(new JsonObject { ["t"] = V(b, "CustomerToken") }));
+                var g = V(b, "CoverageGroup");
+                return Arr(p["COVERAGES"]).Where(x => S(x, "COV_GROUP") == g).Select(x => new { DocumentToken = $"RIDER-{S(p, "POLICY_ID")}-{g}", FileName = $"{S(x, "GROUP_NAME")} {S(p, "POLICY")}.pdf" });
+            });
+            G("DownloadLifeDocument", b =>
+            {
+                var t = (V(b, "Token") ?? "").Split('-');
+                var p = t.Length > 1 ? PolAny(new JsonObject { ["p"] = t[1] }) : throw new ApiError("ไม่พบเอกสาร");
+                return new { FileName = $"{t[0]}-{S(p, "POLICY")}.pdf", ContentType = "application/pdf", FileData = Pdf($"{S(p, "TITLE")} {S(p, "POLICY")}", t.Length > 2 ? t[2] : "Policy contract") };
+            });
+
+            H("GetCustomerPolicy", b => Hs(new { CUSTOMER_POLICY_DATA = Arr(Cust(b)["policies"]).Select(Core), ProcessResult = new { Successed = true, ErrorMessage = "" } }));
+            H("GetPolicyDetail", b => { var c = Cust(new JsonObject { ["t"] = V(b, "UserId") }); return Hs(Detail(Pol(b, c))); });
+            H("GetDataPolBenefitByPolicyId", b =>
+            {
+                var p = PolAny(b);
+                return Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" }, DATA_POL_BENEFIT_BY_POLICY_ID = Arr(p["BENEFITS"]).Select(x => new { BENEFIT_GROUP = S(x, "GROUP"), BENEFIT_NAME = S(x, "TITLE"), BENEFIT_DETAIL = S(x, "DETAIL"), BENEFIT_AMOUNT = (decimal)x["AMOUNT"] }) });
+            });
+            H("GetDataRiderBenefitByNameId", b => Hs(Arr(Cust(b)["policies"]).SelectMany(p => Arr(p["COVERAGES"]).Select(x => (p, x))).GroupBy(y => S(y.x, "COV_GROUP"))
+                .Select(g => new { GROUP_CODE = g.Key, GROUP_NAME = S(g.First().x, "GROUP_NAME"), SUM_BENEFIT = g.Sum(y => (decimal)y.x["BENEFIT"]), POLICY_LIST = g.Select(y => new { POLICY_ID = (long)y.p["POLICY_ID"], POLICY = S(y.p, "POLICY"), TITLE = S(y.p, "TITLE"), BENEFIT = (decimal)y.x["BENEFIT"] }) })));
+
+            Func<JsonNode, IResult> payList = b =>
+            {
+                var c = Cust(b);
+                return J(new { status = true, output = Arr(c["policies"]).Select(PolicyItem), textError = (string)null });
+            };
+            H("GetCustomerPaymentListAll", payList);
+            H("GetCustomerPaymentListAll/UNL", b => J(new { status = true, output = Arr(Cust(b)["policies"]).Where(p => S(p, "PRODUCT_TYPE") == "UL").Select(PolicyItem), textError = (string)null }));
+            H("GetPaymentListAll", b => Hs(new { CUSTOMER_POLICY_DATA = Arr(Cust(b)["policies"]).Select(PolicyItem) }));
+            H("GetCustomerPaymentItem", b =>
+            {
+                var c = Cust(b);
+                return J(new { status = true, textError = (string)null, output = Arr(c["policies"]).SelectMany(p => Arr(p["PAYMENTS"]).Select(x => new
+                {
+                    POLICY_ID = (long)p["POLICY_ID"], POLICY = S(p, "POLICY"), TITLE = S(p, "TITLE"), PAY_DT = S(x, "PAY_DT"), PAY_DT_STR = ThaiDate(S(x, "PAY_DT")), AMOUNT = (decimal)x["AMOUNT"],
+                    AMOUNT_STR = Money(x["AMOUNT"]), POL_YR = (int)x["POL_YR"], POL_LT = (int)x["POL_LT"], CHANNEL = S(x, "CHANNEL"), RECEIPT_NO = S(x, "RECEIPT_NO")
+                })).OrderByDescending(x => x.PAY_DT) });
+            });
+            H("GetPremiumNoticeURL", b =>
+            {
+                var p = Pol(b, Cust(b));
+                return Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" }, URL = Self($"https://mba.example/HappylifeFSAPI/lornevia/PremiumNotice/{S(p, "POLICY_ID")}.pdf") });
+            });
+            app.MapGet(HS + "lornevia/PremiumNotice/{id}.pdf", (string id) =>
+            {
+                var p = PolAny(new JsonObject { ["p"] = id });
+                return Results.File(Pdf($"ใบแจ้งเบี้ย {S(p, "POLICY")}", $"Premium due {Money(p["DUE"]["PPM"])} THB on {S(p, "NXTDUE_DT")}"), "application/pdf");
+            });
+            H("GetCustomerPolicyDetail/ProductType", b =>
+            {
+                var p = PolAny(b);
+                return Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" }, POLICY_ID = (long)p["POLICY_ID"], PRODUCT_TYPE = S(p, "PRODUCT_TYPE"), UNL_FLG = S(p, "PRODUCT_TYPE") == "UL" ? "Y" : "N" });
+            });
+
+            Post(HS + "LORNEVIA/ApiELoan/policys", b =>
+            {
+                var c = FindCust(b);
+                var l = c == null ? Enumerable.Empty<JsonObject>() : Arr(c["policies"]).Where(CanLoan);
+                return Hs(new { isSuccess = true, data = new { policys = l.Select(p => new { policyId = (long)p["POLICY_ID"], policyNo = S(p, "POLICY"), title = S(p, "TITLE"), loanMax = (decimal)p["CV"] * 0.9m - (decimal)p["LOAN"] }) } });
+            }, HsErr);
+            Post(HS + "LORNEVIA/ApiELoan/verification", b =>
+            {
+                var p = PolAny(b);
+                return Hs(new { isSuccess = true, data = new { isvalid = CanLoan(p), verificationId = CanLoan(p) ? "EL" + S(p, "POLICY_ID") : null, POLICY_ID = (long)p["POLICY_ID"], POLICY = S(p, "POLICY") } });
+            }, HsErr);
+            Post(HS + "LORNEVIA/ApiEWithdraw/verification", b =>
+            {
+                var p = PolAny(b);
+                return Hs(new { isSuccess = true, data = new { isvalid = CanWithdraw(p), verificationId = CanWithdraw(p) ? "EW" + S(p, "POLICY_ID") : null, NXTDUE_DT_STR = ThaiDate(S(p, "NXTDUE_DT")), PAY_PREMIUM_FLG = S(p, "PAY_PREMIUM_FLG") } });
+            }, HsErr);
+
+            Func<JsonNode, IResult> allocation = b =>
+            {
+                var p = PolAny(b);
+                var mine = Arr(p["FUNDS"]).Select(Fund).ToArray();
+                if (mine.Length == 0) return HsErr("กรมธรรม์นี้ไม่ใช่กรมธรรม์ยูนิตลิงค์");
+                return J(new { status = true, textError = (string)null, output = new { policyUNLType = S(p, "TITLE"), policyText = $"กรมธรรม์เลขที่ {S(p, "POLICY")} มูลค่ากรมธรรม์ {Money(mine.Sum(f => (decimal)f["FUND_VALUE"]))} บาท",
+                    fundData = Arr(Db["funds"]).Select(FundOut), AFRData = mine, BASIC = mine, REGULAR = mine, ADHOC = mine, VulnerablePerson = false } });
+            };
+            H("v2/GetCustomerFundAllocation", allocation);
+            Post("/mba.example/JavaAPI/fund/fundAllocation", allocation, HsErr);
+        }
+    }
+}
