@@ -149,7 +149,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty PlaceholderProperty = BindableProperty.Make<InputView, string>("Placeholder");
         public static readonly BindableProperty PlaceholderColorProperty = BindableProperty.Make<InputView, Color>("PlaceholderColor");
         public static readonly BindableProperty KeyboardProperty = BindableProperty.Make<InputView, Keyboard>("Keyboard", Keyboard.Default);
-        public static readonly BindableProperty MaxLengthProperty = BindableProperty.Make<InputView, int>("MaxLength", int.MaxValue);
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
@@ -159,7 +158,6 @@ namespace Xamarin.Forms
         public string Placeholder { get => (string)GetValue(PlaceholderProperty); set => SetValue(PlaceholderProperty, value); }
         public Color PlaceholderColor { get => (Color)GetValue(PlaceholderColorProperty); set => SetValue(PlaceholderColorProperty, value); }
         public Keyboard Keyboard { get => (Keyboard)GetValue(KeyboardProperty); set => SetValue(KeyboardProperty, value); }
-        public int MaxLength { get => (int)GetValue(MaxLengthProperty); set => SetValue(MaxLengthProperty, value); }
 
         public event EventHandler<TextChangedEventArgs> TextChanged;
     }
@@ -269,18 +267,10 @@ namespace Xamarin.Forms
         public event EventHandler<ToggledEventArgs> Toggled;
     }
 
-    public class CheckedChangedEventArgs : EventArgs
-    {
-        public CheckedChangedEventArgs(bool value) { Value = value; }
-        public bool Value { get; }
-    }
-
     public class CheckBox : View
     {
-        public static readonly BindableProperty IsCheckedProperty = BindableProperty.Make<CheckBox, bool>("IsChecked", false, BindingMode.TwoWay,
-            (b, o, n) => ((CheckBox)b).CheckedChanged?.Invoke(b, new CheckedChangedEventArgs((bool)n)));
+        public static readonly BindableProperty IsCheckedProperty = BindableProperty.Make<CheckBox, bool>("IsChecked", false, BindingMode.TwoWay);
         public bool IsChecked { get => (bool)GetValue(IsCheckedProperty); set => SetValue(IsCheckedProperty, value); }
-        public event EventHandler<CheckedChangedEventArgs> CheckedChanged;
     }
 
     public class Picker : View
@@ -381,9 +371,7 @@ namespace Xamarin.Forms
     public class HtmlWebViewSource : WebViewSource
     {
         public static readonly BindableProperty HtmlProperty = BindableProperty.Make<HtmlWebViewSource, string>("Html");
-        public static readonly BindableProperty BaseUrlProperty = BindableProperty.Make<HtmlWebViewSource, string>("BaseUrl");
         public string Html { get => (string)GetValue(HtmlProperty); set => SetValue(HtmlProperty, value); }
-        public string BaseUrl { get => (string)GetValue(BaseUrlProperty); set => SetValue(BaseUrlProperty, value); }
     }
 
     public enum WebNavigationEvent { Back = 1, Forward, NewPage, Refresh }
@@ -427,7 +415,7 @@ namespace Xamarin.Forms
         void SourceChanged(WebViewSource source)
         {
             if (goingBack || source == null) return;
-            var url = source is UrlWebViewSource u ? u.Url : (source as HtmlWebViewSource)?.BaseUrl ?? "about:blank";
+            var url = source is UrlWebViewSource u ? u.Url : "about:blank";
             GoTo(url, WebNavigationEvent.NewPage);
         }
 
@@ -461,14 +449,6 @@ namespace Xamarin.Forms
         }
 
         public Task<string> EvaluateJavaScriptAsync(string script) => Task.FromResult<string>(null);
-    }
-
-    public class ItemTappedEventArgs : EventArgs
-    {
-        public ItemTappedEventArgs(object group, object item, int itemIndex) { Group = group; Item = item; ItemIndex = itemIndex; }
-        public object Group { get; }
-        public object Item { get; }
-        public int ItemIndex { get; }
     }
 
     public class SelectedItemChangedEventArgs : EventArgs
@@ -552,16 +532,9 @@ namespace Xamarin.Forms
         public override IEnumerable<Element> LogicalChildren => realizer.Views;
 
         public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
-        public event EventHandler<ItemTappedEventArgs> ItemTapped;
-
-        /// <summary>A tap on the row at an index: selects its item and raises ItemTapped.</summary>
+        /// <summary>A tap on the row at an index: selects its item.</summary>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public void NotifyRowTapped(int index)
-        {
-            var item = realizer.Items[index];
-            SelectedItem = item;
-            ItemTapped?.Invoke(this, new ItemTappedEventArgs(null, item, index));
-        }
+        public void NotifyRowTapped(int index) => SelectedItem = realizer.Items[index];
     }
 
     public abstract class ItemsView : View

@@ -38,7 +38,7 @@ namespace Xamarin.Forms
             BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangedDelegate propertyChanging = null,
             CoerceValueDelegate coerceValue = null)
         {
-            if (defaultValue == null && returnType.IsValueType) defaultValue = Activator.CreateInstance(returnType);
+            defaultValue = Conv.To(defaultValue, returnType);
             return new BindableProperty
             {
                 PropertyName = propertyName, ReturnType = returnType, DeclaringType = declaringType, DefaultValue = defaultValue,
@@ -87,7 +87,6 @@ namespace Xamarin.Forms
             changed: (b, o, n) => b.BindingContextChangedCore());
 
         public event PropertyChangedEventHandler PropertyChanged;
-        public event PropertyChangingEventHandler PropertyChanging;
         public event EventHandler BindingContextChanged;
 
         public object BindingContext
@@ -115,8 +114,6 @@ namespace Xamarin.Forms
         public bool IsSet(BindableProperty property) => GetSlot(property, false)?.HasLocal == true;
 
         public void SetValue(BindableProperty property, object value) => SetValueCore(property, value, false);
-
-        public void SetValue(BindablePropertyKey propertyKey, object value) => SetValueCore(propertyKey.BindableProperty, value, false);
 
         internal void SetValueCore(BindableProperty property, object value, bool fromBinding)
         {
@@ -163,8 +160,6 @@ namespace Xamarin.Forms
             Change(property, s, () => { s.Local = null; s.HasLocal = false; });
         }
 
-        public void ClearValue(BindablePropertyKey propertyKey) => ClearValue(propertyKey.BindableProperty);
-
         public void SetBinding(BindableProperty targetProperty, BindingBase binding)
         {
             RemoveBinding(targetProperty);
@@ -207,15 +202,7 @@ namespace Xamarin.Forms
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
             => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
-        protected virtual void OnPropertyChanging([CallerMemberName] string propertyName = null)
-            => PropertyChanging?.Invoke(this, new PropertyChangingEventArgs(propertyName));
-
         internal virtual void ApplyDynamic(BindableProperty p, Slot s) { }
-    }
-
-    public sealed class BindablePropertyKey
-    {
-        public BindableProperty BindableProperty { get; internal set; }
     }
 
     public static class BindableObjectExtensions
@@ -235,8 +222,6 @@ namespace Xamarin.Forms
     {
         public BindingMode Mode { get; set; }
         public string StringFormat { get; set; }
-        public object TargetNullValue { get; set; }
-        public object FallbackValue { get; set; }
     }
 
     public sealed class Binding : BindingBase
@@ -334,12 +319,11 @@ namespace Xamarin.Forms
             applied = true;
             object value;
             if (source == null && binding is TemplateBinding) return;
-            if (!ok) value = binding.FallbackValue ?? property.DefaultValue;
+            if (!ok) value = property.DefaultValue;
             else
             {
                 value = cur;
                 if (Converter != null) value = Converter.Convert(value, property.ReturnType, Parameter, CultureInfo.CurrentCulture);
-                if (value == null && binding.TargetNullValue != null) value = binding.TargetNullValue;
                 if (binding.StringFormat != null && value != null) value = string.Format(binding.StringFormat, value);
             }
             target.SetValueCore(property, value, true);
@@ -431,7 +415,6 @@ namespace Xamarin.Forms
 
         public string StyleId { get; set; }
         public string ClassId { get; set; }
-        public string AutomationId { get; set; }
         public Guid Id { get; } = Guid.NewGuid();
 
         /// <summary>The children as shown (for the device walk): content, layout children, templated content, list items.</summary>
@@ -502,8 +485,7 @@ namespace Xamarin.Forms
             if (this is VisualElement ve && ve.Style == null)
             {
                 Style st = null;
-                for (var t = GetType(); t != null && st == null; t = t.BaseType)
-                    if (TryFindResource(t.FullName, out var o) && o is Style s && (t == GetType() || s.ApplyToDerivedTypes)) st = s;
+                if (TryFindResource(GetType().FullName, out var o)) st = o as Style;
                 if (st != implicitStyle)
                 {
                     implicitStyle?.Unapply(this);
@@ -531,7 +513,6 @@ namespace Xamarin.Forms
     {
         readonly Dictionary<string, object> inner = new Dictionary<string, object>();
         internal Element Owner;
-        public ICollection<ResourceDictionary> MergedDictionaries { get; } = new List<ResourceDictionary>();
 
         public object this[string key]
         {
@@ -551,12 +532,7 @@ namespace Xamarin.Forms
 
         public void Add(string key, object value) { inner.Add(key, value); Changed(); }
         public void Add(Style style) => Add(style.TargetType.FullName, style);
-        public bool TryGetValue(string key, out object value)
-        {
-            if (inner.TryGetValue(key, out value)) return true;
-            foreach (var m in MergedDictionaries) if (m.TryGetValue(key, out value)) return true;
-            return false;
-        }
+        public bool TryGetValue(string key, out object value) => inner.TryGetValue(key, out value);
         public bool ContainsKey(string key) => TryGetValue(key, out _);
         public bool Remove(string key) { var r = inner.Remove(key); Changed(); return r; }
         public void Clear() { inner.Clear(); Changed(); }
@@ -578,13 +554,9 @@ namespace Xamarin.Forms
         public Style(Type targetType) { TargetType = targetType; }
         public Type TargetType { get; }
         public IList<Setter> Setters { get; } = new List<Setter>();
-        public Style BasedOn { get; set; }
-        public bool ApplyToDerivedTypes { get; set; }
-        public bool CanCascade { get; set; }
 
         internal void Apply(BindableObject target)
         {
-            BasedOn?.Apply(target);
             foreach (var s in Setters)
             {
                 if (s.Value is BindingBase b) target.SetBinding(s.Property, b);
@@ -594,8 +566,7 @@ namespace Xamarin.Forms
 
         internal void Unapply(BindableObject target)
         {
-            for (var st = this; st != null; st = st.BasedOn)
-                foreach (var s in st.Setters) target.SetStyleValue(s.Property, null, false);
+            foreach (var s in Setters) target.SetStyleValue(s.Property, null, false);
         }
     }
 

@@ -58,8 +58,6 @@ namespace Xamarin.Forms
     {
         void Add(View view, int left, int top);
         void Add(View view, int left, int right, int top, int bottom);
-        void AddHorizontal(View view);
-        void AddVertical(View view);
     }
 
     public sealed class RowDefinition : BindableObject
@@ -153,8 +151,6 @@ namespace Xamarin.Forms
                 List.Add(view);
             }
 
-            public void AddHorizontal(View view) { SetColumn(view, List.Count == 0 ? 0 : List.Max(v => GetColumn(v) + GetColumnSpan(v))); List.Add(view); }
-            public void AddVertical(View view) { SetRow(view, List.Count == 0 ? 0 : List.Max(v => GetRow(v) + GetRowSpan(v))); List.Add(view); }
             public View this[int index] { get => List[index]; set => List[index] = value; }
             public int Count => List.Count;
             public bool IsReadOnly => false;
@@ -281,21 +277,10 @@ namespace Xamarin.Forms
     [ContentProperty("Content")]
     public class RefreshView : ContentView
     {
-        public static readonly BindableProperty IsRefreshingProperty = BindableProperty.Make<RefreshView, bool>("IsRefreshing", false, BindingMode.TwoWay,
-            (b, o, n) => { if ((bool)n) ((RefreshView)b).Refreshed(); });
+        public static readonly BindableProperty IsRefreshingProperty = BindableProperty.Make<RefreshView, bool>("IsRefreshing", false, BindingMode.TwoWay);
         public static readonly BindableProperty RefreshColorProperty = BindableProperty.Make<RefreshView, Color>("RefreshColor");
-        public static readonly BindableProperty CommandProperty = BindableProperty.Make<RefreshView, System.Windows.Input.ICommand>("Command");
 
         public bool IsRefreshing { get => (bool)GetValue(IsRefreshingProperty); set => SetValue(IsRefreshingProperty, value); }
         public Color RefreshColor { get => (Color)GetValue(RefreshColorProperty); set => SetValue(RefreshColorProperty, value); }
-        public System.Windows.Input.ICommand Command { get => (System.Windows.Input.ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
-
-        public event EventHandler Refreshing;
-
-        void Refreshed()
-        {
-            if (Command?.CanExecute(null) == true) Command.Execute(null);
-            Refreshing?.Invoke(this, EventArgs.Empty);
-        }
     }
 }

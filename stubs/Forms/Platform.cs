@@ -151,11 +151,6 @@ namespace Xamarin.Forms.Maps
     public enum MapType { Street, Satellite, Hybrid }
     public enum PinType { Generic, Place, SavedPin, SearchResult }
 
-    public class PinClickedEventArgs : EventArgs
-    {
-        public bool HideInfoWindow { get; set; }
-    }
-
     public class Pin : Element
     {
         public static readonly BindableProperty LabelProperty = BindableProperty.Make<Pin, string>("Label");
@@ -173,7 +168,7 @@ namespace Xamarin.Forms.Maps
         /// <summary>A tap on the pin's marker.</summary>
         public bool SendMarkerClick()
         {
-            Clicked?.Invoke(this, new PinClickedEventArgs());
+            Clicked?.Invoke(this, EventArgs.Empty);
             return false;
         }
     }

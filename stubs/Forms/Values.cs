@@ -208,8 +208,6 @@ namespace Xamarin.Forms
     public enum ScrollBarVisibility { Default, Always, Never }
     public enum Aspect { AspectFit, AspectFill, Fill }
     public enum FlowDirection { MatchParent, LeftToRight, RightToLeft }
-    public enum SeparatorVisibility { Default, None }
-    public enum SelectionMode { None, Single, Multiple }
     public enum TargetIdiom { Unsupported, Phone, Tablet, Desktop, TV, Watch }
     public enum DependencyFetchTarget { GlobalInstance, NewInstance }
 

@@ -59,7 +59,6 @@ namespace Xamarin.Forms
         public double Height => (double)GetValue(HeightProperty);
         public double X { get; private set; }
         public double Y { get; private set; }
-        public Rectangle Bounds => new Rectangle(X, Y, Width, Height);
         public bool IsFocused => (bool)GetValue(IsFocusedProperty);
 
         internal virtual bool IsEnabledCore => true;
@@ -398,9 +397,6 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.Attached<NavigationPage, bool>("HasNavigationBar", true);
         public static readonly BindableProperty BackButtonTitleProperty = BindableProperty.Attached<NavigationPage, string>("BackButtonTitle");
-        public static readonly BindableProperty HasBackButtonProperty = BindableProperty.Attached<NavigationPage, bool>("HasBackButton", true);
-        public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Make<NavigationPage, Color>("BarBackgroundColor");
-        public static readonly BindableProperty BarTextColorProperty = BindableProperty.Make<NavigationPage, Color>("BarTextColor");
 
         internal readonly List<Page> Stack = new List<Page>();
 
@@ -411,11 +407,6 @@ namespace Xamarin.Forms
         public static void SetHasNavigationBar(BindableObject page, bool value) => page.SetValue(HasNavigationBarProperty, value);
         public static string GetBackButtonTitle(BindableObject page) => (string)page.GetValue(BackButtonTitleProperty);
         public static void SetBackButtonTitle(BindableObject page, string value) => page.SetValue(BackButtonTitleProperty, value);
-        public static bool GetHasBackButton(BindableObject page) => (bool)page.GetValue(HasBackButtonProperty);
-        public static void SetHasBackButton(BindableObject page, bool value) => page.SetValue(HasBackButtonProperty, value);
-
-        public Color BarBackgroundColor { get => (Color)GetValue(BarBackgroundColorProperty); set => SetValue(BarBackgroundColorProperty, value); }
-        public Color BarTextColor { get => (Color)GetValue(BarTextColorProperty); set => SetValue(BarTextColorProperty, value); }
 
         public Page CurrentPage => Stack.LastOrDefault();
         public Page RootPage => Stack.FirstOrDefault();

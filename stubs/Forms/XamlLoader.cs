@@ -107,7 +107,10 @@ namespace Xamarin.Forms.Xaml
             if (!el.ChildNodes.OfType<XmlElement>().Any() && el.InnerText.Trim().Length > 0 && Conv.ConverterFor(type) != null)
                 return Conv.To(el.InnerText.Trim(), type);
             if (type == typeof(Style))
-                obj = new Style(types.ResolvePrefixed(el, el.GetAttribute("TargetType")));
+            {
+                var tt = el.GetAttribute("TargetType");
+                obj = new Style(MarkupNode.IsMarkup(tt) ? (Type)Value(tt, el, null) : types.ResolvePrefixed(el, tt));
+            }
             else
             {
                 var argsEl = el.ChildNodes.OfType<XmlElement>().FirstOrDefault(c => X2009.Is(c.NamespaceURI) && c.LocalName == "Arguments");
@@ -221,7 +224,6 @@ namespace Xamarin.Forms.Xaml
                 var key = source?.GetAttribute("Key", X2009.Ns);
                 if (!string.IsNullOrEmpty(key)) rd.Add(key, item);
                 else if (item is Style s) rd.Add(s);
-                else if (item is ResourceDictionary m) rd.MergedDictionaries.Add(m);
                 else throw new XamlParseException("Resources need an x:Key");
                 return;
             }
@@ -314,8 +316,7 @@ namespace Xamarin.Forms.Xaml
             {
                 case "Binding":
                     return new Binding(Arg(n, "Path", 0) ?? ".", (BindingMode)Conv.To(Arg(n, "Mode") ?? "Default", typeof(BindingMode)),
-                        (IValueConverter)Nested("Converter"), Nested("ConverterParameter"), Arg(n, "StringFormat"), Nested("Source"))
-                    { TargetNullValue = Nested("TargetNullValue"), FallbackValue = Nested("FallbackValue") };
+                        (IValueConverter)Nested("Converter"), Nested("ConverterParameter"), Arg(n, "StringFormat"), Nested("Source"));
                 case "TemplateBinding":
                     return new TemplateBinding(Arg(n, "Path", 0) ?? ".") { Converter = (IValueConverter)Nested("Converter"), ConverterParameter = Nested("ConverterParameter") };
                 case "StaticResource": return FindResource(Arg(n, "Key", 0));

@@ -129,15 +129,21 @@ namespace Stubs.Xaml
                 if (asmName != null) try { Assembly.Load(asmName); } catch { }
             }
             else return null;
-            var asms = AppDomain.CurrentDomain.GetAssemblies();
-            foreach (var ns in namespaces)
-                foreach (var cand in new[] { name, name + "Extension", name + "`1" })
-                    foreach (var a in asms)
-                    {
-                        if (a.IsDynamic) continue;
-                        var t = a.GetType(ns + "." + cand, false);
-                        if (t != null) return t;
-                    }
+            for (int pass = 0; pass < 2; pass++)
+            {
+                foreach (var ns in namespaces)
+                    foreach (var cand in new[] { name, name + "Extension", name + "`1" })
+                        foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+                        {
+                            if (a.IsDynamic) continue;
+                            var t = a.GetType(ns + "." + cand, false);
+                            if (t != null) return t;
+                        }
+                // Not found among the loaded assemblies: load the ones they reference (a plug-in may not be loaded yet).
+                foreach (var a in AppDomain.CurrentDomain.GetAssemblies().Where(x => !x.IsDynamic).ToList())
+                    foreach (var r in a.GetReferencedAssemblies())
+                        try { Assembly.Load(r); } catch { }
+            }
             return null;
         }
 

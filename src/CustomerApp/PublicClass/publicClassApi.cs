@@ -5,7 +5,9 @@ using System.Threading.Tasks;
 using Plugin.Connectivity;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Extensions;
+#if !FORMS_BASE_ONLY
 using CustomerApp.Views;
+#endif
 using Acr.UserDialogs;
 using System.Net;
 using System.Net.Http;
@@ -19,7 +21,7 @@ using CustomerApp.Utilitys.Extensions;
 
 namespace CustomerApp.PublicClass
 {
-    class publicClassApi
+    partial class publicClassApi
     {
         public static string UrlApiEddy = "https://hpl.example/lornevia_SmcMobile/";
 
@@ -383,6 +385,7 @@ namespace CustomerApp.PublicClass
                 return false;
         }
 
+#if !FORMS_BASE_ONLY
         public static async void DispalyPopUpInternet(ContentPage page, INavigation Navigation)
         {
             PopUpInternetPage pa = new PopUpInternetPage();
@@ -392,6 +395,7 @@ namespace CustomerApp.PublicClass
 
             await Navigation.PushPopupAsync(pa);
         }
+#endif
 
         public static string EncryptQueryString(string strQueryString)
         {

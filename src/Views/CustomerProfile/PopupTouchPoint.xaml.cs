@@ -56,7 +56,7 @@ namespace CustomerApp.Views.CustomerProfile
             {
                 await PopupExtension.ShowLoading();
 
-                ai<string, string> param = new ai<string, string>(_touchpointKey, _policy_Id);
+                BaseParameters<string, string> param = new BaseParameters<string, string>(_touchpointKey, _policy_Id);
                 var jsonDocs = await publicClassApi.PostDataApiAsync2(publicClassApi.UrlTouchpoint, "Getlink", param);
 
                 JObject jsonDoc = JObject.Parse(jsonDocs);

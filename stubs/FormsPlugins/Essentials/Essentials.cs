@@ -25,7 +25,7 @@ namespace Xamarin.Essentials
 
     public static class AppInfo
     {
-        static Version Version => Application.Current?.GetType().Assembly.GetName().Version ?? new Version(1, 0);
+        static Version Version => Application.Current?.GetType().Assembly.GetName().Version ?? new Version(1, 0, 0);
 
         public static string VersionString => Version.ToString(3);
 

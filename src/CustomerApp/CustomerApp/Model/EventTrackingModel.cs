@@ -1,5 +1,4 @@
 using System;
-using CustomerApp.AppConstants;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

@@ -1,4 +1,3 @@
-using static CustomerApp.SerivceRequest.RESTFulServiceRequest;
 namespace CustomerApp.Model
 {
     public class FundAllocationModel

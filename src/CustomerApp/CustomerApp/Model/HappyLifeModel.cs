@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using CustomerApp.AppConstants;
 
 namespace CustomerApp.Model
 {

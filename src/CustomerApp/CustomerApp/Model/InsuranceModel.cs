@@ -1,4 +1,3 @@
-using CustomerApp.AppConstants;
 using Xamarin.Forms;
 
 namespace CustomerApp.Model

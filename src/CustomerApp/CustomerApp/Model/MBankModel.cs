@@ -1,5 +1,4 @@
 using System;
-using CustomerApp.AppConstants;
 
 namespace CustomerApp.Model
 {

@@ -9,5 +9,6 @@ namespace CustomerApp.Model
         public string Text { get; set; }
         public TapGestureRecognizer BoxClick { get; set; }
         public ImageSource Icon { get; set; }
+        public Color TextColor { get; set; }
     }
 }

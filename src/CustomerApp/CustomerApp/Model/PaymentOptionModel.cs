@@ -1,4 +1,3 @@
-using CustomerApp.AppConstants;
 
 namespace CustomerApp.Model
 {

@@ -20,7 +20,7 @@ namespace CustomerApp.Utilitys.Extensions
                     var PublicKeyFull = (System.Text.Encoding.UTF8.GetString(PublicKeyHex));
 
                     CspParameters cspParams = new CspParameters { ProviderType = 1 };
-                    RSACryptoServiceProvider rsaProvider = new RSACryptoServiceProvider(cspParams);
+                    RSACryptoServiceProvider rsaProvider = new RSACryptoServiceProvider();
                     rsaProvider.FromXmlString(PublicKeyFull);
 
                     var inputBytes = System.Text.Encoding.Unicode.GetBytes(input);

@@ -34,7 +34,7 @@ namespace CustomerApp.Views.CustomerProfile
             try
             {
                 await Utilitys.Extensions.PopupExtension.ShowLoading();
-                RequestApi<string> paramRequest = new RequestApi<string>(UserId.MyProperty);
+                BaseParameters<string> paramRequest = new BaseParameters<string>(UserId.MyProperty);
 
                 string jsonDocs = await publicClassApi.PostDataApiAsync2(publicClassApi.UrlApiHappyService, "lornevia/GetElectronicDocument/", paramRequest);
 

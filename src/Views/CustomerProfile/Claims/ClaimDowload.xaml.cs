@@ -316,7 +316,7 @@ namespace CustomerApp.Views.CustomerProfile.Claims
                                         if (cm.ACTIVE == "Y")
                                         {
                                             string NameId = cm.GROUP_ID;
-                                            var values = new v<string>(publicClassApi.EncryptQueryString(NameId));
+                                            var values = new BaseParameters<string>(publicClassApi.EncryptQueryString(NameId));
                                             string jsonDocuments = await publicClassApi.PostDataApiAsync2(publicClassApi.UrlApiHappyService, "lornevia/ClaimsGetGroupById/", values);
                                             JObject jsonDocument = JObject.Parse(jsonDocuments);
 

@@ -32,7 +32,7 @@ namespace CustomerApp.Views.CustomerProfile
             {
                 await PopupExtension.ShowLoading();
 
-                d<string> paramRequest = new d<string>(UserId.MyProperty);
+                BaseParameters<string> paramRequest = new BaseParameters<string>(UserId.MyProperty);
 
                 string jsonDocs = await publicClassApi.PostDataApiAsync2(publicClassApi.UrlApiHappyService, "lornevia/GetEreceiptDocument/", paramRequest);
                 JObject jsonDoc = JObject.Parse(jsonDocs);

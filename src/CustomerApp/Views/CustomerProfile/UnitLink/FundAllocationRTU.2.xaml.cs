@@ -70,7 +70,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
 
                     if (this.VulnerabilityFlg == false || this.RTU_Fund[int.Parse(RTUIndex)].FUND_SHEET_STATUS)
                     {
-                        var data = new al<string, string>(publicClassApi.EncryptQueryString(RTU_Fund[int.Parse(RTUIndex)].FUND_CODE), UserId.MyProperty);
+                        var data = new BaseParameters<string, string>(publicClassApi.EncryptQueryString(RTU_Fund[int.Parse(RTUIndex)].FUND_CODE), UserId.MyProperty);
 
                         var result = await publicClassApi.PostDataApiAsync2(publicClassApi.UrlApiHappyService, "lornevia/FundFactSheetFile", data);
                         string abc = result;

@@ -361,7 +361,7 @@ namespace CustomerApp.Views
             try
             {
                 _Url = "";
-                bd<string, int> param = new bd<string, int>(_touchpointKey, _policy_Id);
+                BaseParameters<string, int> param = new BaseParameters<string, int>(_touchpointKey, _policy_Id);
 
                 string jsonDocs = await publicClassApi.PostDataApiAsync2(publicClassApi.UrlTouchpoint, "Getlink", param);
                     Newtonsoft.Json.Linq.JObject jsonDoc = Newtonsoft.Json.Linq.JObject.Parse(jsonDocs);

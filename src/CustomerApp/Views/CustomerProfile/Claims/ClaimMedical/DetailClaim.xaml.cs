@@ -40,7 +40,7 @@ namespace CustomerApp.Views.CustomerProfile.Claims.ClaimMedical
             try
             {
                 await PopupExtension.ShowLoading();
-                r<string> paramClaimNo = new r<string>(publicClassApi.EncryptQueryString(_clmDocNo));
+                BaseParameters<string> paramClaimNo = new BaseParameters<string>(publicClassApi.EncryptQueryString(_clmDocNo));
                 string jsonDocs = await publicClassApi.PostDataApiAsync2(publicClassApi.UrlApiHappyService, "lornevia/ClaimsMedicalByPolicy/", paramClaimNo);
                 JObject jsonDoc = JObject.Parse(jsonDocs);
                 if (jsonDoc != null)

@@ -1,0 +1,41 @@
+// Missing own members of publicClassApi that the screens call: Drarelia is the Eddy host under another name, NoAuth the plain HS post.
+using System;
+using System.Collections.Generic;
+using System.Json;
+using System.Threading.Tasks;
+using CustomerApp.Model;
+using Newtonsoft.Json;
+
+namespace CustomerApp.PublicClass
+{
+    partial class publicClassApi
+    {
+        public const string TITLE_TXT = "แจ้งเตือน";
+
+        public static string UrlApiDrarelia => UrlApiEddy;
+
+        public static string UrlApiDrarelia_Privilege => UrlApiEddy_Privilege;
+
+        public static string UrlApiHappyServiceNoauth => UrlApiHappyService;
+
+        public static string UrlApiJava = "https://mba.example/JavaAPI/";
+
+        public static Task<JsonValue> GetDataApiAsyncDrarelia(string url) => GetDataApiAsyncEddy(url);
+
+        public static Task<string> PostDataApiAsyncDrarelia(string url, string requesttext, object Data) => PostDataApiAsyncEddy(url, requesttext, Data);
+
+        public static Task<string> PostDataApiAsyncNoAuth2(string url, string requesttext, object Data) => PostDataApiAsync2(url, requesttext, Data);
+
+        public static Task<List<UL_Fund_Change>> UL_GetFund_API() => UL_GetFundList("lornevia/UL_GetFund", new { });
+
+        public static Task<List<UL_Fund_Change>> UL_GetFundATU(UL_ReqATUFund request) => UL_GetFundList("lornevia/UL_GetFundATU", request);
+
+        static async Task<List<UL_Fund_Change>> UL_GetFundList(string requesttext, object Data)
+        {
+            WebApiResult result = JsonConvert.DeserializeObject<WebApiResult>(await PostDataApiAsync2(UrlApiHappyService, requesttext, Data) ?? "");
+            if (result == null || !result.status)
+                throw new Exception(result?.textError ?? "ไม่สามารถเชื่อมต่อ WebApi ได้กรุณาลองใหม่อีกครั้ง");
+            return JsonConvert.DeserializeObject<List<UL_Fund_Change>>(result.output);
+        }
+    }
+}
