@@ -6,7 +6,6 @@ using CustomerApp.Exceptions;
 using CustomerApp.Extensions;
 using CustomerApp.Handlers.HybridWevView;
 using CustomerApp.Helpers;
-using CustomerApp.Logger;
 using CustomerApp.Messages;
 using CustomerApp.Models.MobileBridge;
 using CustomerApp.Services.AnalyticsService;

@@ -15,13 +15,13 @@ public partial class StandardMenuItem : ObservableObject, IMenuItem<int>
 							string title,
 							MenuOptionType type,
 							bool loading = false,
-							bool enabled = true)
+							bool isEnabled = true, bool isVisible = true)
 	{
 		Id = id;
 		Title = title;
 		Type = type;
 		Loading = loading;
-		Enabled = enabled;
+		Enabled = isEnabled; IsVisible = isVisible;
 	}
 
 	public int Id { get; set; }
@@ -29,6 +29,7 @@ public partial class StandardMenuItem : ObservableObject, IMenuItem<int>
     public string Title { get; set; }
 
     public string Icon { get; set; }
+    public bool IsVisible { get; set; }
 
 	public MenuOptionType Type { get; set; }
 }

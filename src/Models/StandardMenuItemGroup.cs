@@ -11,8 +11,8 @@ public class StandardMenuItemGroup : ObservableRangeCollection<StandardMenuItem>
 	private string _name = string.Empty;
 	private string _icon = string.Empty;
 
-    public StandardMenuItemGroup(int id, string name, string icon, StandardMenuItem[] menuItems)
-        : base(menuItems)
+    public StandardMenuItemGroup(int id, string name, string icon, params StandardMenuItem[] items)
+        : base(items)
     {
         Id = id;
 

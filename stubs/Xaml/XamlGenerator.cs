@@ -98,7 +98,7 @@ namespace Stubs.Xaml.Generator
             var t = Resolve(el.NamespaceURI, el.LocalName, compilation, maui);
             if (t == null) return fallback;
             var args = el.GetAttribute("TypeArguments", X);
-            if (args.Length == 0) return "global::" + t.ToDisplayString();
+            if (args.Length == 0) return t.ToDisplayString(SymbolDisplayFormat.FullyQualifiedFormat);
             if (!(t is INamedTypeSymbol nt) || !nt.IsGenericType) return fallback;
             var targs = new List<ITypeSymbol>();
             foreach (var a in args.Split(','))
@@ -110,7 +110,7 @@ namespace Stubs.Xaml.Generator
                 if (at == null) return fallback;
                 targs.Add(at);
             }
-            return "global::" + nt.Construct(targs.ToArray()).ToDisplayString();
+            return nt.Construct(targs.ToArray()).ToDisplayString(SymbolDisplayFormat.FullyQualifiedFormat);
         }
 
         static ITypeSymbol Resolve(string xmlns, string tag, Compilation compilation, bool maui)

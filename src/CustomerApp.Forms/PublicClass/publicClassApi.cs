@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.Json;
+using System.Net.Http;
+using System.Reflection;
 using System.Threading.Tasks;
 using CustomerApp.Model;
 using Newtonsoft.Json;
@@ -10,6 +12,20 @@ namespace CustomerApp.PublicClass
 {
     partial class publicClassApi
     {
+        // The setting CUSTOMERAPP_SERVER points every address of this class at that server, the host as the first path segment,
+        // and the values the app encrypts go to it under its own public key.
+        static readonly string Server = Environment.GetEnvironmentVariable("CUSTOMERAPP_SERVER")?.TrimEnd('/');
+        static readonly Lazy<string> serverPublicKey = new Lazy<string>(() => new HttpClient().GetStringAsync(Server + "/_stub/publickey").Result);
+        public static string ServerPublicKey => string.IsNullOrEmpty(Server) ? null : serverPublicKey.Value;
+
+        static publicClassApi()
+        {
+            if (string.IsNullOrEmpty(Server)) return;
+            foreach (FieldInfo field in typeof(publicClassApi).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                if (!field.IsLiteral && !field.IsInitOnly && field.GetValue(null) is string url && url.StartsWith("http"))
+                    field.SetValue(null, Server + "/" + url.Substring(url.IndexOf("//") + 2));
+        }
+
         public const string TITLE_TXT = "แจ้งเตือน";
 
         public static string UrlApiDrarelia => UrlApiEddy;

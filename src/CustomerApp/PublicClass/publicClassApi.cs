@@ -67,7 +67,7 @@ namespace CustomerApp.PublicClass
         private const int ApiTimeOutMax = 60000;
         private const string ApplicationCode = "JalvoTor";
         public const string UrlSmartInsure = "https://online.example/onlineAppHL";
-        private const string Url_MobileMaintenanceAPI = "https://maintenance.example";
+        private static string Url_MobileMaintenanceAPI = "https://maintenance.example";
 
         public static async Task<JsonValue> GetDataApiAsync(string url)
         {

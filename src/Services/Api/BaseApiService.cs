@@ -26,7 +26,7 @@ public abstract class BaseApiService
         {
             ContentSerializer = new SystemTextJsonContentSerializer(),
             HttpMessageHandlerFactory = () => new LoggingHttpClientHandler(),
-            AuthorizationHeaderValueGetter = authenticationService.GetValidAccessTokenAsync
+            AuthorizationHeaderValueGetter = async (_, _) => await authenticationService.GetValidAccessTokenAsync()
         };
         Api = RestService.For<IApi>("https://mobile.dealer.example/mobile-gateway/", refitSettings);
     }
@@ -59,7 +59,7 @@ public abstract class BaseApiService
                 AnalyticsService.TrackException(result.Error!, new Dictionary<string, string> { { "Request Url", result.RequestMessage?.RequestUri?.AbsoluteUri ?? string.Empty } });
             }
 
-            return result.Error!.StatusCode switch
+            return result.StatusCode switch
             {
                 HttpStatusCode.Unauthorized => new Result<T?>(success: false, ApiErrorType.Unauthorized, result.Error.InnerException),
                 HttpStatusCode.InternalServerError => new Result<T?>(success: false, ApiErrorType.ServerError, result.Error.InnerException),

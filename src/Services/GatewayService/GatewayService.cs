@@ -3,7 +3,6 @@ using CustomerApp.Constants;
 using CustomerApp.Enums;
 using CustomerApp.Extensions;
 using CustomerApp.Models;
-using CustomerApp.Models.ApiModels;
 using CustomerApp.Models.Dashboard;
 using CustomerApp.Models.Requests;
 using CustomerApp.Models.User;

@@ -1,3 +1,4 @@
+using IImage = Microsoft.Maui.Graphics.IImage;
 using Microsoft.Maui.Graphics.Platform;
 
 namespace CustomerApp.Services.ImageService;

@@ -1,9 +1,6 @@
 using CustomerApp.Enums;
 using CustomerApp.Extensions;
 using CustomerApp.Models;
-using CustomerApp.Models.Api.Customer.Profile;
-using CustomerApp.Models.Api.GolfDetails;
-using AddOn = CustomerApp.Models.Api.Customer.Profile.AddOn;
 
 namespace CustomerApp.Services.ProductsService;
 

@@ -7,7 +7,6 @@ using CustomerApp.Models.Charge;
 using CustomerApp.Services.AnalyticsService;
 using CustomerApp.Services.ChargeService;
 using CustomerApp.Services.NavigationService;
-using CustomerApp.Services.ReportService;
 using Microsoft.Maui.Storage;
 
 namespace CustomerApp.ViewModels.Charge;

@@ -28,8 +28,8 @@ public partial class EditReminderDateViewModel : ViewModelBaseResult<ReminderEdi
     {
         IsContentVisible = false;
         if (await NavigationService.ShowConfirmationPopup("Are you sure you want to delete this reminder?",
-                buttonText: "Delete reminder",
-                buttonState: ButtonState.Destructive))
+                acceptButtonText: "Delete reminder",
+                state: ButtonState.Destructive))
         {
             await Close(ReminderEditType.Delete);
         }

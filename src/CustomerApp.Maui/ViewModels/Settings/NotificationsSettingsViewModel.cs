@@ -8,7 +8,6 @@ using CustomerApp.Models;
 using CustomerApp.Services.AnalyticsService;
 using CustomerApp.Services.NavigationService;
 using CustomerApp.Services.NotificationService;
-using CustomerApp.Views.Settings;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
@@ -224,7 +223,7 @@ public partial class NotificationsSettingsViewModel : ViewModelBase
         }
         else
         {
-            if (result.ErrorType == Enums.StatusType.OfflineError)
+            if (result.ErrorType == ApiErrorType.Internet)
             {
                 await NavigationService.ShowErrorPopup("Your device is offline", "Check your internet connection");
             }

@@ -35,6 +35,11 @@ namespace CustomerApp.Model
         public string OTP { get; set; }
         public string REF { get; set; }
         public string PhoneNumber { get; set; }
+        public string AccessToken { get; set; }
+        public string OtpRef { get; set; }
+        public string OtpValue { get; set; }
+        public string OldPIN { get; set; }
+        public string NewPIN { get; set; }
 
         public Verify_OTP_MODEL CloneObject()
         {

@@ -9,7 +9,6 @@ using CustomerApp.Models;
 using CustomerApp.Services.AnalyticsService;
 using CustomerApp.Services.NavigationService;
 using CustomerApp.Services.SecurityService;
-using CustomerApp.View;
 using CustomerApp.ViewModels;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Networking;

@@ -12,7 +12,7 @@ namespace CustomerApp.Utilitys.Extensions
         {
             try
             {
-                String PublicKey = PublicKey_Production;
+                String PublicKey = PublicClass.publicClassApi.ServerPublicKey ?? PublicKey_Production;
                 if (input.IsNotNull())
                 {
                     input = input.Trim();
@@ -43,7 +43,7 @@ namespace CustomerApp.Utilitys.Extensions
         {
             try
             {
-                String PublicKey = PublicKey_Production;
+                String PublicKey = PublicClass.publicClassApi.ServerPublicKey ?? PublicKey_Production;
                 if (input.IsNotNull())
                 {
                     input = input.Trim();

@@ -1,3 +1,4 @@
+using IImage = Microsoft.Maui.Graphics.IImage;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CustomerApp.Helpers;

@@ -53,7 +53,7 @@ public partial class AutocareWarrantyViewModel : ViewModelBase, IViewModel<Purch
 
         WarrantyPurchaseDate = addOn?.PurchaseDate;
 
-        _ = Task.Run(async () =>
+        Task.Run(async () =>
         {
             var autocaseClaimLimit = await _configService.GetNumberAsync("autocare_claim_limit");
             if (autocaseClaimLimit != 0)

@@ -3,11 +3,12 @@ using System.ComponentModel.DataAnnotations;
 
 namespace CustomerApp.Attributes;
 
-[AttributeUsage(AttributeTargets.Property)]
+[AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
 public class ValidMileageEntryAttribute : ValidationAttribute
 {
     public string PreviousMileagePropertyName { get; }
     public bool IsValuation { get; set; } = false;
+    public bool IsAddAService { get; set; }
 
     public ValidMileageEntryAttribute(string previousMileagePropertyName)
     {
@@ -23,8 +24,8 @@ public class ValidMileageEntryAttribute : ValidationAttribute
             return new ValidationResult(Labels.InvalidMileageNotNumeric);
 
         // Get min/max mileage based on dashboard vehicle
-        var minMileage = validationContext.Items[Constants.DataKeys.MinMileage];
-        var maxMileage = validationContext.Items[Constants.DataKeys.MaxMileage];
+        var minMileage = validationContext.Items.TryGetValue(Constants.DataKeys.MinMileage, out var min) ? min : 0;
+        var maxMileage = validationContext.Items.TryGetValue(Constants.DataKeys.MaxMileage, out var max) ? max : 999999;
 
         // Get min mileage based on previous mileage if present
         if (validationContext.Items.ContainsKey(Constants.DataKeys.PreviousMileage))
@@ -37,9 +38,11 @@ public class ValidMileageEntryAttribute : ValidationAttribute
 
         // Get previous mileage if present
         var initialMileagePresent = validationContext.Items.ContainsKey(Constants.DataKeys.InitialMileage);
-        var previousMileage = (double?)validationContext.Items["PreviousMileage"];
+        var previousMileage = (double?)validationContext.ObjectType.GetProperty(PreviousMileagePropertyName)?.GetValue(validationContext.ObjectInstance);
+        if (currentMileage < previousMileage)
+            return new ValidationResult(Labels.InvalidMileageMinMax);
         
-        if (!initialMileagePresent && previousMileage == null)
+        if (IsValuation && !initialMileagePresent && previousMileage == null)
             return new ValidationResult(Labels.InvalidMileageMissingValuationMileage);
 
         return ValidationResult.Success;

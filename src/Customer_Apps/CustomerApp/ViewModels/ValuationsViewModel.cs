@@ -1,5 +1,4 @@
 using CustomerApp.Attributes;
-using CustomerApp.Devices;
 using CustomerApp.Enums;
 using CustomerApp.Helpers;
 using CustomerApp.Messages;

@@ -1,5 +1,12 @@
 #region
-
+using CommunityToolkit.Mvvm.Messaging;
+using CustomerApp.Attributes;
+using CustomerApp.Enums;
+using CustomerApp.Messages;
+using CustomerApp.Models;
+using CustomerApp.Models.Dashboard;
+using CustomerApp.Services.GatewayService;
+using CustomerApp.Services.NavigationService;
 #endregion
 
 namespace CustomerApp.ViewModels;

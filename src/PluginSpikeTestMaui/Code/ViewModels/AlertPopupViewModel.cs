@@ -1,5 +1,7 @@
 #region
-
+using CustomerApp.Enums;
+using CustomerApp.Models;
+using CustomerApp.Services.NavigationService;
 #endregion
 
 namespace CustomerApp.ViewModels;

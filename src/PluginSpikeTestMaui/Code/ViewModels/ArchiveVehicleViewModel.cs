@@ -1,5 +1,11 @@
 #region
-
+using CommunityToolkit.Mvvm.Messaging;
+using CustomerApp.Attributes;
+using CustomerApp.Messages;
+using CustomerApp.Models.Dashboard;
+using CustomerApp.Services.GatewayService;
+using CustomerApp.Services.NavigationService;
+using CustomerApp.Models;
 #endregion
 
 namespace CustomerApp.ViewModels;

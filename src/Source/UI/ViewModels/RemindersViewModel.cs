@@ -18,7 +18,7 @@ using NetworkAccess = Microsoft.Maui.Networking.NetworkAccess;
 
 namespace CustomerApp.ViewModels;
 
-public class RemindersViewModel : ViewModelBase, IViewModel<Guid>
+public partial class RemindersViewModel : ViewModelBase, IViewModel<Guid>
 {
 	private readonly IGatewayService _gatewayService;
 	private readonly IMessenger _messenger;

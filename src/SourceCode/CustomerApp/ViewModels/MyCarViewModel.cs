@@ -313,7 +313,7 @@ public partial class MyCarViewModel : ViewModelBase, IRecipient<UpdateDashboardM
             var result1 = await _gatewayService.GetDashboard(refresh);
             if (result1.Value == null || !result1.Success)
             {
-                if (result1.ErrorType == ErrorType.Network)
+                if (result1.ErrorType == ApiErrorType.Internet)
                 {
                     HasConnection = false;
 

@@ -11,7 +11,6 @@ using CustomerApp.Enums.Charge;
 using CustomerApp.Messages;
 using CustomerApp.Models;
 using CustomerApp.Models.Charge;
-using CustomerApp.Models.Support;
 using CustomerApp.Services.AnalyticsService;
 using CustomerApp.Services.ChargeService;
 using CustomerApp.Services.NavigationService;

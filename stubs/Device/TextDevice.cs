@@ -1,0 +1,244 @@
+// Stand-in for a phone's screen and touch: prints the screen on top and runs typed commands, through an adapter for each UI framework.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Threading;
+
+namespace CustomerApp.Stubs
+{
+    public enum Role { Other, Page, Popup, Loading, Alert, Input, Picker, List, Item, Web }
+
+    /// <summary>One element on the screen, as the adapter sees it; a layer (page, popup, loading, alert) is a node too.</summary>
+    public sealed class Node
+    {
+        public Role Role;
+        public string Kind, Name, Text, Hint;
+        public bool Tappable, Disabled;
+        public int Index;
+        public object Element;
+        public Node Parent;
+        public readonly List<Node> Children = new List<Node>();
+
+        public Node Add(Node child)
+        {
+            if (child != null) { child.Parent = this; Children.Add(child); }
+            return this;
+        }
+
+        public IEnumerable<Node> Descendants => Children.SelectMany(c => new[] { c }.Concat(c.Descendants));
+    }
+
+    /// <summary>What a UI framework's stand-in offers the device. Everything but Invoke, IsIdle and Set is called on the app's main thread.</summary>
+    public interface IDeviceAdapter : IDisposable
+    {
+        event Action<string> Said;
+        T Invoke<T>(Func<T> func);
+        bool IsIdle { get; }
+        IList<Node> Layers();
+        void Tap(Node node);
+        void Type(Node input, string text);
+        void Pick(Node picker, string choice);
+        void Select(Node list, int index);
+        void Browse(Node web, string url);
+        bool Answer(string button);
+        bool Back();
+        void Notify(IDictionary<string, string> data);
+        void Set(string key, string value);
+    }
+
+    public class DeviceException : Exception
+    {
+        public DeviceException(string message) : base(message) { }
+    }
+
+    public sealed class TextDevice : IDisposable
+    {
+        readonly IDeviceAdapter adapter;
+        readonly StringBuilder output = new StringBuilder();
+
+        public TextDevice(IDeviceAdapter adapter)
+        {
+            this.adapter = adapter;
+            adapter.Said += Say;
+        }
+
+        /// <summary>How long a command may leave the app busy before the screen is printed anyway.</summary>
+        public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(5);
+        public bool Quit { get; private set; }
+
+        void Say(string line) { lock (output) output.AppendLine(line); }
+
+        /// <summary>Runs one command line and returns what was printed: phone lines, errors, then the screen.</summary>
+        public string Run(string command)
+        {
+            var line = (command ?? "").Trim();
+            var verb = First(line, out var rest);
+            Try(() => Do(verb.ToLowerInvariant(), rest));
+            if (!Quit)
+            {
+                Settle();
+                Try(() => Say(Screen()));
+            }
+            lock (output) { var s = output.ToString(); output.Clear(); return s; }
+        }
+
+        void Try(Action action)
+        {
+            try { action(); }
+            catch (DeviceException e) { Say("! " + e.Message); }
+            catch (Exception e) { Say(Crash(e.GetBaseException())); }
+        }
+
+        /// <summary>One line for an exception that the app let escape.</summary>
+        public static string Crash(Exception e) => "[crash] " + e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n').FirstOrDefault()?.Trim();
+
+        /// <summary>Reads commands from standard input, one a line, and prints each screen on standard output.</summary>
+        public void RunConsole()
+        {
+            Console.Write(Run("show"));
+            string line;
+            while (!Quit && (line = Console.ReadLine()) != null)
+            {
+                if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#")) continue;
+                if (Console.IsInputRedirected) Console.WriteLine("> " + line);
+                Console.Write(Run(line));
+            }
+        }
+
+        static string First(string s, out string rest)
+        {
+            var i = s.IndexOf(' ');
+            rest = i < 0 ? "" : s.Substring(i + 1).Trim();
+            return i < 0 ? s : s.Substring(0, i);
+        }
+
+        void Do(string verb, string rest)
+        {
+            var key = First(rest, out var arg);
+            switch (verb)
+            {
+                case "show": return;
+                case "quit": Quit = true; return;
+                case "wait": Thread.Sleep(TimeSpan.FromSeconds(rest == "" ? 1 : double.Parse(rest, CultureInfo.InvariantCulture))); return;
+                case "set": adapter.Set(key, arg); return;
+                case "notify":
+                    var data = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split(new[] { '=' }, 2)).ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : "");
+                    adapter.Invoke(() => { adapter.Notify(data); return 0; });
+                    return;
+                case "answer":
+                    if (!adapter.Invoke(() => adapter.Answer(rest))) throw new DeviceException("no open alert has a button \"" + rest + "\"");
+                    return;
+                case "back":
+                    if (!adapter.Invoke(() => { Top(false); return adapter.Back(); })) Say("(nothing to go back to: the app would close)");
+                    return;
+                case "tap": adapter.Invoke(() => { Tap(rest); return 0; }); return;
+                case "type": Act(key, Role.Input, n => adapter.Type(n, arg)); return;
+                case "pick": Act(key, Role.Picker, n => adapter.Pick(n, arg)); return;
+                case "select": Act(key, Role.List, n => adapter.Select(n, int.Parse(arg, CultureInfo.InvariantCulture))); return;
+                case "browse":
+                    adapter.Invoke(() =>
+                    {
+                        var web = Top(false).Descendants.FirstOrDefault(n => n.Role == Role.Web) ?? throw new DeviceException("no web view on the screen");
+                        adapter.Browse(web, rest);
+                        return 0;
+                    });
+                    return;
+                default:
+                    throw new DeviceException("unknown command \"" + verb + "\"; commands: tap NAME|TEXT, type NAME TEXT, pick NAME INDEX, select LIST INDEX, "
+                        + "answer BUTTON, back, browse URL, notify KEY=VALUE..., set KEY VALUE, wait [SECONDS], show, quit");
+            }
+        }
+
+        Node Top(bool alertOk)
+        {
+            var top = adapter.Layers().LastOrDefault() ?? throw new DeviceException("nothing on the screen");
+            if (top.Role == Role.Alert && !alertOk) throw new DeviceException("an alert is open: answer it first");
+            if (top.Role == Role.Loading) throw new DeviceException("the app is loading: wait");
+            return top;
+        }
+
+        void Act(string key, Role role, Action<Node> act) => adapter.Invoke(() =>
+        {
+            var n = Find(Top(false), key, role);
+            if (n.Disabled) throw new DeviceException(key + " is disabled");
+            act(n);
+            return 0;
+        });
+
+        void Tap(string key)
+        {
+            var top = Top(true);
+            if (top.Role == Role.Alert)
+            {
+                if (!adapter.Answer(key)) throw new DeviceException("the alert has no button \"" + key + "\"");
+                return;
+            }
+            if (top.Role == Role.Popup && key == "outside") { adapter.Tap(top); return; }
+            for (var n = Find(top, key, null); n != top; n = n.Parent)
+            {
+                if (!n.Tappable) continue;
+                if (n.Disabled) throw new DeviceException(key + " is disabled");
+                adapter.Tap(n);
+                return;
+            }
+            throw new DeviceException(key + " can't be tapped");
+        }
+
+        /// <summary>An element of a layer by name, else by its text, hint or kind, else by part of its text.</summary>
+        static Node Find(Node layer, string key, Role? role)
+        {
+            var all = layer.Descendants.Where(n => role == null || n.Role == role).ToList();
+            bool Is(string s) => string.Equals(s?.Trim(), key, StringComparison.OrdinalIgnoreCase);
+            return all.FirstOrDefault(n => Is(n.Name)) ?? all.FirstOrDefault(n => Is(n.Text)) ?? all.FirstOrDefault(n => Is(n.Hint))
+                ?? all.FirstOrDefault(n => Is(n.Kind)) ?? all.FirstOrDefault(n => key != "" && n.Text?.IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0)
+                ?? throw new DeviceException("no " + (role == null ? "element" : role.ToString().ToLowerInvariant()) + " \"" + key + "\" on the screen");
+        }
+
+        /// <summary>Lets the app's queued work run until it has been idle a little while, or the timeout.</summary>
+        void Settle()
+        {
+            var end = DateTime.UtcNow + Timeout;
+            for (var quiet = 0; quiet < 3; Thread.Sleep(20))
+            {
+                if (DateTime.UtcNow > end) { Say("(the app is still busy)"); return; }
+                quiet = adapter.IsIdle ? quiet + 1 : 0;
+            }
+        }
+
+        /// <summary>The screen as text: each layer, bottom to top, with its elements indented by depth.</summary>
+        public string Screen() => adapter.Invoke(() =>
+        {
+            var sb = new StringBuilder();
+            foreach (var layer in adapter.Layers())
+            {
+                var head = Line(layer);
+                sb.Append("== ").Append(layer.Role.ToString().ToLowerInvariant()).Append(head == "" ? "" : ": " + head).AppendLine(" ==");
+                foreach (var c in layer.Children) Print(sb, c, 1);
+            }
+            return sb.Length == 0 ? "== (nothing on the screen) ==\n" : sb.ToString();
+        }).TrimEnd('\n');
+
+        static void Print(StringBuilder sb, Node n, int depth)
+        {
+            var shown = n.Role != Role.Other || n.Name != null || n.Tappable || n.Text != null;
+            if (shown) sb.Append(' ', depth * 2).AppendLine(Line(n));
+            foreach (var c in n.Children) Print(sb, c, shown ? depth + 1 : depth);
+        }
+
+        static string Line(Node n) => string.Join(" ", new[]
+        {
+            n.Kind, n.Name == null ? null : "#" + n.Name, n.Tappable && n.Role != Role.Item ? "[tap]" : null, n.Disabled ? "[disabled]" : null,
+            n.Text == null ? null : "\"" + Flat(n.Text) + "\"", n.Hint == null ? null : "(" + Flat(n.Hint) + ")",
+        }.Where(s => !string.IsNullOrEmpty(s)));
+
+        static string Flat(string s) => s.Replace("\r\n", "\n").Replace("\n", " / ");
+
+        public void Dispose()
+        {
+            adapter.Said -= Say;
+            adapter.Dispose();
+        }
+    }
+}
