@@ -314,9 +314,9 @@ namespace Xamarin.Forms
         {
             if (Appeared) return;
             Appeared = true;
-            if (Width <= 0) Layout(new Rectangle(0, 0, DeviceHooks.ScreenSize.Width, DeviceHooks.ScreenSize.Height));
             OnAppearing();
             Appearing?.Invoke(this, EventArgs.Empty);
+            if (Width <= 0) Layout(new Rectangle(0, 0, DeviceHooks.ScreenSize.Width, DeviceHooks.ScreenSize.Height));
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]

@@ -30,7 +30,8 @@ namespace Xamarin.Forms.Xaml
         public static TXaml LoadFromXaml<TXaml>(this TXaml view, Type callingType)
         {
             var xaml = XamlResources.Find(callingType) ?? throw new XamlParseException($"No embedded .xaml has x:Class=\"{callingType.FullName}\"");
-            return view.LoadFromXaml(xaml);
+            try { return view.LoadFromXaml(xaml); }
+            catch (XamlParseException e) { throw new XamlParseException(callingType.FullName + ".xaml: " + e.Message, e); }
         }
 
         public static TXaml LoadFromXaml<TXaml>(this TXaml view, string xaml)
@@ -52,11 +53,15 @@ namespace Xamarin.Forms.Xaml
         readonly NameScope scope;
         readonly List<object> stack;
         readonly List<Action> deferred = new List<Action>();
+        XamlLoader outer;
 
         public XamlLoader(object root, NameScope scope, List<object> stack) { this.root = root; this.scope = scope; this.stack = stack; }
 
+        /// <summary>A name in this xaml's scope, else in the scope of the xaml around a template.</summary>
+        object Named(string name) => scope.FindByName(name) ?? outer?.Named(name);
+
         sealed class Dynamic { public string Key; }
-        sealed class Reference { public string Name; }
+        sealed class Reference { public string Name; public Func<object, object> Wrap = o => o; }
 
         public void Fill(object target, XmlElement el)
         {
@@ -83,7 +88,10 @@ namespace Xamarin.Forms.Xaml
             {
                 if (el.LocalName == "Null") return null;
                 var xt = types.Resolve(el.NamespaceURI, el.LocalName) ?? throw new XamlParseException("Unknown " + el.Name);
-                return Conv.To(el.InnerText, xt);
+                var v = Conv.To(el.InnerText, xt);
+                var xn = el.GetAttribute("Name", X2009.Ns);
+                if (xn.Length > 0) scope.RegisterName(xn, v);
+                return v;
             }
             var type = TypeOf(el);
             if (type == typeof(StaticResourceExtension)) return FindResource(el.GetAttribute("Key"));
@@ -95,7 +103,7 @@ namespace Xamarin.Forms.Xaml
                 if (content != null)
                     template.LoadTemplate = () =>
                     {
-                        var sub = new XamlLoader(root, new NameScope(), snapshot.ToList());
+                        var sub = new XamlLoader(root, new NameScope(), snapshot.ToList()) { outer = this };
                         var o = sub.Create(content);
                         if (o is Element e) e.Scope = sub.scope;
                         foreach (var d in sub.deferred) d();
@@ -136,13 +144,20 @@ namespace Xamarin.Forms.Xaml
             {
                 foreach (XmlAttribute a in el.Attributes)
                 {
-                    if (a.NamespaceURI == "")
+                    try
                     {
-                        if (obj is Style && a.LocalName == "TargetType") continue;
-                        if (obj is Setter && a.LocalName == "Property") { ((Setter)obj).Property = SetterProperty(el, a.Value); continue; }
-                        SetAttribute(obj, el, a.LocalName, a.Value, null);
+                        if (a.NamespaceURI == "")
+                        {
+                            if (obj is Style && a.LocalName == "TargetType") continue;
+                            if (obj is Setter && a.LocalName == "Property") { ((Setter)obj).Property = SetterProperty(el, a.Value); continue; }
+                            SetAttribute(obj, el, a.LocalName, a.Value, null);
+                        }
+                        else if (a.NamespaceURI.StartsWith("clr-namespace:") || a.NamespaceURI.StartsWith("using:")) SetAttribute(obj, el, a.LocalName, a.Value, a.NamespaceURI);
                     }
-                    else if (a.NamespaceURI.StartsWith("clr-namespace:") || a.NamespaceURI.StartsWith("using:")) SetAttribute(obj, el, a.LocalName, a.Value, a.NamespaceURI);
+                    catch (Exception e) when (!(e is XamlParseException))
+                    {
+                        throw new XamlParseException($"<{el.Name} {a.Name}=\"{a.Value}\">: {e.Message}", e);
+                    }
                 }
                 var content = new List<(object, XmlElement)>();
                 foreach (XmlNode child in el.ChildNodes)
@@ -259,7 +274,7 @@ namespace Xamarin.Forms.Xaml
         {
             if (value is Reference r)
             {
-                deferred.Add(() => Assign(obj, pi, bp, scope.FindByName(r.Name) ?? throw new XamlParseException("x:Reference not found: " + r.Name)));
+                deferred.Add(() => Assign(obj, pi, bp, r.Wrap(Named(r.Name) ?? throw new XamlParseException("x:Reference not found: " + r.Name))));
                 return;
             }
             var bo = obj as BindableObject;
@@ -315,8 +330,10 @@ namespace Xamarin.Forms.Xaml
             switch (n.Name)
             {
                 case "Binding":
-                    return new Binding(Arg(n, "Path", 0) ?? ".", (BindingMode)Conv.To(Arg(n, "Mode") ?? "Default", typeof(BindingMode)),
-                        (IValueConverter)Nested("Converter"), Nested("ConverterParameter"), Arg(n, "StringFormat"), Nested("Source"));
+                    Binding Make(object source) => new Binding(Arg(n, "Path", 0) ?? ".", (BindingMode)Conv.To(Arg(n, "Mode") ?? "Default", typeof(BindingMode)),
+                        (IValueConverter)Nested("Converter"), Nested("ConverterParameter"), Arg(n, "StringFormat"), source);
+                    var src = Nested("Source");
+                    return src is Reference fr ? new Reference { Name = fr.Name, Wrap = o => Make(o) } : (object)Make(src);
                 case "TemplateBinding":
                     return new TemplateBinding(Arg(n, "Path", 0) ?? ".") { Converter = (IValueConverter)Nested("Converter"), ConverterParameter = Nested("ConverterParameter") };
                 case "StaticResource": return FindResource(Arg(n, "Key", 0));
@@ -325,7 +342,7 @@ namespace Xamarin.Forms.Xaml
                 case "Type" when isX: return types.ResolvePrefixed(el, Arg(n, "TypeName", 0));
                 case "Reference" when isX:
                     var rn = Arg(n, "Name", 0);
-                    return scope.FindByName(rn) ?? (object)new Reference { Name = rn };
+                    return Named(rn) ?? (object)new Reference { Name = rn };
                 case "Static" when isX:
                     var member = Arg(n, "Member", 0);
                     var dot = member.LastIndexOf('.');

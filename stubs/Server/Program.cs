@@ -41,12 +41,13 @@ namespace CustomerApp.Server
             s.app.UseRouting();
             s.Db = JsonNode.Parse(File.ReadAllText(dataFile ?? Path.Combine(AppContext.BaseDirectory, "data.json"))).AsObject();
             s.rsa.FromXmlString((string)s.Db["rsaKey"]);
+            s.Dealer = LoadDealer(dataFile);
             s.app.MapGet("/_stub/sms", () => J(s.sms));
             s.app.MapGet("/_stub/publickey", () => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(s.rsa.ToXmlString(false))));
             s.app.MapFallback((HttpContext c) => { Console.Error.WriteLine($"stand-in: no route for {c.Request.Method} {c.Request.Path}"); return J(new { Message = "No route " + c.Request.Path }, 404); });
             s.app.MapGet(HS + "lornevia/GetDateTimeNow", () => J(DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss")));
             s.app.MapGet("/_stub/events", () => J(new { events = s.events, logs = s.logs }));
-            s.MapStart(); s.MapLogin(); s.MapHelpers(); s.MapPolicies(); s.MapClaims(); s.MapDocuments(); s.MapClub(); s.MapPayments(); s.MapMisc();
+            s.MapStart(); s.MapLogin(); s.MapHelpers(); s.MapPolicies(); s.MapClaims(); s.MapDocuments(); s.MapClub(); s.MapPayments(); s.MapMisc(); s.MapDealer();
             return s.app;
         }
 

@@ -19,7 +19,7 @@ namespace CustomerApp.Model
         public string SubjectThai { get; set; }
         public string ContentThai { get; set; }
         public string ConsentStatus { get; set; }
-        public bool? ConsentStatusFlag { get; set; }
+        public bool? ConsentStatusFlag => ConsentStatus == "Y" ? true : ConsentStatus == "N" ? false : (bool?)null;
         public string StatusUser { get; set; }
         public string ErrorMessage { get; set; }
         public DataFile DataFile { get; set; }

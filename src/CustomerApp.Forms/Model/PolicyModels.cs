@@ -131,12 +131,12 @@ namespace CustomerApp.Model
         public string Premium { get; set; }
     }
 
-    public class V_PRODUCT_MODEL
+    public partial class V_PRODUCT_MODEL
     {
         public System.Collections.Generic.List<V_PRODUCT_RECOMMEND> V_PRODUCT_RECOMMEND_Collection { get; set; }
     }
 
-    public class V_PRODUCT_RECOMMEND
+    public partial class V_PRODUCT_RECOMMEND
     {
         public string PLAN_ID { get; set; }
         public decimal? PREMIUM { get; set; }

@@ -18,7 +18,7 @@ namespace CustomerApp.PublicClass
     public static class UserType { public static string MyProperty { get => StoredSetting.Get("keyUserType"); set => StoredSetting.Set("keyUserType", value); } }
     public static class UserLoginTime { public static string MyProperty { get => StoredSetting.Get("keyUserLoginTime"); set => StoredSetting.Set("keyUserLoginTime", value); } public static void Delete() => CrossSettings.Current.Remove("keyUserLoginTime"); }
     public static class ExFlag { public static string MyProperty { get => StoredSetting.Get("keyExFlag"); set => StoredSetting.Set("keyExFlag", value); } }
-    public static class WidthDevice { public static string MyProperty { get => StoredSetting.Get("WidthDeviceId"); set => StoredSetting.Set("WidthDeviceId", value); } }
+    public static class WidthDevice { public static string MyProperty { get => CrossSettings.Current.GetValueOrDefault("WidthDeviceId", "0"); set => StoredSetting.Set("WidthDeviceId", value); } }
     public static class PrivilegeID { public static int MyProperty { get => StoredSetting.Int("keyPrivilegeID"); set => StoredSetting.Set("keyPrivilegeID", value); } }
     public static class CheckNotiSwitch { public static bool MyProperty { get => StoredSetting.Bool("checkNotiSwitch"); set => StoredSetting.Set("checkNotiSwitch", value); } }
     public static class BadgeNumber { public static int MyProperty { get => StoredSetting.Int("badgeNumber"); set => StoredSetting.Set("badgeNumber", value); } }

@@ -6,6 +6,7 @@ using Microsoft.Maui.Controls.PlatformConfiguration;
 using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;
 using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
 using TabbedPage = Microsoft.Maui.Controls.TabbedPage;
+using Page = Microsoft.Maui.Controls.Page;
 
 namespace CustomerApp.Views;
 
@@ -16,8 +17,8 @@ public class MainTabbedPage : TabbedPage
     {
         SelectedTabColor = ResourceHelper.Get<Color>("Primary");
         UnselectedTabColor = ResourceHelper.Get<Color>("Primary");
-        On<Android>().SetToolbarPlacement(ToolbarPlacement.Bottom);
-        On<Android>().SetIsSwipePagingEnabled(false);
+        On<Microsoft.Maui.Controls.PlatformConfiguration.Android>().SetToolbarPlacement(ToolbarPlacement.Bottom);
+        On<Microsoft.Maui.Controls.PlatformConfiguration.Android>().SetIsSwipePagingEnabled(false);
         On<iOS>().SetTranslucencyMode(TranslucencyMode.Translucent);
         BindingContext = vm;
         var isLoggedIn = Preferences.Get("AcceptedTerms", false);

@@ -2,7 +2,6 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using System;
 using Xamarin.Forms.Xaml;
-using static CustomerApp.PublicClass.PublicClass;
 
 namespace CustomerApp.Views
 {

@@ -61,7 +61,7 @@ public partial class ScanRegPage : BasePage
     {
         try
         {
-            var photo = await cameraView.TakePhotoAsync(ImageFormat.JPEG);
+            var photo = await cameraView.TakePhotoAsync(Camera.MAUI.ImageFormat.JPEG);
             if (photo is null || photo == Stream.Null)
             {
                 return;

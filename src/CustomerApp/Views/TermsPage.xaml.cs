@@ -1,5 +1,4 @@
 using CustomerApp.ViewModels;
-using CustomerApp.ViewModels.Popups;
 using Mopups.Pages;
 using IImage = Microsoft.Maui.IImage;
 

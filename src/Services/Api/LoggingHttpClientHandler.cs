@@ -15,8 +15,11 @@ public class LoggingHttpClientHandler : DelegatingHandler
     {
     }
 
+    public static string ServerAddress(string url) => Environment.GetEnvironmentVariable("CUSTOMERAPP_SERVER") is { Length: > 0 } server ? server.TrimEnd('/') + "/" + url.Split("://", 2)[^1] : url;
+
     protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
     {
+        request.RequestUri = new Uri(ServerAddress(request.RequestUri!.AbsoluteUri));
         if (request.Headers.Contains("Authorization"))
         {
             if (string.IsNullOrWhiteSpace(request.Headers.Authorization?.Parameter))

@@ -9,7 +9,7 @@ public class ImageService : IImageService
     {
         try
         {
-            var httpMessageHandler = new HttpClient();
+            var httpMessageHandler = new HttpClient(new Api.LoggingHttpClientHandler());
             var headRequest = new HttpRequestMessage(HttpMethod.Head, uriToImage);
             var response = await httpMessageHandler.SendAsync(headRequest);
             if (response.IsSuccessStatusCode)

@@ -154,7 +154,7 @@ public partial class ChargeMapPopup : BaseModalPopupPage
 
 	private async Task MoveRegionToUserLocationAsync()
 	{
-		var userLocation = await ViewModel.CheckAndGetUserLocation(showErrorMessage: true);
+		var userLocation = await ViewModel.CheckAndGetUserLocation(showErrors: true);
 		if (userLocation != null)
 		{
 			var cameraRegion = MapHelper.CalculateMapLoading(userLocation, ViewModel.ChargeLocations);

@@ -3,7 +3,6 @@ using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using CustomerApp.Configs;
 namespace CustomerApp.Views.LogIn{
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PopupRegister : PopupPage

@@ -89,7 +89,7 @@ namespace Firebase.RemoteConfig
 
         public static FirebaseRemoteConfig GetInstance(FirebaseApp app) => _instance;
 
-        public static string FetchPath { get; set; } = Environment.GetEnvironmentVariable("CUSTOMERAPP_REMOTE_CONFIG_PATH");
+        public static string FetchPath { get; set; } = Environment.GetEnvironmentVariable("CUSTOMERAPP_REMOTE_CONFIG_PATH") ?? "/_stub/remoteconfig";
 
         public Task SetConfigSettingsAsync(FirebaseRemoteConfigSettings settings)
         {

@@ -215,6 +215,7 @@ namespace Microsoft.Maui.Controls
     [ContentProperty(nameof(Content))]
     public class ContentView : View
     {
+        public void ForceLayout() => InvalidateMeasure();
         public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ContentView),
             propertyChanged: (b, o, n) => { if (o is Element e) e.Parent = null; if (n is Element c) c.Parent = (Element)b; });
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(ContentView));

@@ -99,8 +99,8 @@ namespace Microsoft.Maui.Controls.Maps
         public static readonly BindableProperty MapTypeProperty = BindableProperty.Create(nameof(MapType), typeof(MapType), typeof(Map));
         public static readonly BindableProperty IsScrollEnabledProperty = BindableProperty.Create(nameof(IsScrollEnabled), typeof(bool), typeof(Map), true);
         public static readonly BindableProperty IsZoomEnabledProperty = BindableProperty.Create(nameof(IsZoomEnabled), typeof(bool), typeof(Map), true);
-        public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(Map));
-        public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(Map));
+        public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(Map), propertyChanged: (b, o, n) => ((Map)b).MakePins());
+        public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(Map), propertyChanged: (b, o, n) => ((Map)b).MakePins());
         public bool IsShowingUser { get => (bool)GetValue(IsShowingUserProperty); set => SetValue(IsShowingUserProperty, value); }
         public MapType MapType { get => (MapType)GetValue(MapTypeProperty); set => SetValue(MapTypeProperty, value); }
         public bool IsScrollEnabled { get => (bool)GetValue(IsScrollEnabledProperty); set => SetValue(IsScrollEnabledProperty, value); }
@@ -117,6 +117,17 @@ namespace Microsoft.Maui.Controls.Maps
         {
             VisibleRegion = mapSpan;
             OnPropertyChanged(nameof(VisibleRegion));
+        }
+
+        void MakePins()
+        {
+            _pins.Clear();
+            foreach (var item in ItemsSource ?? Array.Empty<object>())
+            {
+                var pin = ItemTemplate?.CreateContent() as Pin ?? new Pin { Label = item?.ToString() };
+                pin.BindingContext = item;
+                _pins.Add(pin);
+            }
         }
 
         public void SendMapClicked(Location location) => MapClicked?.Invoke(this, new MapClickedEventArgs(location));

@@ -1,9 +1,30 @@
-// The dealer app's map control, as MapExtensions moves it (animations finish at once).
+// The dealer app's map control, as MapExtensions moves it (animations finish at once); its pins come from ItemsSource and report the item tapped.
+using Microsoft.Maui.Controls.Maps;
 using Microsoft.Maui.Maps;
 
 namespace CustomerApp.Controls;
 
 public class CustomMap : Microsoft.Maui.Controls.Maps.Map
 {
+    public event EventHandler<object?>? CustomMarkerClicked;
+
+    public CustomMap()
+    {
+        PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName != nameof(ItemsSource) && e.PropertyName != nameof(ItemTemplate)) return;
+            foreach (var pin in Pins)
+                pin.MarkerClicked += (sender, _) => CustomMarkerClicked?.Invoke(this, ((Pin)sender!).BindingContext);
+        };
+    }
+
     public void MoveToRegion(MapSpan mapSpan, bool animated) => MoveToRegion(mapSpan);
+
+    public void ChangeMarkerIcon(object? item)
+    {
+        foreach (var pin in Pins)
+            pin.Type = pin.BindingContext == item ? PinType.SavedPin : PinType.Place;
+    }
+
+    public void ResetMarkers() => ChangeMarkerIcon(null);
 }

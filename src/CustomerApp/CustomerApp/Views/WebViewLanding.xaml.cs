@@ -1,6 +1,3 @@
-using CustomerApp.DataServices;
-using CustomerApp.DataServices.Interface;
-using CustomerApp.ModelsRequest;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;

@@ -77,7 +77,7 @@ namespace CustomerApp.Views.Charge
             try
             {
                 if (e.Parameter is string number)
-                    PhoneDialer.Open(number);
+                    PhoneDialer.Default.Open(number);
             }
             catch (Exception)
             {

@@ -68,9 +68,9 @@ public partial class FindChargerPage
             UserTarget.TranslateTo(0, -showHeight, AnimationSpeed, Easing.SinInOut);
 
             if (Map.VisibleRegion?.Radius.Miles > 8)
-                Map.MoveMapToLocation(branch.Location, null, shouldIdle: true);
+                Map.MoveMapToLocation(branch.Location, null, animated: true);
             else
-                Map.MoveMapToLocation(branch.Location, Map.VisibleRegion?.Radius, shouldIdle: true);
+                Map.MoveMapToLocation(branch.Location, Map.VisibleRegion?.Radius, animated: true);
 
             Map.ChangeMarkerIcon(branch);
         });
@@ -164,7 +164,7 @@ public partial class FindChargerPage
         var info = MapHelper.CalculateMapLoading(location, ViewModel.ChargeLocations);
         
         Map.MoveMapToLocation(new Microsoft.Maui.Devices.Sensors.Location(info.MidPointLat, info.MidPointLong),
-            info.Radius, shouldIdle: true);
+            info.Radius, animated: true);
     }
 
     void SelectableItemsView_OnSelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -3,10 +3,7 @@ using Plugin.Settings;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using CustomerApp.ViewModels;
-using CustomerApp.Utils;
 using Acr.UserDialogs;
-using CustomerApp.Models;
 
 namespace CustomerApp.Views.InsurancePlan
 {

@@ -1,5 +1,4 @@
 using System;
-using CustomerApp.Helpers;
 using Plugin.FirebasePushNotification;
 using Plugin.Geolocator;
 using PanCardView.Extensions;

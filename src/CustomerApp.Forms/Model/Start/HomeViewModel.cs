@@ -1,0 +1,17 @@
+// Missing own models: a picture of the home/e-magazine carousels and the carousel's page list.
+using System.Collections.Generic;
+
+namespace CustomerApp.Model
+{
+    public class HomeViewModel
+    {
+        public string ImageUrl { get; set; }
+    }
+
+    public class BannerModel
+    {
+        public List<HomeViewModel> Pages { get; set; }
+
+        public HomeViewModel CurrentPage { get; set; }
+    }
+}

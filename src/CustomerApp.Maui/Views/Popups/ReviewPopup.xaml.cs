@@ -1,0 +1,12 @@
+using CustomerApp.ViewModels;
+
+namespace CustomerApp.Views.Popups;
+
+public partial class ReviewPopup : BasePopupPage
+{
+    public ReviewPopup(ReviewPopupViewModel vm)
+    {
+        InitializeComponent();
+        BindingContext = vm;
+    }
+}
