@@ -4,8 +4,6 @@ using CustomerApp.Controls;
 using CustomerApp.Handlers;
 using CustomerApp.Handlers.Controls;
 using CustomerApp.Handlers.HybridWevView;
-using CustomerApp.Handlers.Maps;
-using CustomerApp.Handlers.Messages;
 using CustomerApp.Handlers.ImageSource;
 using CustomerApp.Platforms.Android.Renderers;
 using CustomerApp.Views;
@@ -37,17 +35,52 @@ using CustomerApp.Services.LocationService;
 using SkiaSharp.Views.Maui.Handlers;
 using Mopups.Hosting;
 using CustomerApp.Extensions;
+using CustomerApp.DateTimeProvider;
+using CustomerApp.Services.Api;
+using CommunityToolkit.Mvvm.Messaging;
+using Mopups.Services;
 
 
 namespace CustomerApp;
 
 public static class MauiProgram
 {
+	public static MauiApp CreateMauiApp()
+	{
+		var builder = MauiApp.CreateBuilder()
+			.UseMauiApp<App>()
+			.UseMauiCommunityToolkit()
+			.ConfigureMopups()
+			.UseMauiMaps()
+			.ConfigureMauiHandlers(handlers =>
+			{
+				handlers.AddHandler<FrameButton, FrameButtonHandler>();
+				handlers.AddHandler<PlainEntry, PlainEntryHandler>();
+				handlers.AddHandler<PlainEditor, PlainEditorHandler>();
+				handlers.AddHandler<HybridWebView, HybridWebViewHandler>();
+				handlers.AddHandler<TabbedPage, ExtendedTabbedPageRenderer>();
+			})
+			.ConfigureServices()
+			.ConfigureViews();
+
+		builder.Services.AddSingleton(Preferences.Default);
+		builder.Services.AddSingleton(Connectivity.Current);
+		builder.Services.AddSingleton<IMessenger>(WeakReferenceMessenger.Default);
+		builder.Services.AddSingleton(MopupService.Instance);
+		builder.Services.AddSingleton(PhoneDialer.Default);
+		builder.Services.AddSingleton(Email.Default);
+		builder.Services.AddSingleton<IDateTimeProvider, DateTimeProvider.DateTimeProvider>();
+
+		var app = builder.Build();
+		app.Services.UseResolver();
+		return app;
+	}
+
 	#region Private Methods
 	private static MauiAppBuilder ConfigureServices(this MauiAppBuilder builder)
 	{
 		// Services
-		builder.Services.AddSingleton<IAuthenticationApiClient>(new AuthenticationApiClient("account.example"));
+		builder.Services.AddSingleton<IAuthenticationApiClient>(new AuthenticationApiClient(LoggingHttpClientHandler.ServerAddress("https://account.example")));
 		builder.Services.AddSingleton<IAnalyticsService, AnalyticsService>();
 		builder.Services.AddSingleton<IAccountService, AccountService>();
 		builder.Services.AddSingleton<IAuthenticationService, AuthenticationService>();

@@ -220,7 +220,7 @@ namespace Xamarin.Forms
         }
     }
 
-    public class Image : View
+    public partial class Image : View
     {
         public static readonly BindableProperty SourceProperty = BindableProperty.Make<Image, ImageSource>("Source");
         public static readonly BindableProperty AspectProperty = BindableProperty.Make<Image, Aspect>("Aspect");

@@ -100,7 +100,7 @@ namespace Xamarin.Forms
         }
     }
 
-    public class Grid : Layout<View>
+    public partial class Grid : Layout<View>
     {
         public static readonly BindableProperty RowProperty = BindableProperty.Attached<Grid, int>("Row");
         public static readonly BindableProperty ColumnProperty = BindableProperty.Attached<Grid, int>("Column");
@@ -275,7 +275,7 @@ namespace Xamarin.Forms
     }
 
     [ContentProperty("Content")]
-    public class RefreshView : ContentView
+    public partial class RefreshView : ContentView
     {
         public static readonly BindableProperty IsRefreshingProperty = BindableProperty.Make<RefreshView, bool>("IsRefreshing", false, BindingMode.TwoWay);
         public static readonly BindableProperty RefreshColorProperty = BindableProperty.Make<RefreshView, Color>("RefreshColor");

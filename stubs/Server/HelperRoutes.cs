@@ -9,6 +9,18 @@ namespace CustomerApp.Server
     {
         static int Age(string birth) { var d = DateTime.Parse(birth); var a = DateTime.Today.Year - d.Year; return d.AddYears(a) > DateTime.Today ? a - 1 : a; }
 
+        // Thai tax deductions from the customer's in-force yearly premiums: life + health up to 100,000 (health up to 25,000); pension up to 15% of income and 200,000.
+        object Tax(JsonObject c, decimal income)
+        {
+            var pens = Arr(Db["products"]).Where(x => S(x, "ProductType") == S(Db["productGroups"], "RTI")).Select(x => S(x, "PlanID")).ToList();
+            var pols = Arr(c?["policies"]).Where(p => S(p, "STATUS_CODE") == "IF").ToList();
+            long Sum(Func<JsonObject, bool> f) => pols.Where(f).Sum(p => (long)p["PREMIUM"]);
+            long pension = Sum(p => pens.Contains(S(p, "PL_CODE"))), health = Math.Min(25000, Sum(p => S(p, "PRODUCT_TYPE") == "HEALTH")),
+                life = Math.Min(100000 - health, Sum(p => S(p, "PRODUCT_TYPE") != "HEALTH" && !pens.Contains(S(p, "PL_CODE")))),
+                limit = income > 0 ? Math.Min(200000, (long)(income * 12 * 0.15m)) : 200000;
+            return new { TAX_DISCOUNT_LIFE = life, TAX_DISCOUNT_HEALTH = health, TAX_DISCOUNT_PENSION = Math.Min(pension, limit), LIMIT_TAX_LIFE_AND_HEALTH = 100000, LIMIT_TAX_DISCOUNT_PENSION = limit };
+        }
+
         void MapHelpers()
         {
             Get(EDDY + "hospitals/list/{range}", r => Page(Db["hospitals"], (string)r.RouteValues["range"]));
@@ -34,7 +46,7 @@ namespace CustomerApp.Server
                 string group = V(b, "PRODUCT_GROUP");
                 int age = int.TryParse(V(b, "AGE"), out var a) ? a : 0;
                 decimal income = decimal.TryParse(V(b, "INCOME_PER_MONTH"), out var i) ? i : 0, given = decimal.TryParse(V(b, "PREMIUM"), out var p) ? p : 0;
-                if (age < 1 || age > 70) return Hs(new { ProcessResult = new { Successed = false, ErrorMessage = "อายุผู้เอาประกันต้องอยู่ระหว่าง 1 - 70 ปี" } });
+                if (group != "TAX" && (age < 1 || age > 70)) return Hs(new { ProcessResult = new { Successed = false, ErrorMessage = "อายุผู้เอาประกันต้องอยู่ระหว่าง 1 - 70 ปี" } });
                 var type = S(Db["productGroups"], group ?? "");
                 var plans = (b?["PLAN_IDs"] as JsonArray)?.Select(x => x.ToString()).ToList();
                 var list = Arr(Db["products"]).Where(x => (type == null || S(x, "ProductType") == type) && (plans == null || plans.Count == 0 || plans.Contains(S(x, "PlanID")))).ToList();
@@ -46,7 +58,7 @@ namespace CustomerApp.Server
                 }).ToList();
                 return Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" }, V_PRODUCT_RECOMMEND_Collection = recs,
                     MSG_NOTFOUND = recs.Any() ? null : "ไม่มีแบบประกันที่เข้ากับข้อมูลที่ท่านเลือก", PREMIUM_SAV_RECOMMAND_FIX = yearly, PREMIUM_FAM_RECOMMAND_FIX = yearly,
-                    SUMM_FAM_RECOMMAND_FIX = income * 12 * 5, OLD_HEA_ROOM_RATE = 0, OLD_CIS_SUM = 0 });
+                    SUMM_FAM_RECOMMAND_FIX = income * 12 * 5, OLD_HEA_ROOM_RATE = 0, OLD_CIS_SUM = 0, V_TAX_DISCOUNT = Tax(FindCust(b), income) });
             });
 
             H("SendMessage", b =>

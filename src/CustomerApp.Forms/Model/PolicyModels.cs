@@ -14,7 +14,7 @@ namespace CustomerApp.Model
         public string E_WITHDRAW_VERIFICATION_ID { get; set; }
     }
 
-    public class V_CUSTOMER_POLICY_DATA
+    public partial class V_CUSTOMER_POLICY_DATA
     {
         public long? POLICY_ID { get; set; }
         public string POLICY { get; set; }
@@ -25,7 +25,7 @@ namespace CustomerApp.Model
         public string PAY_PREMIUM_FLG { get; set; }
     }
 
-    public class V_PAYMENT_LIST
+    public partial class V_PAYMENT_LIST
     {
         public string POLICY { get; set; }
         public string TITLE { get; set; }

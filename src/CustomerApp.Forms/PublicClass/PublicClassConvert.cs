@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace CustomerApp.PublicClass
 {
-    public static class PublicClassConvert
+    public static partial class PublicClassConvert
     {
         static readonly CultureInfo En = CultureInfo.InvariantCulture;
 

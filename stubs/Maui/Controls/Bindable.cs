@@ -58,6 +58,7 @@ namespace Microsoft.Maui.Controls
         readonly Dictionary<BindableProperty, object> _values = new();
         readonly Dictionary<BindableProperty, BindingBase> _bindings = new();
         bool _contextSet;
+        object _inherited;
 
         public static readonly BindableProperty BindingContextProperty =
             BindableProperty.Create(nameof(BindingContext), typeof(object), typeof(BindableObject), propertyChanged: (b, o, n) => b.ContextChanged());
@@ -76,13 +77,19 @@ namespace Microsoft.Maui.Controls
 
         internal void InheritContext(object context)
         {
-            if (!_contextSet && !ReferenceEquals(context, GetValue(BindingContextProperty)))
+            var same = ReferenceEquals(context, _inherited);
+            _inherited = context;
+            if (_contextSet) return;
+            if (_bindings.TryGetValue(BindingContextProperty, out var b)) { if (!same) b.Apply(context); }
+            else if (!ReferenceEquals(context, GetValue(BindingContextProperty)))
                 SetValueCore(BindingContextProperty, context, false);
         }
 
+        internal object ContextFor(BindableProperty property) => property == BindingContextProperty ? _inherited : BindingContext;
+
         void ContextChanged()
         {
-            foreach (var b in _bindings.Values.ToList()) b.Apply(BindingContext);
+            foreach (var (p, b) in _bindings.ToList()) if (p != BindingContextProperty) b.Apply(BindingContext);
             OnBindingContextChanged();
         }
 
@@ -149,8 +156,8 @@ namespace Microsoft.Maui.Controls
 
         internal void ReapplyRelative()
         {
-            foreach (var b in _bindings.Values.ToList())
-                if (b is Binding { Source: RelativeBindingSource }) b.Apply(BindingContext);
+            foreach (var (p, b) in _bindings.ToList())
+                if (b is Binding { Source: RelativeBindingSource }) b.Apply(ContextFor(p));
         }
 
         public void RemoveBinding(BindableProperty property)
@@ -199,7 +206,7 @@ namespace Microsoft.Maui.Controls
         internal virtual void Attach(BindableObject target, BindableProperty property)
         {
             Target = target; Property = property;
-            Apply(target.BindingContext);
+            Apply(target.ContextFor(property));
         }
 
         internal abstract void Apply(object context);

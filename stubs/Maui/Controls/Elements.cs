@@ -14,8 +14,8 @@ namespace Microsoft.Maui.Controls
     {
         readonly Element _owner;
         public ElementCollection(Element owner) => _owner = owner;
-        protected override void InsertItem(int index, T item) { base.InsertItem(index, item); if (item is Element e) e.Parent = _owner; }
-        protected override void SetItem(int index, T item) { if (this[index] is Element o) o.Parent = null; base.SetItem(index, item); if (item is Element e) e.Parent = _owner; }
+        protected override void InsertItem(int index, T item) { if (item is Element e) e.Parent = _owner; base.InsertItem(index, item); }
+        protected override void SetItem(int index, T item) { if (this[index] is Element o) o.Parent = null; if (item is Element e) e.Parent = _owner; base.SetItem(index, item); }
         protected override void RemoveItem(int index) { if (this[index] is Element o && o.Parent == _owner) o.Parent = null; base.RemoveItem(index); }
         protected override void ClearItems() { foreach (var o in this.OfType<Element>()) if (o.Parent == _owner) o.Parent = null; base.ClearItems(); }
     }

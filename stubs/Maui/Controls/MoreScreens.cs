@@ -14,7 +14,11 @@ namespace Microsoft.Maui.Controls
 
     public class ListView : SelectableItemsView
     {
-        public ListView() => SelectionChanged += (s, e) => ItemSelected?.Invoke(this, new SelectedItemChangedEventArgs(SelectedItem, ItemsSource?.Cast<object>().ToList().IndexOf(SelectedItem) ?? -1));
+        public ListView()
+        {
+            SelectionMode = SelectionMode.Single;
+            SelectionChanged += (s, e) => ItemSelected?.Invoke(this, new SelectedItemChangedEventArgs(SelectedItem, ItemsSource?.Cast<object>().ToList().IndexOf(SelectedItem) ?? -1));
+        }
 
         public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
     }

@@ -320,23 +320,27 @@ namespace Microsoft.Maui.Controls
         readonly ElementCollection<T> _children;
         T _current;
 
-        protected MultiPage() => _children = new ElementCollection<T>(this);
+        protected MultiPage()
+        {
+            _children = new ElementCollection<T>(this);
+            _children.CollectionChanged += (_, _) => { if (_current == null || !_children.Contains(_current)) CurrentPage = _children.FirstOrDefault(); };
+        }
 
         public IList<T> Children => _children;
         public event EventHandler CurrentPageChanged;
 
         public T CurrentPage
         {
-            get => _current ?? _children.FirstOrDefault();
+            get => _current;
             set
             {
                 if (_current == value) return;
-                var old = CurrentPage;
+                if (IsAppeared) _current?.SendDisappearing();
                 _current = value;
-                if (IsAppeared && old != value) { old?.SendDisappearing(); value?.SendAppearing(); }
                 OnPropertyChanged();
                 OnCurrentPageChanged();
                 CurrentPageChanged?.Invoke(this, EventArgs.Empty);
+                if (IsAppeared) value?.SendAppearing();
             }
         }
 

@@ -348,6 +348,7 @@ namespace Microsoft.Maui.ApplicationModel.Communication
         }
 
         public static IPhoneDialer Default { get; } = new Impl();
+        public static void Open(string number) => Default.Open(number);
     }
 }
 

@@ -73,7 +73,7 @@ namespace CustomerApp.Model
     public class RATE_MODEL
     {
         public long RATE_VALUE { get; set; }
-        public string RATE_SHOW { get; set; }
+        public string RATE_SHOW => PublicClass.PublicClassConvert.TextCommaInt(RATE_VALUE.ToString()) + " บาท";
     }
 
     public class PLAN_ID_MODEL

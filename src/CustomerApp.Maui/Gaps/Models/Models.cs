@@ -82,10 +82,11 @@ public class NotificationPayload
     public Dictionary<string, string> CustomData { get; set; } = new();
 }
 
-public class NotificationItem
+public class NotificationItem : ISelectable
 {
     public string Title { get; set; } = string.Empty;
     public int Frequency { get; set; }
+    public string DisplayValue => Title;
 }
 
 public class NotificationGroup : List<Notification>
@@ -174,9 +175,12 @@ public class CustomWebviewModel
 
 public class CurrentVehicle
 {
-    public OrderType OrderType { get; set; }
-    public PendingOrder? PendingOrder { get; set; }
-    public Purchase? Purchase { get; set; }
+    private PendingOrder? _pendingOrder;
+    private Purchase? _purchase;
+
+    public OrderType OrderType { get; private set; }
+    public PendingOrder? PendingOrder { get => _pendingOrder; set { _pendingOrder = value; OrderType = OrderType.Pending; } }
+    public Purchase? Purchase { get => _purchase; set { _purchase = value; OrderType = OrderType.Purchase; } }
 }
 
 public class Message

@@ -18,5 +18,11 @@ public partial class BranchInfoView : ContentView
 
     public bool IsExpanded { get; set; }
 
+    protected override void OnBindingContextChanged()
+    {
+        base.OnBindingContextChanged();
+        IsVisible = BindingContext is not null;
+    }
+
     private void Heading_Tapped(object? sender, TappedEventArgs e) => OnExpandTapped?.Invoke();
 }

@@ -1,7 +1,7 @@
 
 namespace CustomerApp.Model
 {
-    class PaymentOptionModel
+    public class PaymentOptionModel
     {
         public string planId { get; set; }
         public string payMode { get; set; }

@@ -16,7 +16,7 @@ namespace CustomerApp.PublicClass
 
         }
 
-        public static async Task AnimationClose(Page Navigation, ContentPage page, Boolean TypeClick)
+        public static async Task AnimationClose(Page Navigation, ContentPage page, Boolean TypeClick = false)
         {
 
         }

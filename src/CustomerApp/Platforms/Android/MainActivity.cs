@@ -149,7 +149,7 @@ public class MainActivity : MauiAppCompatActivity
                     customNotificationId = id;
                 }
 
-                _notificationService.HandleNotification(customNotificationId, notificationPayload.CustomData).SafeFireAndForget();
+                _notificationService.HandleNotification(customNotificationId, notificationPayload.CustomData, true).SafeFireAndForget();
             }
         }
     }

@@ -86,6 +86,7 @@ public class AuthenticationService : IAuthenticationService
                 });
 
             _securityService.SaveAuthTokens(authenticate.AccessToken, authenticate.RefreshToken);
+            _preferences.Set("IsLoggedInKey", true);
             
             authResponse.Success = true;
         }

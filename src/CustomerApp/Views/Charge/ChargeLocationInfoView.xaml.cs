@@ -77,7 +77,7 @@ namespace CustomerApp.Views.Charge
             try
             {
                 if (e.Parameter is string number)
-                    PhoneDialer.Default.Open(number);
+                    PhoneDialer.Open(number);
             }
             catch (Exception)
             {

@@ -435,7 +435,7 @@ public class NotificationService : BaseApiService, INotificationService
         _preferences.Set("InstallationId", string.Empty);
 
         if (string.IsNullOrWhiteSpace(installationId)) return new Status(true, ApiErrorType.None, null);
-        return await RemoteRequestAsync(() => Api.DeleteHubDevice(installationId), retry: false);
+        return await RemoteRequestAsync(() => Api.DeleteHubDevice(installationId));
     }
 
     public async Task<Status> UpdateNotificationSettingsAsync(int settingType, bool pushEnabled, int reminderDuration)
