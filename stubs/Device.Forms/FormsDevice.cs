@@ -96,7 +96,7 @@ namespace CustomerApp.Stubs
             var n = new Node
             {
                 Kind = e.GetType().Name, Name = e.StyleId, Element = e, Disabled = e is VisualElement ve && !ve.IsEnabled,
-                Tappable = e is Xamarin.Forms.Button || e is Switch || e is View w && w.GestureRecognizers.OfType<TapGestureRecognizer>().Any(),
+                Tappable = e is Xamarin.Forms.Button || e is Switch || e is Pin || e is View w && w.GestureRecognizers.OfType<TapGestureRecognizer>().Any(),
             };
             switch (e)
             {
@@ -144,6 +144,7 @@ namespace CustomerApp.Stubs
                 case PopupPage p: p.SendBackgroundClick(); break;
                 case Xamarin.Forms.Button b: b.SendClicked(); break;
                 case Switch s: s.IsToggled = !s.IsToggled; break;
+                case Pin p: p.SendMarkerClick(); break;
                 case object _ when node.Role == Role.Item: Select(node.Parent, node.Index); break;
                 case View v: foreach (var t in v.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) t.SendTapped(v); break;
             }

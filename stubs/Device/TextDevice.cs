@@ -176,20 +176,22 @@ namespace CustomerApp.Stubs
                 return;
             }
             if (top.Role == Role.Popup && key == "outside") { adapter.Tap(top); return; }
-            for (var n = Find(top, key, null); n != top; n = n.Parent)
-            {
-                if (!n.Tappable) continue;
-                if (n.Disabled) throw new DeviceException(key + " is disabled");
-                adapter.Tap(n);
-                return;
-            }
-            throw new DeviceException(key + " can't be tapped");
+            var n = Target(Find(top, key, null, x => Target(x, top) != null), top) ?? throw new DeviceException(key + " can't be tapped");
+            if (n.Disabled) throw new DeviceException(key + " is disabled");
+            adapter.Tap(n);
         }
 
-        /// <summary>An element of a layer by name, else by its text, hint or kind, else by part of its text.</summary>
-        static Node Find(Node layer, string key, Role? role)
+        /// <summary>The element itself or its nearest ancestor in the layer that takes a tap.</summary>
+        static Node Target(Node n, Node top)
         {
-            var all = layer.Descendants.Where(n => role == null || n.Role == role).ToList();
+            for (; n != null && n != top; n = n.Parent) if (n.Tappable) return n;
+            return null;
+        }
+
+        /// <summary>An element of a layer by name, else by its text, hint or kind, else by part of its text; at each step one that is preferred, if any.</summary>
+        static Node Find(Node layer, string key, Role? role, Func<Node, bool> preferred = null)
+        {
+            var all = layer.Descendants.Where(n => role == null || n.Role == role).OrderBy(n => preferred?.Invoke(n) == false).ToList();
             bool Is(string s) => string.Equals(s?.Trim(), key, StringComparison.OrdinalIgnoreCase);
             return all.FirstOrDefault(n => Is(n.Name)) ?? all.FirstOrDefault(n => Is(n.Text)) ?? all.FirstOrDefault(n => Is(n.Hint))
                 ?? all.FirstOrDefault(n => Is(n.Kind)) ?? all.FirstOrDefault(n => key != "" && n.Text?.IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0)

@@ -56,9 +56,9 @@ namespace CustomerApp.Model
 
     public class PAYMENT_DISCOUNT
     {
-        public double? PREMDISCOUNT { get; set; }
-        public double? DISCOUNT { get; set; }
-        public double? RATEDISCOUNT { get; set; }
+        public long? PREMDISCOUNT { get; set; }
+        public long? DISCOUNT { get; set; }
+        public decimal? RATEDISCOUNT { get; set; }
     }
 
     public class PolicyDetailResponse
