@@ -9,6 +9,7 @@ using CustomerApp.Helpers;
 using CustomerApp.Messages;
 using CustomerApp.Models.MobileBridge;
 using CustomerApp.Services.AnalyticsService;
+using CustomerApp.Services.Api;
 using CustomerApp.Services.NavigationService;
 using CustomerApp.Services.SecurityService;
 using CustomerApp.Services.Telephony;
@@ -426,7 +427,7 @@ namespace CustomerApp.Controls
                 return;
             }
 
-            this.Eval($"window.location.href = {JsonSerializer.Serialize(url)};");
+            this.Eval($"window.location.href = {JsonSerializer.Serialize(LoggingHttpClientHandler.ServerAddress(url))};");
         }
 
         static void OnNavigateUrlChanged(BindableObject bindable, object oldvalue, object newvalue)

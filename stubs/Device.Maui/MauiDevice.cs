@@ -140,7 +140,7 @@ namespace CustomerApp.Stubs
                 case NavigationPage np: return np.CurrentPage == null ? n : Build(np.CurrentPage);
                 case TabbedPage t:
                     n.Text = Blank(t.Title);
-                    foreach (var tab in t.Children) n.Add(new Node { Kind = "Tab", Text = Blank(tab.Title), Tappable = true, Element = tab, Hint = tab == t.CurrentPage ? "selected" : null });
+                    if (!t.TabBarHidden) foreach (var tab in t.Children) n.Add(new Node { Kind = "Tab", Text = Blank(tab.Title), Tappable = true, Element = tab, Hint = tab == t.CurrentPage ? "selected" : null });
                     return n.Add(t.CurrentPage == null ? null : Build(t.CurrentPage));
                 case Page p: n.Role = Role.Page; n.Text = Blank(p.Title); break;
                 case Label l: n.Text = Blank(l.Text ?? l.FormattedText?.ToString()); break;

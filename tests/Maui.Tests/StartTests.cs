@@ -22,6 +22,7 @@ public class StartTests
         using var device = MauiDevice.Start(() => new CustomerApp.MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer), () => new CustomerApp.MainActivity());
 
         Assert.Contains("TermsPage", device.Run("show"));
+        Assert.DoesNotContain("Tab [tap]", device.Run("show"));
         device.Run("tap I accept the terms");
         var screen = device.Run("tap Continue");
 

@@ -1,17 +1,23 @@
 // The Android renderer of the main tabbed page: shows or hides its bottom tab bar (hidden while the terms page is first).
 using CustomerApp.Views;
-using Microsoft.Maui.Handlers;
-using Microsoft.Maui.Platform;
+using Microsoft.Maui.ApplicationModel;
 
 namespace CustomerApp.Platforms.Android.Renderers;
 
-public class ExtendedTabbedPageRenderer : ViewHandler<TabbedPage, ContentViewGroup>
+public class ExtendedTabbedPageRenderer : global::Android.Views.ViewGroup, IViewHandler
 {
-    public bool TabsHidden { get; private set; }
+    public ExtendedTabbedPageRenderer() : base(Platform.CurrentActivity) { }
 
-    protected override ContentViewGroup CreatePlatformView() => new(Context);
+    public object PlatformView => this;
+    public IElement VirtualView { get; private set; }
 
-    protected override void ConnectHandler(ContentViewGroup platformView) => UpdateTabVisibility(VirtualView is MainTabbedPage { TabBarIsVisible: false });
+    public void SetVirtualView(IElement view)
+    {
+        VirtualView = view;
+        UpdateTabVisibility(view is MainTabbedPage { TabBarIsVisible: false });
+    }
 
-    public void UpdateTabVisibility(bool hideTabs) => TabsHidden = hideTabs;
+    public void DisconnectHandler() { }
+
+    public void UpdateTabVisibility(bool hideTabs) => ((TabbedPage)VirtualView).TabBarHidden = hideTabs;
 }

@@ -3,6 +3,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
 using CommunityToolkit.Mvvm.Input;
+using CustomerApp.Services.Api;
 using CustomerApp.Services.NavigationService;
 
 namespace CustomerApp.ViewModels.Charge;
@@ -25,7 +26,7 @@ public sealed partial class ChargeWebviewViewModel : ViewModelBase<string, strin
 
     public override void Prepare(string url)
     {
-        Url = url;
+        Url = LoggingHttpClientHandler.ServerAddress(url);
     }
 
     public override void ViewAppeared()

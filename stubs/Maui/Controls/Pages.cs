@@ -360,6 +360,7 @@ namespace Microsoft.Maui.Controls
         public Color BarBackgroundColor { get => (Color)GetValue(BarBackgroundColorProperty); set => SetValue(BarBackgroundColorProperty, value); }
         public Color SelectedTabColor { get => (Color)GetValue(SelectedTabColorProperty); set => SetValue(SelectedTabColorProperty, value); }
         public Color UnselectedTabColor { get => (Color)GetValue(UnselectedTabColorProperty); set => SetValue(UnselectedTabColorProperty, value); }
+        public bool TabBarHidden { get; set; }
     }
 
     public enum ToolbarItemOrder { Default, Primary, Secondary }

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CustomerApp.Models;
+using CustomerApp.Services.Api;
 using CustomerApp.Services.NavigationService;
 using Microsoft.Maui.Networking;
 
@@ -29,7 +30,7 @@ public partial class CustomWebviewViewModel : ViewModelBase, IViewModel<CustomWe
     public void Prepare(CustomWebviewModel model)
     {
         CustomData = model.CustomData;
-        Url = model.Url;
+        Url = LoggingHttpClientHandler.ServerAddress(model.Url);
         Title = model.Title;
     }
 

@@ -3,6 +3,7 @@ using CustomerApp.Enums;
 using CustomerApp.Helpers;
 using CustomerApp.Models;
 using CustomerApp.Services.AnalyticsService;
+using CustomerApp.Services.Api;
 using CustomerApp.ViewModels;
 using CustomerApp.Views;
 using CustomerApp.Views.Popups;
@@ -354,7 +355,7 @@ public class NavigationService : INavigationService
 
     public async Task OpenInternalBrowser(string url)
     {
-        var uri = new Uri(url);
+        var uri = new Uri(LoggingHttpClientHandler.ServerAddress(url));
         var options = new BrowserLaunchOptions
         {
             PreferredToolbarColor = ResourceHelper.Get<Color>("Primary"),
@@ -368,7 +369,7 @@ public class NavigationService : INavigationService
     {
         try
         {
-            var uri = new Uri(url);
+            var uri = new Uri(LoggingHttpClientHandler.ServerAddress(url));
 
             await Launcher.OpenAsync(uri);
         }
