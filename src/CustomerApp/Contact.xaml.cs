@@ -1,5 +1,4 @@
 using CustomerApp.Controller;
-using CustomerApp.Data;
 using CustomerApp.Model;
 using Plugin.Connectivity;
 using Rg.Plugins.Popup.Pages;

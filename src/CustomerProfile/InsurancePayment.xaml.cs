@@ -1,6 +1,4 @@
-using CustomerApp.Constant;
 using CustomerApp.Model;
-using CustomerApp.Model.CustomerModel;
 using Newtonsoft.Json;
 using RestSharp;
 using System.Security.Cryptography;
@@ -11,7 +9,6 @@ using Plugin.FirebasePushNotification;
 
 namespace CustomerApp.Views.CustomerProfile
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InsurancePayment : ContentPage
     {
         private void SumAllPay()

@@ -15,7 +15,7 @@ using Xamarin.Forms.Xaml;
 namespace CustomerApp.Controller
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    class MainControl : ContentPage
+    partial class MainControl : ContentPage
     {
         public static List<MainMenuModel> thisModel = new List<MainMenuModel>();
         public static List<ContentPage> thisContentPage = new List<ContentPage>();

@@ -10,8 +10,9 @@ namespace CustomerApp.Server
     public partial class Server
     {
         JsonObject Order(JsonNode b) { var v = Strs(b).ToHashSet(); return Arr(Db["orders"]).FirstOrDefault(o => v.Contains(S(o, "ORDER_REF")) || v.Contains(S(o, "token"))); }
-        static object[] Lines(JsonObject p, string type) => new[] { "PPM", "PMI", "LNP", "LNA", "ADH" }.Select((k, i) => (k, i)).Where(t => (decimal)p["DUE"][t.k] != 0 && (type == null || t.k.StartsWith(type.Substring(0, 1))))
-            .Select(t => t.k).Select(k => (object)new { COPS_ID = (long)p["POLICY_ID"] * 10 + Array.IndexOf(new[] { "PPM", "PMI", "LNP", "LNA", "ADH" }, k), AMOUNT_TYPE = k, AMOUNT = (double)p["DUE"][k], POL_YR = (int)p["POL_YR"], POL_LT = (int)p["POL_LT"], STATUS_CODE = S(p, "STATUS_CODE"), SUBSTATUS_CODE = S(p, "SUBSTATUS_CODE") }).ToArray();
+        static readonly string[] Kinds = { "PPM", "PMI", "LNP", "LNA", "ADH" };
+        static object[] Lines(JsonObject p, string type) => Kinds.Where(k => type == "P" && k == "ADH" ? S(p, "PRODUCT_TYPE") == "UNL" : (decimal)p["DUE"][k] != 0 && (type == null || k.StartsWith(type.Substring(0, 1))))
+            .OrderBy(k => k != "ADH").Select(k => (object)new { COPS_ID = (long)p["POLICY_ID"] * 10 + Array.IndexOf(Kinds, k), AMOUNT_TYPE = k, AMOUNT = (double)p["DUE"][k], POL_YR = (int)p["POL_YR"], POL_LT = (int)p["POL_LT"], STATUS_CODE = S(p, "STATUS_CODE"), SUBSTATUS_CODE = S(p, "SUBSTATUS_CODE") }).ToArray();
 
         // Settles a paid order: the amounts leave what is due, the payment and its receipt are recorded, the next due date moves on.
         void Settle(JsonObject o)
@@ -20,7 +21,7 @@ namespace CustomerApp.Server
             o["STATUS"] = "S"; o["PAY_DT"] = DateTime.Now.ToString("s");
             var c = Customers.First(x => S(x, "NAME_ID") == S(o, "NAME_ID"));
             var p = Arr(c["policies"]).First(x => S(x, "POLICY_ID") == S(o, "POLICY_ID"));
-            foreach (var l in Arr(o["LINES"])) p["DUE"][S(l, "AMOUNT_TYPE")] = Math.Max(0, (decimal)p["DUE"][S(l, "AMOUNT_TYPE")] - (decimal)l["AMOUNT"]);
+            foreach (var l in Arr(o["LINES"])) p["DUE"][S(l, "AMOUNT_TYPE")] = decimal.Parse(Math.Max(0, (decimal)p["DUE"][S(l, "AMOUNT_TYPE")] - (decimal)l["AMOUNT"]).ToString("0.##"));
             if (Arr(o["LINES"]).Any(l => S(l, "AMOUNT_TYPE") == "PPM"))
             {
                 p["NXTDUE_DT"] = DateTime.Parse(S(p, "NXTDUE_DT")).AddYears(1).ToString("yyyy-MM-dd");
@@ -43,7 +44,7 @@ namespace CustomerApp.Server
                 var p = Pol(new JsonObject { ["p"] = V(b, "PolicyToken") }, c);
                 var d = p["DUE"];
                 return new { Payments = new[] { new { POLICY = S(p, "POLICY"), TITLE = S(p, "TITLE"), PLAN = S(p, "PL_CODE"), P_MODE = S(p, "P_MODE"), PAY_TYPE = V(b, "PaymentType"), CREDIT_CARD_FLG = "Y",
-                    BC_PREMIUM = Money(p["PREMIUM"]), REGULAR_PREMIUM = Money(p["PREMIUM"]), T_PREMIUM = (decimal)d["PPM"] + (decimal)d["PMI"], INFSUMM = (decimal)p["SUMM"], LNP = (decimal)d["LNP"], LNA = (decimal)d["LNA"], PPM = (decimal)d["PPM"], PMI = (decimal)d["PMI"] } },
+                    BC_PREMIUM = S(p, "PRODUCT_TYPE") == "UNL" ? ((decimal)p["PREMIUM"]).ToString("#,##0") : null, REGULAR_PREMIUM = (string)null, T_PREMIUM = (decimal)d["PPM"] + (decimal)d["PMI"], INFSUMM = (decimal)p["SUMM"], LNP = (decimal)d["LNP"], LNA = (decimal)d["LNA"], PPM = (decimal)d["PPM"], PMI = (decimal)d["PMI"] } },
                     OnlinePayments = Lines(p, V(b, "PaymentType")), Discount = new { PREMDISCOUNT = 0.0, DISCOUNT = 0.0, RATEDISCOUNT = 0.0 } };
             });
             H("GetPayOption", b => Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" }, V_PAY_OPTION_Collection = Db["payOptions"] }));
@@ -54,22 +55,24 @@ namespace CustomerApp.Server
                 var p = PolAny(b);
                 decimal.TryParse(V(b, "Item3"), out var amount);
                 decimal min = 1000, max = (decimal)p["PREMIUM"] * 5;
-                var msg = S(p, "PRODUCT_TYPE") != "UL" ? "กรมธรรม์นี้ไม่สามารถชำระเบี้ยเพิ่มเติมได้" : amount < min || amount > max ? $"จำนวนเงินต้องอยู่ระหว่าง {Money(min)} - {Money(max)} บาท" : null;
+                var msg = S(p, "PRODUCT_TYPE") != "UNL" ? "กรมธรรม์นี้ไม่สามารถชำระเบี้ยเพิ่มเติมได้" : amount != 0 && amount < min || amount > max ? $"จำนวนเงินต้องอยู่ระหว่าง {Money(min)} - {Money(max)} บาท" : null;
                 return J(new { status = true, textError = (string)null, output = new { MinAdhoc = Money(min), MaxAdhoc = Money(max), CurrentAdhoc = Money(p["DUE"]["ADH"]), CanPayAdhoc = msg == null ? "Y" : "N", AdhocFlg = msg == null ? "Y" : "N", Msg = msg } });
             });
             H("AddRefBefore", b =>
             {
                 var c = Cust(new JsonObject { ["t"] = V(b, "nameId") });
-                var lines = Arr(b?["V_ONLINE_PAYMENT_Collection"]).ToList();
-                var pol = lines.Select(l => (long?)l["COPS_ID"] / 10).FirstOrDefault() ?? 0;
-                var p = Arr(c["policies"]).FirstOrDefault(x => (long)x["POLICY_ID"] == pol) ?? throw new ApiError("ไม่พบข้อมูลกรมธรรม์");
+                var lines = Arr(b?["V_ONLINE_PAYMENT_Collection"]).Where(l => Kinds.Contains(V(l, "AMOUNT_TYPE"))).ToList();
                 if (!lines.Any()) return HsErr("ไม่พบรายการที่ต้องชำระ");
-                var refNo = "OR" + NewId();
-                var amount = lines.Sum(l => (decimal)l["AMOUNT"]);
-                var o = new JsonObject { ["ORDER_REF"] = refNo, ["token"] = Guid.NewGuid().ToString("N"), ["NAME_ID"] = S(c, "NAME_ID"), ["POLICY_ID"] = (long)p["POLICY_ID"], ["AMOUNT"] = amount,
-                    ["PAY_OPTION"] = V(b, "PAY_OPTION"), ["STATUS"] = "W", ["LINES"] = new JsonArray(lines.Select(l => (JsonNode)new JsonObject { ["AMOUNT_TYPE"] = S(l, "AMOUNT_TYPE"), ["AMOUNT"] = (decimal)l["AMOUNT"] }).ToArray()) };
+                var p = Pol(new JsonObject { ["p"] = V(lines[0], "POLICY_ID") }, c);
+                decimal Amount(JsonObject l) => decimal.TryParse(V(l, "AMOUNT"), out var a) && a > 0 ? a : throw new ApiError("จำนวนเงินไม่ถูกต้อง");
+                var amount = lines.Sum(Amount);
+                string refNo = "OR" + NewId(), opt = V(b, "PAY_OPTION"), token = Guid.NewGuid().ToString("N"), pay = $"https://svc.example/PaymentGatewayOnline/Main/Success?orderRef={refNo}";
+                var o = new JsonObject { ["ORDER_REF"] = refNo, ["token"] = token, ["NAME_ID"] = S(c, "NAME_ID"), ["POLICY_ID"] = (long)p["POLICY_ID"], ["AMOUNT"] = amount,
+                    ["PAY_OPTION"] = opt, ["STATUS"] = "W", ["LINES"] = new JsonArray(lines.Select(l => (JsonNode)new JsonObject { ["AMOUNT_TYPE"] = V(l, "AMOUNT_TYPE"), ["AMOUNT"] = Amount(l) }).ToArray()) };
                 List(Db, "orders").Add(o);
-                return Hs(new { ORDER_REF = refNo, token = S(o, "token"), qrcode = $"00020101021230570016A000000677010112{S(p, "POLICY")}{refNo}5303764540{amount:0.00}5802TH",
+                // Mobile banking opens the bank's own page for the order; Thai QR carries the address the payer's bank opens.
+                if (V(b, "MOBILE_PLATFORM") != null) token = Self($"https://mba.example/HappyLifeSCB/Home/Index?orderRef={refNo}");
+                return Hs(new { ORDER_REF = refNo, token, qrcode = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(Self(pay))),
                     DeeplinkAndroid = $"mbank://payment?orderRef={refNo}&amount={amount:0.00}", DeeplinkIOS = $"mbank://payment?orderRef={refNo}&amount={amount:0.00}", AMOUNT = amount });
             });
             H("GetDataPolicyPayment", b =>
@@ -86,20 +89,26 @@ namespace CustomerApp.Server
             H("checkMBankPaymentTran", b =>
             {
                 var o = Order(b) ?? throw new ApiError("ไม่พบรายการชำระเงิน");
-                var st = V(b, "PROCESS_STATUS");
-                if (st != null && st.StartsWith("S", StringComparison.OrdinalIgnoreCase)) Settle(o);
+                var st = V(b, "PROCESS_STATUS")?.ToUpper();
+                if (st != null && st.StartsWith("S")) Settle(o);
+                else if (st != null && S(o, "STATUS") == "W") o["STATUS"] = st.StartsWith("C") ? "C" : "F";
                 var p = PolAny(new JsonObject { ["p"] = S(o, "POLICY_ID") });
                 return J(new { status = true, textError = (string)null, output = new { orderRef = S(o, "ORDER_REF"), reference1 = S(p, "POLICY"), reference2 = S(Owner(p), "NATIONAL_ID"),
-                    paymentAmount = (decimal)o["AMOUNT"], paymentStatus = S(o, "STATUS") == "S" ? "SUCCESS" : "PENDING", paymentDate = S(o, "PAY_DT") } });
+                    paymentAmount = (decimal)o["AMOUNT"], paymentStatus = S(o, "STATUS") switch { "S" => "SUCCESS", "C" => "CANCELLED", "F" => "FAILED", _ => "IN_PROGRESS" }, paymentDate = S(o, "PAY_DT") } });
             });
             H("InsertCreditCard", b =>
             {
                 var o = Order(b) ?? throw new ApiError("ไม่พบรายการชำระเงิน");
-                var name = V(b, "CARD_NAME") ?? V(b, "NAME_CUS");
-                if (string.IsNullOrWhiteSpace(name)) return Hs(Done(false, "กรุณากรอกชื่อผู้ถือบัตร"));
-                o["CREDIT_CARD_NAME"] = name;
-                o["CREDIT_CARD_RECURRING"] = true;
-                return Hs(Done());
+                var d = b?["CREDIT_CARD_DATA"];
+                string no = V(d, "CARD_NO")?.Replace(" ", "").Replace("-", ""), name = V(d, "CARD_NAME");
+                var msg = string.IsNullOrWhiteSpace(name) ? "กรุณากรอกชื่อผู้ถือบัตร" : no == null || no.Length != 16 || !no.All(char.IsDigit) ? "หมายเลขบัตรเครดิตไม่ถูกต้อง"
+                    : !Arr(Db["contractCompanies"]).Any(x => S(x, "CREDITCARD_FINANCE_CODE") == V(d, "FIN_CODE")) ? "กรุณาเลือกธนาคารผู้ออกบัตร"
+                    : !int.TryParse(V(d, "EXPIRE_Y4"), out var y) || y < 2000 || !int.TryParse(V(d, "EXPIRE_MM"), out var m) || new DateTime(y, Math.Clamp(m, 1, 12), 1).AddMonths(1) <= DateTime.Today ? "บัตรเครดิตหมดอายุ" : null;
+                if (msg != null) return HsErr(msg);
+                var p = PolAny(new JsonObject { ["p"] = S(o, "POLICY_ID") });
+                o["CREDIT_CARD"] = new JsonObject { ["CARD_NO"] = "XXXX-XXXX-XXXX-" + no[^4..], ["CARD_TYPE"] = V(d, "CARD_TYPE"), ["FIN_CODE"] = V(d, "FIN_CODE"), ["CARD_NAME"] = name };
+                p["CREDIT_CARD"] = new JsonObject { ["processStatus"] = $"ลงทะเบียนหักบัญชีบัตรเครดิต {o["CREDIT_CARD"]["CARD_NO"]} แล้ว", ["reason"] = null };
+                return Hs(true);
             });
 
             // The payment gateway's pages, as the web view opens them.

@@ -30,7 +30,8 @@ namespace CustomerApp.Server
         {
             PPM = (decimal)p["DUE"]["PPM"], PMI = (decimal)p["DUE"]["PMI"], LNP = (decimal)p["DUE"]["LNP"], LNA = (decimal)p["DUE"]["LNA"], ADH = (decimal)p["DUE"]["ADH"],
             TOTAL = new[] { "PPM", "PMI", "LNP", "LNA" }.Sum(k => (decimal)p["DUE"][k]), P_MODE_DESC = S(p, "P_MODE_DESC"), POL_YR = (int)p["POL_YR"], POL_LT = (int)p["POL_LT"],
-            ISU_DT = S(p, "ISU_DT"), DESCRIPTION = $"เบี้ยปีที่ {p["POL_YR"]} งวดที่ {p["POL_LT"]} ครบกำหนด {ThaiDate(S(p, "NXTDUE_DT"))}", PREMIUM_NOTIC_TOKEN = S(p, "POLICY_ID"), NXTDUE_DT_STR = ThaiDate(S(p, "NXTDUE_DT"))
+            ISU_DT = S(p, "ISU_DT"), DESCRIPTION = $"เบี้ยปีที่ {p["POL_YR"]} งวดที่ {p["POL_LT"]} ครบกำหนด {ThaiDate(S(p, "NXTDUE_DT"))}", PREMIUM_NOTIC_TOKEN = S(p, "POLICY_ID"), NXTDUE_DT_STR = ThaiDate(S(p, "NXTDUE_DT")),
+            V_CREDIT_PREMIUM_RESULT = p["CREDIT_CARD"]?.DeepClone()
         };
         object PolicyItem(JsonObject p) => new
         {
@@ -49,7 +50,7 @@ namespace CustomerApp.Server
             }
             r["SPECIAL_BONUS_DETAIL"] = ""; r["PAR_DETAIL_ALL"] = ""; r["STR_SUMM_DTL"] = Money(p["SUMM"]) + " บาท"; r["DISPLAY_HL"] = "Y"; r["RDPLAN_ID"] = S(p, "PL_CODE");
             r["SUMM"] = Money(p["SUMM"]); r["PREMIUM"] = Money(p["PREMIUM"]); r["CV"] = Money(p["CV"]); r["LOAN"] = Money(p["LOAN"]); r["DEBT"] = Money(p["DEBT"]); r["DEPOSIT"] = Money(p["DEPOSIT"]);
-            r["MAX_PAY_YR"] = S(p, "MAX_PAY_YR"); r["NEW_POL_YR"] = S(p, "POL_YR"); r["PAY_BENFEIT_OPTION"] = S(p, "PAY_BENFEIT_OPTION"); r["InsuranceUNLUnPay_FLG"] = S(p, "PRODUCT_TYPE") == "UL" && Due(p) ? "Y" : "N";
+            r["MAX_PAY_YR"] = S(p, "MAX_PAY_YR"); r["NEW_POL_YR"] = S(p, "POL_YR"); r["PAY_BENFEIT_OPTION"] = S(p, "PAY_BENFEIT_OPTION"); r["InsuranceUNLUnPay_FLG"] = S(p, "PRODUCT_TYPE") == "UNL" && Due(p) ? "Y" : "N";
             r["AGENT_DETAIL"] = p["AGENT"]?.DeepClone();
             r["Docs_Eloan"] = new JsonObject { ["isvalid"] = CanLoan(p), ["verificationId"] = CanLoan(p) ? "EL" + S(p, "POLICY_ID") : null };
             r["Docs_Ewithdraw"] = new JsonObject { ["isvalid"] = CanWithdraw(p), ["verificationId"] = CanWithdraw(p) ? "EW" + S(p, "POLICY_ID") : null };
@@ -121,31 +122,28 @@ namespace CustomerApp.Server
                 return J(new { status = true, output = Arr(c["policies"]).Select(PolicyItem), textError = (string)null });
             };
             H("GetCustomerPaymentListAll", payList);
-            H("GetCustomerPaymentListAll/UNL", b => J(new { status = true, output = Arr(Cust(b)["policies"]).Where(p => S(p, "PRODUCT_TYPE") == "UL").Select(PolicyItem), textError = (string)null }));
+            H("GetCustomerPaymentListAll/UNL", b => J(new { status = true, output = Arr(Cust(b)["policies"]).Where(p => S(p, "PRODUCT_TYPE") == "UNL").Select(PolicyItem), textError = (string)null }));
             H("GetPaymentListAll", b => Hs(new { CUSTOMER_POLICY_DATA = Arr(Cust(b)["policies"]).Select(PolicyItem) }));
             H("GetCustomerPaymentItem", b =>
             {
-                var c = Cust(b);
-                return J(new { status = true, textError = (string)null, output = Arr(c["policies"]).SelectMany(p => Arr(p["PAYMENTS"]).Select(x => new
-                {
-                    POLICY_ID = (long)p["POLICY_ID"], POLICY = S(p, "POLICY"), TITLE = S(p, "TITLE"), PAY_DT = S(x, "PAY_DT"), PAY_DT_STR = ThaiDate(S(x, "PAY_DT")), AMOUNT = (decimal)x["AMOUNT"],
-                    AMOUNT_STR = Money(x["AMOUNT"]), POL_YR = (int)x["POL_YR"], POL_LT = (int)x["POL_LT"], CHANNEL = S(x, "CHANNEL"), RECEIPT_NO = S(x, "RECEIPT_NO")
-                })).OrderByDescending(x => x.PAY_DT) });
+                var pols = Arr(Cust(b)["policies"]).ToList();
+                var due = pols.Count(p => new[] { "PPM", "PMI", "LNP", "LNA" }.Any(k => (decimal)p["DUE"][k] != 0));
+                return J(new { status = true, textError = (string)null, output = new { PolicyPayment = due > 0, UNLPolicyPayment = pols.Any(p => S(p, "PRODUCT_TYPE") == "UNL"), SumPolicy = due } });
             });
             H("GetPremiumNoticeURL", b =>
             {
                 var p = Pol(b, Cust(b));
-                return Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" }, URL = Self($"https://mba.example/HappylifeFSAPI/lornevia/PremiumNotice/{S(p, "POLICY_ID")}.pdf") });
+                return Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" }, URL = Self($"https://mba.example/HappylifeFSAPI/lornevia/PremiumNotice?token={S(p, "POLICY_ID")}") });
             });
-            app.MapGet(HS + "lornevia/PremiumNotice/{id}.pdf", (string id) =>
+            app.MapGet(HS + "lornevia/PremiumNotice", (string token) =>
             {
-                var p = PolAny(new JsonObject { ["p"] = id });
+                var p = PolAny(new JsonObject { ["p"] = token });
                 return Results.File(Pdf($"ใบแจ้งเบี้ย {S(p, "POLICY")}", $"Premium due {Money(p["DUE"]["PPM"])} THB on {S(p, "NXTDUE_DT")}"), "application/pdf");
             });
             H("GetCustomerPolicyDetail/ProductType", b =>
             {
                 var p = PolAny(b);
-                return Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" }, POLICY_ID = (long)p["POLICY_ID"], PRODUCT_TYPE = S(p, "PRODUCT_TYPE"), UNL_FLG = S(p, "PRODUCT_TYPE") == "UL" ? "Y" : "N" });
+                return J(new { status = true, textError = (string)null, output = new { POLICY_ID = (long)p["POLICY_ID"], PRODUCT_TYPE = S(p, "PRODUCT_TYPE") } });
             });
 
             Post(HS + "LORNEVIA/ApiELoan/policys", b =>

@@ -711,7 +711,7 @@ namespace CustomerApp
             try
             {
                 await CheckDevice();
-                if (DeviceId.MyProperty.IsNotNull())
+                if (!DeviceId.MyProperty.IsNotNull())
                 {
                     DeviceId.MyProperty = Guid.NewGuid().ToString();
                 }

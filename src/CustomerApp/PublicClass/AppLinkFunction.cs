@@ -1,9 +1,7 @@
 using Acr.UserDialogs;
 using CustomerApp.Controls;
-using CustomerApp.PublicClass.ApiClass;
 using CustomerApp.Views;
 using CustomerApp.Views.CustomerProfile.Payment;
-using CustomerApp.Views.CustomerProfile.ProfileAndSetting;
 using CustomerApp.Views.HappyLifeClub;
 using Newtonsoft.Json;
 using RestSharp;

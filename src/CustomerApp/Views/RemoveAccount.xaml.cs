@@ -32,7 +32,7 @@ namespace CustomerApp.Views
             }
 
         }
-        private async void webviewNavigating(object sender, WebNavigatedEventArgs e)
+        private async void webviewNavigating(object sender, WebNavigatingEventArgs e)
         {
         }
 

@@ -6,10 +6,10 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Plugin.Permissions.Abstractions;
 using CustomerApp.PublicClass;
-using CustomerApp.Extensions;
 
 namespace CustomerApp.Views.Contact
 {

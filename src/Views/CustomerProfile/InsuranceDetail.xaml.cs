@@ -1,10 +1,8 @@
 using Acr.UserDialogs;
 using CustomerApp.Model.ElteRio;
-using CustomerApp.Models.vi;
 using CustomerApp.PublicClass;
 using CustomerApp.Utilitys;
 using CustomerApp.Utilitys.Extensions;
-using CustomerApp.ViewModels.CustomerProfile;
 using Plugin.Permissions.Abstractions;
 using RestSharp;
 using System;

@@ -6,7 +6,6 @@ using CustomerApp.Controller;
 using CustomerApp.Controls;
 using CustomerApp.Model;
 using CustomerApp.PublicClass;
-using CustomerApp.RequestDataCustomer;
 using CustomerApp.Utilitys.Extensions;
 using FFImageLoading.Forms;
 using Newtonsoft.Json.Linq;

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace CustomerApp.Views.CustomerProfile
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InsurancePaydayloan : ContentPage
     {
         private void InitializeComponent()

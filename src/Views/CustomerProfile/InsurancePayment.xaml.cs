@@ -5,7 +5,6 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using CustomerApp.PublicClass;
 using CustomerApp.Model;
-using CustomerApp.Json;
 using Rg.Plugins.Popup.Services;
 using Rg.Plugins.Popup.Extensions;
 using CustomerApp.Utilitys;

@@ -1,8 +1,5 @@
-using CustomerApp.Class;
 using CustomerApp.Controller;
-using CustomerApp.Dependancy;
 using CustomerApp.Model;
-using CustomerApp.Theme;
 using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Services;
 using System.Net.Http;

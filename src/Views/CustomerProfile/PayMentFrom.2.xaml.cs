@@ -12,7 +12,6 @@ using Xamarin.Forms.Xaml;
 
 namespace CustomerApp.Views.CustomerProfile
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PayMentFrom : ContentPage
     {
         async Task LoadDataCompany()

@@ -4,6 +4,7 @@ using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
@@ -251,7 +252,7 @@ namespace CustomerApp.Views.CustomerProfile
             }
 
 
-            LoadDataContract();
+            LoadDataCompany();
 
             pickRelation.SelectedIndexChanged += PickRelation_SelectedIndexChanged;
             pickTypeCradits.SelectedIndexChanged += PickTypeCradis_SelectedIndexChanged;

@@ -1,6 +1,4 @@
-using CustomerApp.DAL;
 using CustomerApp.PublicClass;
-using CustomerApp.PublicClass.Models;
 using CustomerApp.Utilitys.Extensions;
 using Newtonsoft.Json.Linq;
 using Rg.Plugins.Popup.Services;

@@ -10,7 +10,6 @@ using Application = Xamarin.Forms.Application;
 using Newtonsoft.Json.Linq;
 using System.Json;
 using CustomerApp.PublicClass;
-using CustomerApp.Web_Base;
 
 namespace CustomerApp.Views.HappyLifeClub
 {

@@ -16,7 +16,6 @@ using CustomerApp.Model;
 using CustomerApp.Controls;
 using System.Linq;
 using CustomerApp.Utilitys.Extensions;
-using CustomerApp.ViewModels;
 
 namespace CustomerApp.Views.HappyLifeClub
 {

@@ -1,4 +1,3 @@
-using CustomerApp.ClassModel;
 using Newtonsoft.Json.Linq;
 using System;
 using CustomerApp.PublicClass;
@@ -15,8 +14,6 @@ using Plugin.Share;
 using CustomerApp.Model;
 using CustomerApp.Controller;
 using CustomerApp.Views.LogIn;
-using CustomerApp.Views.Claim;
-using CustomerApp.Services;
 using CustomerApp.Controls;
 
 namespace CustomerApp.Views.HappyLifeClub

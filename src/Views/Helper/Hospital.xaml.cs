@@ -7,7 +7,6 @@ using CustomerApp.Controls;
 using CustomerApp.Model;
 using CustomerApp.PublicClass;
 using CustomerApp.Utilitys;
-using CustomerApp.Views.Claim;
 using Plugin.Geolocator;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
@@ -158,7 +157,7 @@ namespace CustomerApp.Views.Helper
                                 }
                             };
                             publicClassApi.EventTrackingApiAsync(myEvent);
-                            eventTracker.SendEvent(eventName: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-hospitail_type_tab-โรงพยาบาลคู่สัญญา", "hospital_list"));
+                            eventTracker.SendEvent(eventId: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-hospitail_type_tab-โรงพยาบาลคู่สัญญา", "hospital_list"));
 
                         }
                         catch
@@ -200,7 +199,7 @@ namespace CustomerApp.Views.Helper
                                 }
                             };
                             publicClassApi.EventTrackingApiAsync(myEvent);
-                            eventTracker.SendEvent(eventName: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-hospitail_type_tab-โรงพยาบาลทั่วไป", "hospital_list"));
+                            eventTracker.SendEvent(eventId: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-hospitail_type_tab-โรงพยาบาลทั่วไป", "hospital_list"));
 
                         }
                         catch
@@ -310,7 +309,7 @@ namespace CustomerApp.Views.Helper
                             Event = "Innovation-map-search"
                         };
                         publicClassApi.EventTrackingApiAsync(eventMap);
-                        eventTracker.SendEvent(eventName: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-seach_hospital", null, null, null, null, ddlProvice.SelectedItem.ToString() ?? "", EntryHospitalName.Text));
+                        eventTracker.SendEvent(eventId: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-seach_hospital", null, null, null, null, ddlProvice.SelectedItem.ToString() ?? "", EntryHospitalName.Text));
                     }),
                 });
                 //Current position=====================================================
@@ -518,7 +517,7 @@ namespace CustomerApp.Views.Helper
                         IDialer dialer = DependencyService.Get<IDialer>();
                         if (dialer != null) dialer.makeCall(tel);
                     }
-                    eventTracker.SendEvent(eventName: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-hospitail_telephone", hospitalname: txtHospitalNameTH ?? ""));
+                    eventTracker.SendEvent(eventId: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-hospitail_telephone", null, custom: txtHospitalNameTH ?? ""));
 
                 }
             };
@@ -607,7 +606,7 @@ namespace CustomerApp.Views.Helper
                         }
                     };
                     publicClassApi.EventTrackingApiAsync(myEvent);
-                    eventTracker.SendEvent(eventName: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-hospitail_detail", hospitalname: Hospitalname ?? ""));
+                    eventTracker.SendEvent(eventId: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-hospitail_detail", null, custom: Hospitalname ?? ""));
 
                 }
                 catch

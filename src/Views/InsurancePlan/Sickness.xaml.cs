@@ -18,7 +18,7 @@ namespace CustomerApp.Views.InsurancePlan
     public partial class Sickness : ContentPage
     {
         bool FlagClick = true;
-        GuaranteeForFamilyModel Premium = new GuaranteeForFamilyModel();
+        PREMIUM_VALUE_MODEL Premium = new PREMIUM_VALUE_MODEL();
         List<ItemCheckBox> LSTsex;
         bool sexSelect = false;
         private List<ProductRecommendationModel> Datas;

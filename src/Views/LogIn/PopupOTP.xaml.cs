@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using CustomerApp.Controller;
 using CustomerApp.Model;
 using CustomerApp.Utilitys.Extensions;
-using CustomerApp.ViewModels;
 using Newtonsoft.Json.Linq;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;

@@ -14,7 +14,6 @@ using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xamarin.Essentials;
-using CustomerApp.Service;
 using CustomerApp.Utilitys.Extensions;
 using CustomerApp.Utilitys;
 using CustomerApp.PublicClass;

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace CustomerApp.Views.InsurancePlan
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GuaranteeForFamilySearch : ContentPage
     {
         private Action CreateOpenProductAction(ProductRecommendationModel item)

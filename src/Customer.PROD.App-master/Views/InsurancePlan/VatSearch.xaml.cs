@@ -9,7 +9,6 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 using FFImageLoading.Forms;
 
-using CustomerApp.Menu;
 using CustomerApp.Controller;
 using CustomerApp.Utilitys.Extensions;
 using CustomerApp.Model;

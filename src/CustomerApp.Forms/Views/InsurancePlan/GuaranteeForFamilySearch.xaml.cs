@@ -1,8 +1,6 @@
 using System.Json;
 using CustomerApp;
-using CustomerApp.Helper;
 using CustomerApp.Model;
-using CustomerApp.ViewModels;
 using CustomerApp.Views;
 using CustomerApp.Controls;
 using FFImageLoading.Forms;
@@ -12,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace CustomerApp.Views.InsurancePlan
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GuaranteeForFamilySearch : ContentPage
     {
         public DataTemplate LoadDataTemplate()

@@ -1,6 +1,4 @@
-using CustomerApp.HelperClasses;
 using CustomerApp.Model;
-using CustomerApp.ViewModel;
 using Newtonsoft.Json;
 using System.Linq;
 using Xamarin.Forms;

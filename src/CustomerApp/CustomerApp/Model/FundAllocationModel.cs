@@ -1,6 +1,6 @@
 namespace CustomerApp.Model
 {
-    public class FundAllocationModel
+    public partial class FundAllocationModel
     {
         public string policyUNLType { get; set; }
         public string policyText { get; set; }
@@ -19,14 +19,14 @@ namespace CustomerApp.Model
         public string Proportion { get; set; }
     }
 
-    public class FundAllocationModel_Res
+    public partial class FundAllocationModel_Res
     {
         public bool status { get; set; }
         public FundAllocationModel output { get; set; }
         public string textError { get; set; }
     }
 
-    public class AFRData
+    public partial class AFRData
     {
         public string FUND_CODE { get; set; }
 
@@ -67,7 +67,7 @@ namespace CustomerApp.Model
         public string result_notice_msg { get; set; }
     }
 
-    public class FundDataModel
+    public partial class FundDataModel
     {
         public string FUND_CODE { get; set; }
         public string AMC_CODE { get; set; }
@@ -75,7 +75,7 @@ namespace CustomerApp.Model
         public string FUND_TITLE_ENG { get; set; }
         public string FUND_TITLE_ABBR { get; set; }
         public string FUND_TITLE_ABBR_ENG { get; set; }
-        public long? FUND_TYPE { get; set; }
+        public string FUND_TYPE { get; set; }
         public string FUND_TYPE_TITLE { get; set; }
         public long? FUND_RISK_LEVEL { get; set; }
         public string FUND_RISK_LEVEL_DESC { get; set; }

@@ -1,6 +1,5 @@
 using CustomerApp.Controller;
 using CustomerApp.Model;
-using CustomerApp.Utilities;
 
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Security.Cryptography;
-using System.Web.Services.Description;
 using System.Windows.Input;
 using CustomerApp.Controller;
 using CustomerApp.Model;

@@ -7,7 +7,6 @@ using Acr.UserDialogs;
 using CustomerApp.Controller;
 using CustomerApp.Model;
 using CustomerApp.Model.ElectronicDocument;
-using CustomerApp.Service;
 using CustomerApp.Utilitys;
 using CustomerApp.Utilitys.Extensions;
 using Xamarin.Essentials;
@@ -15,9 +14,10 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
-using static CustomerApp.PublicClass;
+using CustomerApp.PublicClass;
 using Image = Acr.UserDialogs.Image;
 using Application = Xamarin.Forms.Application;
+using Modal = CustomerApp.Views.ElectronicDocument;
 
 namespace CustomerApp.Views.ElectronicDocument
 {

@@ -1,14 +1,12 @@
 using System;
 using System.Globalization;
-using CustomerApp.CustomView;
 using CustomerApp.PublicClass;
-using CustomerApp.View;
-using CustomerApp.ViewModel;
 using FFImageLoading.Forms;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using System.Json;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using CustomerApp.Utilitys;
 using CustomerApp.Utilitys.Extensions;

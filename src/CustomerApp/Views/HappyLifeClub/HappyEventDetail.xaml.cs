@@ -3,7 +3,6 @@ using System.Dynamic;
 using System.Json;
 using CustomerApp.Controller;
 using CustomerApp.Model;
-using CustomerApp.Models;
 using CustomerApp.PublicClass;
 using CustomerApp.Utilitys.Extensions;
 using Newtonsoft.Json;
@@ -128,7 +127,7 @@ namespace CustomerApp.Views.HappyLifeClub
             {
                 Tech2 += s;
             }
-            var VTitle = new Label { Text = Tech2, Style = (Style)Application.Current.Resources["labelHeaderStyle"], FontAttributes = FontAttributes.Bold, TextColor = Color.White, FontSize = 30 };
+            var VTitle = new Label { Text = Tech2, Style = (Style)Xamarin.Forms.Application.Current.Resources["labelHeaderStyle"], FontAttributes = FontAttributes.Bold, TextColor = Color.White, FontSize = 30 };
 
             Data.Detail = Data.Detail.Replace('\r', ' ');
             Data.Detail = Data.Detail.Replace('\n', ' ');

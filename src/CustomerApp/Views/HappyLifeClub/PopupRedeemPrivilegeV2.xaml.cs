@@ -16,7 +16,6 @@ using System.Net.Http;
 using CustomerApp.Utilitys;
 using CustomerApp.Utilitys.Extensions;
 using CustomerApp.Views.CustomerProfile;
-using CustomerApp.Model.LoginModel;
 using FFImageLoading.Forms;
 
 namespace CustomerApp.Views.HappyLifeClub

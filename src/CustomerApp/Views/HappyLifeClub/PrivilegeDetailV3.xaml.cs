@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using System.Threading.Tasks;
-using CustomerApp.ViewModels.HappyLifeClub;
 
 using Plugin.Settings;
 using System.Net.NetworkInformation;
@@ -11,9 +10,7 @@ using FFImageLoading;
 using PanCardView;
 using AppCenter3rd.push;
 using PanCardView.EventArgs;
-using CustomerApp.Models;
 using Rg.Plugins.Popup.Services;
-using CustomerApp.Helpers;
 using RestSharp;
 using CustomerApp.Controls;
 namespace CustomerApp.Views.HappyLifeClub

@@ -50,7 +50,7 @@ namespace CustomerApp.Views.Helper
             await PublicClass.AnimationFunction.AnimationOpen(Navigation.NavigationStack[Navigation.NavigationStack.Count - 1], this);
             if(!PublicClass.publicClassApi.CheckConnect())
             {
-                await Navigation.PushPopupAsync(new Helper.PopUpInternetPage());
+                await Navigation.PushPopupAsync(new PopUpInternetPage());
             }
         }
         protected override async void OnDisappearing()

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Plugin.Permissions.Abstractions;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
@@ -109,7 +110,7 @@ namespace CustomerApp.Views.Helper
         {
             base.OnDisappearing();
             if (Navigation.NavigationStack.Count > 0)
-                await AnimationFunction.AnimationClose(Navigation.NavigationStack[Navigation.NavigationStack.Count - 1], this,Type: false);
+                await AnimationFunction.AnimationClose(Navigation.NavigationStack[Navigation.NavigationStack.Count - 1], this,false);
         }
 
         private async void Insurance_Tapped(object sender, EventArgs e)
@@ -135,8 +136,8 @@ namespace CustomerApp.Views.Helper
                 };
                 publicClassApi.EventTrackingApiAsync(myEvent);
 
-                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(Content: "click-assistant_menu-สาขาบริษัทฯ",
-                                                                                                        ContentType: "other_menu_assistant"));
+                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(action: "click-assistant_menu-สาขาบริษัทฯ",
+                                                                                                        screen_name: "other_menu_assistant"));
 
                 FlagClick = true;
             }
@@ -168,8 +169,8 @@ namespace CustomerApp.Views.Helper
                 };
                 publicClassApi.EventTrackingApiAsync(myEvent);
 
-                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(Content: "click-assistant_menu-สำนักงานตัวแทนฯ",
-                                                                                                        ContentType: "other_menu_assistant"));
+                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(action: "click-assistant_menu-สำนักงานตัวแทนฯ",
+                                                                                                        screen_name: "other_menu_assistant"));
 
                 FlagClick = true;
             }
@@ -194,8 +195,8 @@ namespace CustomerApp.Views.Helper
                 };
                 publicClassApi.EventTrackingApiAsync(myEvent);
 
-                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(Content: "click-assistant_menu-EveryCare",
-                                                                                                        ContentType: "other_menu_assistant"));
+                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(action: "click-assistant_menu-EveryCare",
+                                                                                                        screen_name: "other_menu_assistant"));
 
                 FlagClick = true;
             }
@@ -220,8 +221,8 @@ namespace CustomerApp.Views.Helper
                 };
                 publicClassApi.EventTrackingApiAsync(myEvent);
 
-                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(Content: "click-assistant_menu-บริการอื่นๆ",
-                                                                                                        ContentType: "other_menu_assistant"));
+                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(action: "click-assistant_menu-บริการอื่นๆ",
+                                                                                                        screen_name: "other_menu_assistant"));
 
                 FlagClick = true;
             }
@@ -246,8 +247,8 @@ namespace CustomerApp.Views.Helper
                 };
                 publicClassApi.EventTrackingApiAsync(myEvent);
 
-                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(Content: "click-assistant_menu-รายการที่บันทึกไว้",
-                                                                                                        ContentType: "other_menu_assistant"));
+                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(action: "click-assistant_menu-รายการที่บันทึกไว้",
+                                                                                                        screen_name: "other_menu_assistant"));
 
                 FlagClick = true;
             }
@@ -272,8 +273,8 @@ namespace CustomerApp.Views.Helper
                 };
                 publicClassApi.EventTrackingApiAsync(myEvent);
 
-                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(Content: "click-assistant_menu-โทรด่วน/เบอร์ฉุกเฉิน",
-                                                                                                        ContentType: "other_menu_assistant"));
+                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(action: "click-assistant_menu-โทรด่วน/เบอร์ฉุกเฉิน",
+                                                                                                        screen_name: "other_menu_assistant"));
 
                 FlagClick = true;
             }
@@ -302,8 +303,8 @@ namespace CustomerApp.Views.Helper
                 };
                 publicClassApi.EventTrackingApiAsync(myEvent);
 
-                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(Content: "click-assistant_menu-โรงพยาบาลคู่สัญญา",
-                                                                                                        ContentType: "other_menu_assistant"));
+                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(action: "click-assistant_menu-โรงพยาบาลคู่สัญญา",
+                                                                                                        screen_name: "other_menu_assistant"));
 
                 FlagClick = true;
             }

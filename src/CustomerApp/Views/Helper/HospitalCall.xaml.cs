@@ -10,11 +10,9 @@ using System.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using CustomerApp.Utilitys.Extensions;
-using CustomerApp.Utilitys.PreferencesHelper;
 using Plugin.Settings;
 using Plugin.Permissions.Abstractions;
 using CustomerApp.Views.Helper;
-using static CustomerApp.Views.MenuPage.HomePage;
 using Permission = Plugin.Permissions.Abstractions.Permission;
 
 namespace CustomerApp.Views.Helper

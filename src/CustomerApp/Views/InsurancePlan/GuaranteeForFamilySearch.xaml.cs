@@ -38,7 +38,7 @@ namespace CustomerApp.Views.InsurancePlan
             V_CAL_PREM_MODEL _data)
         {
             InitializeComponent();
-            Page.SetUseSafeArea(On<iOS>(), true);
+            Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(On<Xamarin.Forms.PlatformConfiguration.iOS>(), true);
             TabMenuModel = CustomerApp.Controller.MainControl.SetResposiveMainMenu(TabMenuModel, Navigation,
                                                                                    "GuaranteeForFamilySearch",
                                                                                    this, true, false, false);

@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using Acr.UserDialogs;
 
 using CustomerApp.Model;
-using CustomerApp.Models;
 using CustomerApp.PublicClass;
 using CustomerApp.Utilitys;
 using CustomerApp.Controller;

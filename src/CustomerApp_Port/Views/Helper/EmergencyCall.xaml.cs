@@ -4,6 +4,7 @@ using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
@@ -109,7 +110,7 @@ namespace CustomerApp.Views.Helper
         {
             base.OnDisappearing();
             if (Navigation.NavigationStack.Count > 0)
-                await AnimationFunction.AnimationClose(Navigation.NavigationStack[Navigation.NavigationStack.Count - 1], this);
+                await AnimationFunction.AnimationClose(Navigation.NavigationStack[Navigation.NavigationStack.Count - 1], this, false);
         }
 
         private void OnScrolled(object sender, ScrolledEventArgs e)

@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using CustomerApp.Controller;
 using CustomerApp.Model;
-using CustomerApp.Model.CapacityRights;
 using CustomerApp.Model.ElectronicDocument;
 using CustomerApp.PublicClass;
 using CustomerApp.Utilitys;
@@ -40,7 +39,7 @@ namespace CustomerApp.Views.ElectronicDocument
                     try
                     {
                         ElectronicDocumentFile dataFile = await publicClassApi.WebApiDownloadElectronicDocument(dataObject.FileToken);
-                        using (Stream stream = new MemoryStream(dataFile.FileByte))
+                        using (MemoryStream stream = new MemoryStream(dataFile.FileByte))
                         {
                             await Utility.PDFPreview(dataFile.FileName, dataFile.ContentType, stream, PDFOpenContext.InApp);
                             UserDialogs.Instance.HideLoading();

@@ -1,17 +1,12 @@
-using CustomerApp.Languages;
 using CustomerApp.Model;
 using CustomerApp.Model.ElteRio;
 using CustomerApp.Utilitys;
-using CustomerApp.Services;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using CustomerApp.Resx;
 using Xamarin.Essentials;
-using CustomerApp.Utilitys.Controls;
 using CustomerApp.Controls;
-using static CustomerApp.Model.ModelSohpiaPOST;
 
 namespace CustomerApp.Views.CustomerProfile.Benefit
 {

@@ -1,6 +1,5 @@
 using System;
 using CustomerApp.Controls;
-using CustomerApp.Language;
 using Plugin.Settings;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -2,7 +2,6 @@ using CustomerApp.Controller;
 using CustomerApp.Model;
 using CustomerApp.PublicClass;
 using CustomerApp.Utilitys.Extensions;
-using CustomerApp.Views.HomePage;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

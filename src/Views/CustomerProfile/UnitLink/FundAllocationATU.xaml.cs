@@ -1,4 +1,3 @@
-using CustomerApp.Dependencies;
 using CustomerApp.Model;
 using CustomerApp.PublicClass;
 using CustomerApp.Utilitys;
@@ -333,7 +332,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
         }
 
 
-        private async void FundData_1_IsVisible(bool status, UL_Fund_Change uL_Fund)
+        private async void FundData_1_IsVisible(bool status, UL_Fund_Change uL_Fund = null)
         {
             try
             {
@@ -374,7 +373,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
             }
         }
 
-        private async void FundData_2_IsVisible(bool status, UL_Fund_Change uL_Fund)
+        private async void FundData_2_IsVisible(bool status, UL_Fund_Change uL_Fund = null)
         {
             try
             {
@@ -414,7 +413,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
             }
         }
 
-        private async void FundData_3_IsVisible(bool status, UL_Fund_Change uL_Fund)
+        private async void FundData_3_IsVisible(bool status, UL_Fund_Change uL_Fund = null)
         {
             try
             {
@@ -455,7 +454,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
 
         }
 
-        private async void FundData_4_IsVisible(bool status, UL_Fund_Change uL_Fund)
+        private async void FundData_4_IsVisible(bool status, UL_Fund_Change uL_Fund = null)
         {
             try
             {
@@ -495,7 +494,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
             }
         }
 
-        private async void FundData_5_IsVisible(bool status, UL_Fund_Change uL_Fund)
+        private async void FundData_5_IsVisible(bool status, UL_Fund_Change uL_Fund = null)
         {
             try
             {
@@ -535,7 +534,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
             }
         }
 
-        private async void FundData_6_IsVisible(bool status, UL_Fund_Change uL_Fund)
+        private async void FundData_6_IsVisible(bool status, UL_Fund_Change uL_Fund = null)
         {
             try
             {
@@ -576,7 +575,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
 
         }
 
-        private async void FundData_7_IsVisible(bool status, UL_Fund_Change uL_Fund)
+        private async void FundData_7_IsVisible(bool status, UL_Fund_Change uL_Fund = null)
         {
             try
             {
@@ -616,7 +615,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
             }
         }
 
-        private async void FundData_8_IsVisible(bool status, UL_Fund_Change uL_Fund)
+        private async void FundData_8_IsVisible(bool status, UL_Fund_Change uL_Fund = null)
         {
             try
             {
@@ -656,7 +655,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
             }
         }
 
-        private async void FundData_9_IsVisible(bool status, UL_Fund_Change uL_Fund)
+        private async void FundData_9_IsVisible(bool status, UL_Fund_Change uL_Fund = null)
         {
             try
             {
@@ -697,7 +696,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
 
         }
 
-        private async void FundData_10_IsVisible(bool status, UL_Fund_Change uL_Fund)
+        private async void FundData_10_IsVisible(bool status, UL_Fund_Change uL_Fund = null)
         {
             try
             {

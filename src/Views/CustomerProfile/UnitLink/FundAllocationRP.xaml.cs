@@ -86,7 +86,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                             using (var stream = new MemoryStream(fundFactSheetFile_Res.output.fileByte))
                             {
                                 RP_Fund[int.Parse(param)].FUND_SHEET_STATUS = true;
-                                await Utility.PDFPreview(fundFactSheetFile_Res.output.fileName, fundFactSheetFile_Res.output.contentType, stream);
+                                await Utility.PDFPreview(fundFactSheetFile_Res.output.fileName, fundFactSheetFile_Res.output.contentType, stream, Plugin.XamarinFormsSaveOpenPDFPackage.PDFOpenContext.InApp);
                                 await PopupExtension.HideLoading();
                             }
                         }

@@ -11,11 +11,8 @@ using Xamarin.Essentials;
 using Newtonsoft.Json;
 using System.Linq;
 using CustomerApp.Views.CustomerProfile.Payment;
-using CustomerApp.Model.HappyPrimeVicPolicy;
 using Plugin.Settings;
 using CustomerApp.Views.CustomerProfile.UnitLink;
-using CustomerApp.Dependencies;
-using CustomerApp.Dtos;
 
 namespace CustomerApp.Views.CustomerProfile
 {
@@ -23,7 +20,7 @@ namespace CustomerApp.Views.CustomerProfile
     {
         static bool FlagClick = true;
 
-        private async void BtnBankPay(object sender, EventArgs e)
+        private async void SelectBankPay_Clicked(PaymentOptionModel data, System.Collections.Generic.List<V_PAYMENT_PARAM> lstVpay)
         {
             try
             {

@@ -1,6 +1,5 @@
 using CustomerApp.Controller;
 using CustomerApp.Model;
-using CustomerApp.JsonData;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -11,10 +10,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.PlatformConfiguration;
-using CustomerApp.Resources;
 using CustomerApp.Utilitys;
 using CustomerApp.Utilitys.Extensions;
-using CustomerApp.Utilitys.Resource;
 using CustomerApp.PublicClass;
 using Acr.UserDialogs;
 using FFImageLoading.Forms;

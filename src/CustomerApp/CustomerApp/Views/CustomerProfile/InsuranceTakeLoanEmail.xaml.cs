@@ -1,7 +1,6 @@
 using CustomerApp.Controller;
 using CustomerApp.Model;
 using CustomerApp.PublicClass;
-using CustomerApp.PublicClass.Constants;
 using CustomerApp.Utilitys.Extensions;
 using Newtonsoft.Json.Linq;
 using Rg.Plugins.Popup.Extensions;

@@ -1,5 +1,3 @@
-using CustomerApp.ViewModels;
-using CustomerApp.Views.Utils;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -1,13 +1,9 @@
 using CustomerApp.Controls;
-using CustomerApp.DAO;
 using CustomerApp.Model;
 using CustomerApp.PublicClass;
-using CustomerApp.Validator;
 using FFImageLoading.Forms;
 using System;
 using System.Collections.Generic;
-using CustomerApp.DI;
-using CustomerApp.Resource;
 using CustomerApp.Utilitys.Extensions;
 using Newtonsoft.Json;
 using PanCardView;

@@ -333,7 +333,7 @@ namespace CustomerApp.Views.InsurancePlan
                 await PopupExtension.ShowLoading();
                 if (time.Items.Count == 0)
                 {
-                    var jsonDocs = await publicClassApi.PostDataApiAsync2(publicClassApi.UrlApiHappyService, "lornevia/GetAgeRange/");
+                    var jsonDocs = await publicClassApi.PostDataApiAsync2(publicClassApi.UrlApiHappyService, "lornevia/GetAgeRange/", null);
 
                     var jsonDoc = JObject.Parse(jsonDocs);
                     if (jsonDoc != null)

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using CustomerApp.Model;
 using CustomerApp.PublicClass;
+using CustomerApp.Utilitys;
 using CustomerApp.Utilitys.Extensions;
 using Newtonsoft.Json;
 using Xamarin.Forms;

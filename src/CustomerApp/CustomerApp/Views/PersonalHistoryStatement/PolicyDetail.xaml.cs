@@ -1,9 +1,6 @@
 using CustomerApp.Controller;
-using CustomerApp.Helpers.MessageBoxs;
 using CustomerApp.Model;
 using CustomerApp.Model.PersonalHistoryStatement.TransactionDetail;
-using CustomerApp.ViewModels.EApp;
-using CustomerApp.ViewModels.PersonalHistoryStatement;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;

@@ -1,5 +1,4 @@
 using CustomerApp.Controller;
-using CustomerApp.DataAccess;
 using CustomerApp.Model;
 using CustomerApp.PublicClass;
 using CustomerApp.Utilitys.Extensions;

@@ -1,9 +1,5 @@
 using Acr.UserDialogs;
-using CustomerApp.Api.GenericClass;
-using CustomerApp.CustomView;
-using CustomerApp.CustomView.SelectBank;
 using CustomerApp.Model;
-using CustomerApp.Model.PublicClass;
 using CustomerApp.PublicClass;
 using CustomerApp.Utilitys;
 using CustomerApp.Utilitys.Extensions;
@@ -17,7 +13,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static CustomerApp.PublicClass.PublicClassEnum;
 using static CustomerApp.Utilitys.Extensions.PopupExtension;
 using static CustomerApp.Utilitys.Utility;
 

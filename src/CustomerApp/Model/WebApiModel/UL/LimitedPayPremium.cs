@@ -38,7 +38,7 @@ namespace CustomerApp.Model
     #endregion
 
     #region Get Model
-    public class UL_Premium_FLG
+    public partial class UL_Premium_FLG
     {
         [JsonProperty("GUID")]
         public string GUID { get; set; }
@@ -84,7 +84,7 @@ namespace CustomerApp.Model
         public long? RQ_INVESTMENT_AMT { get; set; }
     }
 
-    public class UL_Fund_Change
+    public partial class UL_Fund_Change
     {
         [JsonProperty("FUND_CODE")]
         public string FUND_CODE { get; set; }
@@ -126,7 +126,7 @@ namespace CustomerApp.Model
     #endregion
 
     #region FundFactSheet Log
-    public class FundFactSheet_LOG
+    public partial class FundFactSheet_LOG
     {
         [JsonProperty("NameId")]
         public string NameId { get; set; }

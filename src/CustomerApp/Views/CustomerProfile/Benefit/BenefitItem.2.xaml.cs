@@ -1,10 +1,7 @@
 using System;
 using Xamarin.Forms;
 
-using CustomerApp.Treatments;
-using CustomerApp.Dialog;
 using CustomerApp.Model;
-using CustomerApp.Model.SharedPref;
 using CustomerApp.Utilitys;
 
 namespace CustomerApp.Views.CustomerProfile.Benefit

@@ -5,7 +5,6 @@ using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using CustomerApp.Models;
 using CustomerApp.Model;
 using CustomerApp.Model.ElteRio;
 using CustomerApp.PublicClass;

@@ -1,11 +1,5 @@
 using CustomerApp.Model;
-using CustomerApp.Services;
-using CustomerApp.Utilitys.DataManage.LocalData;
 using CustomerApp.Utilitys.Extensions;
-using CustomerApp.ViewModels.InsrReq;
-using CustomerApp.ViewModels.InsrReq.CustomerProfile.UnitLink;
-using CustomerApp.Views.InsrReq;
-using CustomerApp.Views.InsrReq.UnitLink;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Linq;
@@ -13,8 +7,6 @@ using System.Net.Http;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static CustomerApp.CoreService.CoreService;
-using static CustomerApp.Utilitys.Manage.BfManage;
 
 namespace CustomerApp.Views.CustomerProfile.UnitLink
 {

@@ -1,19 +1,9 @@
-using CustomerApp.Constance;
-using CustomerApp.DI;
 using CustomerApp.Model;
-using CustomerApp.Model.Customer;
-using CustomerApp.Services;
 using CustomerApp.Utilitys.Extensions;
-using CustomerApp.Views.CustomerAdd.SubInfo;
-using CustomerApp.Views.CustomerProfile.Infomation.Addressrelate;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static CustomerApp.Constance.Constant;
-using static CustomerApp.Utilitys.Extensions.EntryAmountExtension;
-using static CustomerApp.Views.CustomerProfile.UnitLink.FundAllocationPageUI;
-using CustomerApp.Licenses;
 
 namespace CustomerApp.Views.CustomerProfile.UnitLink
 {

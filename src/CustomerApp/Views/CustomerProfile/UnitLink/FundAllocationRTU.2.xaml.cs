@@ -14,7 +14,6 @@ using Xamarin.Forms.Xaml;
 
 namespace CustomerApp.Views.CustomerProfile.UnitLink
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FundAllocationRTU : ContentPage
     {
         private async void Handle_Tapped(object sender, EventArgs e)

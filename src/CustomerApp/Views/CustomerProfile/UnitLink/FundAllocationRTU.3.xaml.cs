@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using CustomerApp.Command;
-using CustomerApp.Interface;
 using CustomerApp.Model;
 using CustomerApp.PublicClass;
 using CustomerApp.Utilitys;
@@ -24,7 +22,6 @@ using Xamarin.Forms.Xaml;
 
 namespace CustomerApp.Views.CustomerProfile.UnitLink
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FundAllocationRTU : ContentPage
     {
         private async void Init_FundAllocationRTU(int policyID)

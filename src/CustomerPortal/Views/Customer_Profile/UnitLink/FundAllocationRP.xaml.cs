@@ -1,21 +1,12 @@
 using CustomerApp.Controls;
-using CustomerApp.Helpers;
-using CustomerApp.Helpers.ConstantValues;
 using CustomerApp.Model;
-using CustomerApp.Services;
-using CustomerApp.Views.DepopupPage;
-using CustomerApp.Views.NoConnect;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ExtensionMethods;
-using static CustomerApp.Model.SelectingUL_Model;
-using CustomerApp.Resx;
 
 
 namespace CustomerApp.Views.CustomerProfile.UnitLink
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 
     public partial class FundAllocationRP : ContentPage
     {

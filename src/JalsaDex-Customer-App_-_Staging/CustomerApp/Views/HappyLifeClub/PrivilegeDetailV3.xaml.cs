@@ -1,14 +1,8 @@
 using CarouselIndicators.FormsPlugin.Abstractions;
 using CustomerApp.Controls;
-using CustomerApp.Enum;
 using CustomerApp.Model;
-using CustomerApp.Models.Request;
 using CustomerApp.Utilitys;
-using CustomerApp.Utilitys.Constants;
 using CustomerApp.Utilitys.Extensions;
-using CustomerApp.Utilitys.Managers;
-using CustomerApp.Utilitys.Services;
-using CustomerApp.ViewModel;
 using FFImageLoading.Forms;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Extensions;
@@ -21,7 +15,6 @@ using static CustomerApp.Utilitys.Extensions.PopupExtension;
 
 namespace CustomerApp.Views.HappyLifeClub
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PrivilegeDetailV3 : ContentPage
     {
         private async void InitData()
@@ -48,7 +41,7 @@ namespace CustomerApp.Views.HappyLifeClub
             RelativeBanner.Children.Add(pagerIndicator);
         }
 
-        private async void RefreshData()
+        private async System.Threading.Tasks.Task RefreshData()
         {
             viewModel.Pages = lstData;
             viewModel.CurrentPage = viewModel.Pages.First();

@@ -16,7 +16,6 @@ using CustomerApp.Views.CustomerProfile;
 using Plugin.Fingerprint;
 using System.Web;
 using FFImageLoading;
-using CustomerApp.Interfaces;
 using Rg.Plugins.Popup.Services;
 using Rg.Plugins.Popup.Extensions;
 

@@ -1,8 +1,5 @@
 using CustomerApp.Controls;
-using CustomerApp.Helper;
 using CustomerApp.Model;
-using CustomerApp.Resources;
-using CustomerApp.Views.CustomerProfile.Claims.ClaimDeath;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

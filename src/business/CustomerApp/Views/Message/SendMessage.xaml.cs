@@ -16,7 +16,6 @@ using CustomerApp.Model;
 using CustomerApp;
 using System.Web;
 
-using CustomerApp.Views.Document;
 using Rg.Plugins.Popup.Pages;
 using CustomerApp.Views;
 

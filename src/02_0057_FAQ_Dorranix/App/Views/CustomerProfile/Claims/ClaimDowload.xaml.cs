@@ -1,7 +1,5 @@
 using CustomerApp.PublicClass;
-using CustomerApp.PublicClass.Model.ClaimModel;
 using CustomerApp.Utilitys;
-using CustomerApp.ViewModels.CustomerProfile.Claims;
 using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Windows.Input;

@@ -27,7 +27,7 @@ namespace CustomerApp.Views.HappyLifeClub
         {
             InitializeComponent();
 
-            Page.SetUseSafeArea(On<Xamarin.Forms.PlatformConfiguration.iOS>(), true);
+            Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(On<Xamarin.Forms.PlatformConfiguration.iOS>(), true);
 
             TabMenuModel = MainControl.SetResposiveMainMenu(TabMenuModel, Navigation, "PrivilegeStatus", this, true, false, false);
 

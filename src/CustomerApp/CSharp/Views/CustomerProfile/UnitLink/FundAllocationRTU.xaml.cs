@@ -41,19 +41,19 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
         #region Fund Sheet
         private async void FundSheetTapped(object sender, EventArgs e)
         {
-            if (((Label)sender).CommandParameter.ToString() == "1") //f1
+            if (((TappedEventArgs)e).Parameter.ToString() == "1") //f1
             {
                 await Launcher.OpenAsync(new Uri(fundData_1.FACT_SHEET));
             }
-            else if (((Label)sender).CommandParameter.ToString() == "2") //f2
+            else if (((TappedEventArgs)e).Parameter.ToString() == "2") //f2
             {
                 await Launcher.OpenAsync(new Uri(fundData_2.FACT_SHEET));
             }
-            else if (((Label)sender).CommandParameter.ToString() == "3") //f3
+            else if (((TappedEventArgs)e).Parameter.ToString() == "3") //f3
             {
                 await Launcher.OpenAsync(new Uri(fundData_3.FACT_SHEET));
             }
-            switch (((Label)sender).CommandParameter.ToString())
+            switch (((TappedEventArgs)e).Parameter.ToString())
             {
                 case "1": RTU_Fund[0].FUND_SHEET_STATUS = true; break;
                 case "2": RTU_Fund[1].FUND_SHEET_STATUS = true; break;

@@ -11,6 +11,7 @@ using Newtonsoft.Json.Linq;
 using System.Json;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration;
 using static Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 

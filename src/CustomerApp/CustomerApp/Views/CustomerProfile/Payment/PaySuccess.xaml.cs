@@ -9,18 +9,8 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using static CustomerApp.PublicClass.PublicClassConvert;
-using static CustomerApp.PublicClass.publicClass;
 using static CustomerApp.PublicClass.publicClassApi;
-using static CustomerApp.PublicClass.PublicClassAPI;
-using CustomerApp.LocalData;
-using static CustomerApp.PublicClass.PublicClassSqlite;
-using static CustomerApp.PublicClass.PublicClassLocalDataMaster;
-using static CustomerApp.PublicClass.PublicClassLocalData;
-using static CustomerApp.Models.LocalData.MasterProvider;
 using static CustomerApp.Controller.MainControl;
-using static CustomerApp.PublicClass.PublicClassMotor;
-using CustomerApp.Models.LocalData;
-using static CustomerApp.PublicClass.PublicClass;
 
 namespace CustomerApp.Views.CustomerProfile.Payment
 {
@@ -45,7 +35,7 @@ namespace CustomerApp.Views.CustomerProfile.Payment
             if (Pass)
             {
                 
-                AmountPay.Text = "จำนวนเงิน " + StringToMoney(amount) + " บาท";
+                AmountPay.Text = "จำนวนเงิน " + amount.StringToMoney() + " บาท";
             }
             else
             {

@@ -11,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace CustomerApp.Views.CustomerProfile.UnitLink
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class FundAllocationATU : ContentPage
 	{
         public async void POST_UNIT_LINK_FUND_DETAIL(int policyID)

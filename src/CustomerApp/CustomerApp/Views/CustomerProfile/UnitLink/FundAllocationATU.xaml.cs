@@ -4,7 +4,6 @@ using CustomerApp.Model;
 using CustomerApp.PublicClass;
 using CustomerApp.Utilitys;
 using CustomerApp.Utilitys.Extensions;
-using CustomerApp.ViewModel;
 using Newtonsoft.Json;
 using Plugin.XamarinFormsSaveOpenPDFPackage;
 using RestSharp;
@@ -77,7 +76,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                             using (var stream = new MemoryStream(_RES.output.fileByte))
                             {
                                 ATU_Fund[int.Parse(GetItem)].FUND_SHEET_STATUS = true;
-                                await Utility.PDFPreview(_RES.output.fileName, _RES.output.contentType, stream);
+                                await Utility.PDFPreview(_RES.output.fileName, _RES.output.contentType, stream, PDFOpenContext.InApp);
                                 await PopupExtension.HideLoading();
                             }
                         }

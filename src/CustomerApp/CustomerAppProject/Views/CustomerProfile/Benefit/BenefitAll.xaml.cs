@@ -38,7 +38,7 @@ namespace CustomerApp.Views.CustomerProfile.Benefit
 					if(FlagClick)
 					{
                         FlagClick = false;
-                        await Navigation.PushAsync(new Views.Benefits());
+                        await Navigation.PushAsync(new Benefits());
 
                         EventTrackingModel myEvent = new EventTrackingModel()
                         {
@@ -215,6 +215,7 @@ namespace CustomerApp.Views.CustomerProfile.Benefit
             main.Children.Add(stackmain, 0, 0);
             Grid.SetColumnSpan(stackmain, 3);
 
+            Image imgColl;
             //Head HEADER_PROUDUCT_GROUP.
             {
                 var stk = new Grid()
@@ -267,7 +268,7 @@ namespace CustomerApp.Views.CustomerProfile.Benefit
                     new Thickness(12) : new Thickness(10),
                 }, 1, 0);
 
-                var imgColl = new Image
+                imgColl = new Image
                 {
                     Source = ImageSource.FromFile("ArrowBlue"),
                     HeightRequest = 10,

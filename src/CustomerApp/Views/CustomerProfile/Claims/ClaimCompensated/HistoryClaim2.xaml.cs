@@ -63,16 +63,16 @@ namespace CustomerApp.Views.CustomerProfile.Claims.ClaimCompensated
 			Con3.SelectedIndex = 0;
 
 			GdR1.GestureRecognizers.Add(new TapGestureRecognizer() {
-				Command = new Command(delegate { Con1.Focus(); })
+				Command = new Command(delegate () { Con1.Focus(); })
 			});
 			GdR2.GestureRecognizers.Add(new TapGestureRecognizer() {
-				Command = new Command(delegate { Con2.Focus(); })
+				Command = new Command(delegate () { Con2.Focus(); })
 			});
 			GdR3.GestureRecognizers.Add(new TapGestureRecognizer() {
-				Command = new Command(delegate { Con3.Focus(); })
+				Command = new Command(delegate () { Con3.Focus(); })
 			});
 			BtnSearchClaim.GestureRecognizers.Add(new TapGestureRecognizer() {
-				Command = new Command(delegate {
+				Command = new Command(delegate () {
 					FlagCall = true;
 					Con_SelectedIndexChanged();
 				})

@@ -13,7 +13,6 @@ using CustomerApp.PublicClass;
 using Newtonsoft.Json.Linq;
 using CustomerApp.Controller;
 using Rg.Plugins.Popup.Extensions;
-using CustomerApp.Views.Application;
 using Plugin.Fingerprint.Abstractions;
 using Plugin.Fingerprint;
 using FFImageLoading.Forms;

@@ -427,7 +427,7 @@ namespace CustomerApp.Views.LogIn
 
                                         ForceLogOut.ForceLogOutFunc();
 
-                                        FirebasePushNotification.SubScribeDRAVOLIOTopic();
+                                        FirebasePushNotification.SubScribeMASTopic();
 
                                         MainControl.ChangeBadge();
 
@@ -566,7 +566,7 @@ namespace CustomerApp.Views.LogIn
 
                                     ForceLogOut.ForceLogOutFunc();
 
-                                    FirebasePushNotification.SubScribeDRAVOLIOTopic();
+                                    FirebasePushNotification.SubScribeMASTopic();
 
                                     MainControl.ChangeBadge();
 
@@ -674,7 +674,7 @@ namespace CustomerApp.Views.LogIn
 
                             ForceLogOut.ForceLogOutFunc();
 
-                            FirebasePushNotification.SubScribeDRAVOLIOTopic();
+                            FirebasePushNotification.SubScribeMASTopic();
 
                             MainControl.ChangeBadge();
 

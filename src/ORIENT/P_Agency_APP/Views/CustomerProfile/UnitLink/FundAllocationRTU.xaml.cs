@@ -1,14 +1,11 @@
 using System.Collections.Generic;
 using Acr.UserDialogs;
-using CustomerApp.Control_Class;
 using CustomerApp.Model;
-using CustomerApp.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace CustomerApp.Views.CustomerProfile.UnitLink
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FundAllocationRTU : ContentPage
     {
         #region PARAMETERS

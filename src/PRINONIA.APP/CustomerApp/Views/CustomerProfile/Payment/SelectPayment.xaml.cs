@@ -98,7 +98,7 @@ namespace CustomerApp.Views.CustomerProfile.Payment
                 })
             });
         }
-        public SelectPayment(object data , object paymentData, int id, int payType, string planname,UL_Premium_FLG uL)
+        public SelectPayment(object data , object paymentData, int id, int payType, string planname,UL_Premium_FLG uL = null)
         {
             InitializeComponent();
 

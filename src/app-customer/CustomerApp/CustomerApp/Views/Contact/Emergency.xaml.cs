@@ -123,7 +123,7 @@ namespace CustomerApp.Views.Contact
         {
             base.OnDisappearing();
             if (Navigation.NavigationStack.Count > 0)
-                await AnimationFunction.AnimationClose(Navigation.NavigationStack[Navigation.NavigationStack.Count - 1], this);
+                await AnimationFunction.AnimationClose(Navigation.NavigationStack[Navigation.NavigationStack.Count - 1], this, false);
         }
         async void BtCall_Clicked(object sender, EventArgs e)
         {

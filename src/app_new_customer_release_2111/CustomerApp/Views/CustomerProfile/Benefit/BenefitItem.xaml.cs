@@ -1,9 +1,6 @@
 using System;
 using CustomerApp.Controls;
-using CustomerApp.GlobalVar.FaChat;
 using CustomerApp.Model.ElteRio;
-using CustomerApp.Service;
-using CustomerApp.Service.ReqReponse;
 using CustomerApp.Utilitys;
 using FFImageLoading;
 using FFImageLoading.Work;

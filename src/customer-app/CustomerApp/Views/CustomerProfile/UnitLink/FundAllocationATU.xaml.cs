@@ -1,17 +1,10 @@
-using CustomerApp.APIAccess;
 using CustomerApp.Controls;
-using CustomerApp.ExternalLink;
 using CustomerApp.Model;
-using CustomerApp.Models;
-using CustomerApp.Services;
-using CustomerApp.Services.SQLite;
-using System.Web.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace CustomerApp.Views.CustomerProfile.UnitLink
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FundAllocationATU : ContentPage
     {
         private static bool FlagClick = true;

@@ -1,7 +1,5 @@
 using CustomerApp.Model;
 using CustomerApp.Utilitys.Extensions;
-using CustomerApp.View.AppMenu;
-using CustomerApp.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;

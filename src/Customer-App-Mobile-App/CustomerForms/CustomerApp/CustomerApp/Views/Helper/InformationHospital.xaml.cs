@@ -1,5 +1,4 @@
 using CustomerApp.PublicClass;
-using CustomerApp.Views.Menus;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using System;

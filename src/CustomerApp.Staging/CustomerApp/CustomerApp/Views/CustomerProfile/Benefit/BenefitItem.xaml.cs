@@ -1,6 +1,5 @@
 using CustomerApp.Controls;
 using CustomerApp.Model.ElteRio;
-using CustomerApp.Services;
 using CustomerApp.Utilitys;
 using System;
 using Xamarin.Forms;

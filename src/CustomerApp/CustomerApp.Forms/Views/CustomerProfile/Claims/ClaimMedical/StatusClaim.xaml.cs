@@ -4,11 +4,7 @@ using Newtonsoft.Json;
 using Acr.UserDialogs;
 using Rg.Plugins.Popup.Extensions;
 using CustomerApp.Model;
-using CustomerApp.Connection;
-using CustomerApp.Config;
-using CustomerApp.Util;
 
-using Utils = CustomerApp.Util;
 
 namespace CustomerApp.Views.CustomerProfile.Claims.ClaimMedical
 {

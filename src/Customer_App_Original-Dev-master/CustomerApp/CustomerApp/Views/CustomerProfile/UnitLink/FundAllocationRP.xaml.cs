@@ -1,6 +1,4 @@
-using CustomerApp.Utils;
 using CustomerApp.Utilitys;
-using CustomerApp.Utilitys.Static;
 using Plugin.Settings;
 using System;
 using System.Linq;

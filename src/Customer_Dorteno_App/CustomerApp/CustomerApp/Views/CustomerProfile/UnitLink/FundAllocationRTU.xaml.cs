@@ -1,8 +1,3 @@
-using CustomerApp.Connection;
-using CustomerApp.Connection.ConnectionModel;
-using CustomerApp.Connection.ConnectionModel.KYCRequest;
-using CustomerApp.Connection.ConnectionModel.UnitLink;
-using CustomerApp.Connection.ServiceModel;
 using CustomerApp.Model;
 using CustomerApp.Utilitys;
 using CustomerApp.Utilitys.Extensions;

@@ -2,11 +2,7 @@ using CustomerApp;
 using CustomerApp.Controller;
 using CustomerApp.Controls;
 using CustomerApp.Model;
-using CustomerApp.Models;
 using CustomerApp.PublicClass;
-using CustomerApp.ViewModels;
-using CustomerApp.Views.AllPopup.AlertPopup;
-using CustomerApp.Views.AllPopup.WaitLoadingPopup;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -18,7 +14,6 @@ using Plugin.Permissions.Abstractions;
 
 namespace CustomerApp.Views.CustomerProfile.Claims.ClaimMedical
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DetailPerClaim : ContentPage
     {
         DetailClaimModel _Data;
@@ -87,7 +82,7 @@ namespace CustomerApp.Views.CustomerProfile.Claims.ClaimMedical
             }
             else
             {
-                RefreshData();
+                fetchData();
             }
         }
 

@@ -1,7 +1,6 @@
 using CustomerApp.Controller;
 using CustomerApp.Model;
 using CustomerApp.PublicClass;
-using CustomerApp.VarbList;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;

@@ -5,11 +5,8 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using CustomerApp.PublicClass;
-using CustomerApp.Utils;
-using CustomerApp.Model.Request;
 using Plugin.Settings;
 using Plugin.Settings.Abstractions;
-using CustomerApp.PublicClass.Animation;
 using System.Json;
 using Rg.Plugins.Popup.Extensions;
 using CustomerApp.PublicClass;
@@ -18,7 +15,6 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using CustomerApp.Controller;
 using CustomerApp.Utilitys;
-using static CustomerApp.PublicClass.Animation.AniPopup;
 
 namespace CustomerApp.Views.CustomerProfile.Claims.ClaimMedical
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
+using iOSSpecific = Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 using RestSharp;
 using Newtonsoft.Json;
