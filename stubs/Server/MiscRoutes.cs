@@ -33,7 +33,7 @@ namespace CustomerApp.Server
             });
 
             H("Master/GetFundType", b => J(new { status = true, textError = (string)null, output = new { fundtype_ORDER_BUY_SELL = new[] { "ATU", "RTU", "STP", "SWO" }.Select(t => new { FUND_TYPE = t, VALUE = t == "STP" ? "N" : "Y" }) } }));
-            H("Master/GetFUNDListWeb", b => J(new { status = true, textError = (string)null, output = Arr(Db["funds"]).Select((f, i) => new { FUND_CODE = S(f, "FUND_CODE"), FUND_TITLE = S(f, "FUND_TITLE"), FUND_SHO_DESC = S(f, "FUND_DISPLAY_V1"),
+            H("Master/GetFUNDListWeb", b => J(new { status = true, textError = (string)null, output = Arr(Db["funds"]).Select((f, i) => new { FUND_CODE = S(f, "FUND_CODE"), FUND_TITLE = S(f, "FUND_TITLE"), FUND_TITLE_FACT = Path.GetFileNameWithoutExtension(S(f, "FACT_SHEET")), FUND_SHO_DESC = S(f, "FUND_DISPLAY_V1"),
                 FUND_TYPE = S(f, "FUND_TYPE"), FUND_CATE_CODE = S(f, "FUND_CATE_CODE"), FUND_CATE_DESC = S(f, "FUND_CATE_DESC"), FUND_ORDER = i + 1, FUND_PERCENT = "0", FUND_PERCENTVALUE = "0", FUND_PRC_STAT = "A",
                 FUND_SHEET_STATUS = (int)f["FUND_RISK_LEVEL"] >= 6 ? 1 : 0, INV_TYPE = "I", NVDR_FUNDTYPE = "N", POLICY_ID = V(b, "POLICY_ID") }) }));
             Func<JsonNode, IResult> funds = b => Hs(Arr(Db["funds"]).Select(f => new { FUND_CODE = S(f, "FUND_CODE"), FUND_TITLE = S(f, "FUND_TITLE"), FUND_DISPLAY = S(f, "FUND_DISPLAY_V1"), FUND_TYPE = S(f, "FUND_TYPE"),
@@ -43,8 +43,8 @@ namespace CustomerApp.Server
             H("FundFactSheetFile", b =>
             {
                 var codes = Strs(b).Where(s => Arr(Db["funds"]).Any(f => S(f, "FUND_CODE") == s)).ToList();
-                return codes.Count == 0 ? HsErr("ไม่พบกองทุน") : J(new { status = true, textError = (string)null, output = new { FileName = "FundFactSheet.pdf", ContentType = "application/pdf",
-                    FileData = Pdf(new[] { "Fund fact sheet" }.Concat(codes.Select(c => $"{c}: NAV {FundInfo(c)["NAV"]}, risk level {FundInfo(c)["FUND_RISK_LEVEL"]}")).ToArray()) } });
+                return codes.Count == 0 ? HsErr("ไม่พบกองทุน") : J(new { status = true, textError = (string)null, output = new { fileName = "FundFactSheet.pdf", contentType = "application/pdf",
+                    fileByte = Pdf(new[] { "Fund fact sheet" }.Concat(codes.Select(c => $"{c}: NAV {FundInfo(c)["NAV"]}, risk level {FundInfo(c)["FUND_RISK_LEVEL"]}")).ToArray()) } });
             });
             Func<JsonNode, IResult> factLog = b => { List(Db, "factSheetReads").Add(b?.DeepClone()); return J(new { status = true, textError = (string)null, output = b }); };
             H("Validate/FundFactSheetFile", factLog);

@@ -62,7 +62,7 @@ namespace CustomerApp.Server
         {
             var pols = Arr(c["policies"]).Where(which).ToList();
             object Group(string g) { var l = pols.SelectMany(p => Arr(p["COVERAGES"]).Where(x => S(x, "COV_GROUP") == g).Select(x => (p, x))).ToList();
-                return l.Count == 0 ? null : new { GROUP_NAME = S(l[0].x, "GROUP_NAME"), COV_GROUP = g, SUM_BENEFIT = l.Sum(y => (decimal)y.x["BENEFIT"]), SUM_BENEFIT_DISPLAY = Money(l.Sum(y => (decimal)y.x["BENEFIT"])) + " บาท",
+                return new { GROUP_NAME = S(Db["coverageGroups"], g), COV_GROUP = g, SUM_BENEFIT = l.Sum(y => (decimal)y.x["BENEFIT"]), SUM_BENEFIT_DISPLAY = Money(l.Sum(y => (decimal)y.x["BENEFIT"])) + " บาท",
                     POLICY_LIST = l.Select((y, i) => new { TITLE = S(y.p, "TITLE"), POLICY_NO = S(y.p, "POLICY"), POLICY_ID = (long)y.p["POLICY_ID"], BENEFIT = (decimal)y.x["BENEFIT"], BENEFIT_DISPLAY = Money(y.x["BENEFIT"]) + " บาท", SEQ = i + 1 }) }; }
             return new { POLICY = pols.Count == 1 ? S(pols[0], "POLICY") : null, TITLE = pols.Count == 1 ? S(pols[0], "TITLE") : null, LIFE_GROUP = Group("LIFE_GROUP"), PENSION_GROUP = Group("PENSION_GROUP"), CI_GROUP = Group("CI_GROUP"),
                 TPD_GROUP = Group("TPD_GROUP"), IPD_GROUP = Group("IPD_GROUP"), DAILY_HOSPITAL_CASH_GROUP = Group("DAILY_HOSPITAL_CASH_GROUP") };
@@ -113,8 +113,16 @@ namespace CustomerApp.Server
                 var p = PolAny(b);
                 return Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" }, DATA_POL_BENEFIT_BY_POLICY_ID = Arr(p["BENEFITS"]).Select(x => new { BENEFIT_GROUP = S(x, "GROUP"), BENEFIT_NAME = S(x, "TITLE"), BENEFIT_DETAIL = S(x, "DETAIL"), BENEFIT_AMOUNT = (decimal)x["AMOUNT"] }) });
             });
-            H("GetDataRiderBenefitByNameId", b => Hs(Arr(Cust(b)["policies"]).SelectMany(p => Arr(p["COVERAGES"]).Select(x => (p, x))).GroupBy(y => S(y.x, "COV_GROUP"))
-                .Select(g => new { GROUP_CODE = g.Key, GROUP_NAME = S(g.First().x, "GROUP_NAME"), SUM_BENEFIT = g.Sum(y => (decimal)y.x["BENEFIT"]), POLICY_LIST = g.Select(y => new { POLICY_ID = (long)y.p["POLICY_ID"], POLICY = S(y.p, "POLICY"), TITLE = S(y.p, "TITLE"), BENEFIT = (decimal)y.x["BENEFIT"] }) })));
+            H("GetDataRiderBenefitByNameId", b =>
+            {
+                var health = new[] { "IPD_GROUP", "DAILY_HOSPITAL_CASH_GROUP", "CI_GROUP", "TPD_GROUP" };
+                var l = Arr(Cust(b)["policies"]).SelectMany(p => Arr(p["COVERAGES"]).Where(x => health.Contains(S(x, "COV_GROUP"))).Select(x => (p, x))).ToList();
+                object Row(string g, decimal sum, string desc) => new { GROUP_BENEFIT = g, SUMM_BENEFIT = sum.ToString(), DESC_GROUP_BENEFIT = desc, STR_SUMM_BENEFIT = Money(sum) + " บาท" };
+                return Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" },
+                    DATA_RIDER_BENEFIT_HEALTH_GROUPING_Coll = l.GroupBy(y => S(y.x, "COV_GROUP")).Select(g => new { GROUP_BENEFIT = g.Select(y => Row(g.Key, (decimal)y.x["BENEFIT"], $"{S(y.p, "TITLE")} ({S(y.p, "POLICY")})"))
+                        .Prepend(Row(g.Key, g.Sum(y => (decimal)y.x["BENEFIT"]), S(Db["coverageGroups"], g.Key))) }),
+                    DATA_RIDER_BENEFIT_ARRAY = l.Select(y => y.p).Distinct().Select(p => new { PLAN_TITLE = S(p, "TITLE"), STR_SUMM_DTL = Money(p["SUMM"]) + " บาท" }) });
+            });
 
             Func<JsonNode, IResult> payList = b =>
             {

@@ -5,9 +5,7 @@ using System.Threading.Tasks;
 using Plugin.Connectivity;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Extensions;
-#if !FORMS_BASE_ONLY
 using CustomerApp.Views;
-#endif
 using Acr.UserDialogs;
 using System.Net;
 using System.Net.Http;
@@ -385,7 +383,6 @@ namespace CustomerApp.PublicClass
                 return false;
         }
 
-#if !FORMS_BASE_ONLY
         public static async void DispalyPopUpInternet(ContentPage page, INavigation Navigation)
         {
             PopUpInternetPage pa = new PopUpInternetPage();
@@ -395,7 +392,6 @@ namespace CustomerApp.PublicClass
 
             await Navigation.PushPopupAsync(pa);
         }
-#endif
 
         public static string EncryptQueryString(string strQueryString)
         {
