@@ -43,6 +43,7 @@ namespace CustomerApp.Stubs
 
         public FormsAdapter()
         {
+            _ = WebRequests.None;
             Phone.Asked += Asked;
             MainLoop.UnhandledException += Crashed;
             DeviceHooks.OpenUri = uri => Phone.Do("open: " + uri);
@@ -65,7 +66,7 @@ namespace CustomerApp.Stubs
             return task.GetAwaiter().GetResult();
         }
 
-        public bool IsIdle => MainLoop.WaitIdle(TimeSpan.FromMilliseconds(1));
+        public bool IsIdle => WebRequests.None && MainLoop.WaitIdle(TimeSpan.FromMilliseconds(1));
 
         public IList<Node> Layers()
         {

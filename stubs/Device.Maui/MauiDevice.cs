@@ -47,23 +47,14 @@ namespace CustomerApp.Stubs
 
     internal sealed class MauiAdapter : IDeviceAdapter
     {
-        static int _requests;
         int _busy;
         readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> _views = new();
         public MauiAppCompatActivity Activity;
         public event Action<string> Said;
 
-        /// <summary>Counts the app's web requests in flight, so that the screen is printed once their answers are in.</summary>
-        static MauiAdapter() => ActivitySource.AddActivityListener(new ActivityListener
-        {
-            ShouldListenTo = s => s.Name == "System.Net.Http",
-            Sample = (ref ActivityCreationOptions<ActivityContext> _) => ActivitySamplingResult.PropagationData,
-            ActivityStarted = _ => Interlocked.Increment(ref _requests),
-            ActivityStopped = _ => Interlocked.Decrement(ref _requests),
-        });
-
         public MauiAdapter()
         {
+            _ = WebRequests.None;
             PhoneLog.Requested += Asked;
             Dispatcher.UnhandledException += Crashed;
         }
@@ -97,7 +88,7 @@ namespace CustomerApp.Stubs
         }
 
         /// <summary>Idle: no web request in flight, no more background work queued or running than before the last command, the main thread idle.</summary>
-        public bool IsIdle => Volatile.Read(ref _requests) == 0 && ThreadPool.PendingWorkItemCount == 0 && Busy() <= _busy && Dispatcher.Main.WaitIdle(TimeSpan.FromMilliseconds(1));
+        public bool IsIdle => WebRequests.None && ThreadPool.PendingWorkItemCount == 0 && Busy() <= _busy && Dispatcher.Main.WaitIdle(TimeSpan.FromMilliseconds(1));
 
         public IList<Node> Layers()
         {

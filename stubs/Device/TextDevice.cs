@@ -1,6 +1,7 @@
 // Stand-in for a phone's screen and touch: prints the screen on top and runs typed commands, through an adapter for each UI framework.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -51,6 +52,22 @@ namespace CustomerApp.Stubs
     public class DeviceException : Exception
     {
         public DeviceException(string message) : base(message) { }
+    }
+
+    /// <summary>Counts the app's web requests in flight, so that the screen is printed once their answers are in.</summary>
+    public static class WebRequests
+    {
+        static int _count;
+
+        static WebRequests() => ActivitySource.AddActivityListener(new ActivityListener
+        {
+            ShouldListenTo = s => s.Name == "System.Net.Http",
+            Sample = (ref ActivityCreationOptions<ActivityContext> _) => ActivitySamplingResult.PropagationData,
+            ActivityStarted = _ => Interlocked.Increment(ref _count),
+            ActivityStopped = _ => Interlocked.Decrement(ref _count),
+        });
+
+        public static bool None => Volatile.Read(ref _count) == 0;
     }
 
     public sealed class TextDevice : IDisposable
