@@ -13,22 +13,22 @@ namespace CustomerApp.PublicClass
             return decimal.TryParse((text ?? "").Replace(",", "").Trim(), NumberStyles.Number, En, out value);
         }
 
-        public static string TextCommaInt(this string text)
+        public static string TextCommaInt(string text)
         {
             return TryNumber(text, out var value) ? value.ToString("#,##0", En) : "";
         }
 
-        public static long ChangeToNumeric(this string text)
+        public static long ChangeToNumeric(string text)
         {
             return TryNumber(text, out var value) ? (long)value : 0;
         }
 
-        public static string StringToMoney(this string text)
+        public static string StringToMoney(string text)
         {
             return TryNumber(text, out var value) ? value.ToString("#,##0.##", En) : text;
         }
 
-        public static string StringToMoneyMinDotTwo(this string text)
+        public static string StringToMoneyMinDotTwo(string text)
         {
             return TryNumber(text, out var value) ? value.ToString("#,##0.00", En) : text;
         }
@@ -52,5 +52,14 @@ namespace CustomerApp.PublicClass
         {
             return date.HasValue ? ConvertDateNumThaiYear(date) + date.Value.ToString(" HH:mm", En) : "-";
         }
+    }
+
+    // The same conversions called as extensions on the text (`amount.StringToMoney()`), where PublicClassConvert is called by name.
+    public static class PublicClassConvertExtension
+    {
+        public static string TextCommaInt(this string text) => PublicClassConvert.TextCommaInt(text);
+        public static long ChangeToNumeric(this string text) => PublicClassConvert.ChangeToNumeric(text);
+        public static string StringToMoney(this string text) => PublicClassConvert.StringToMoney(text);
+        public static string StringToMoneyMinDotTwo(this string text) => PublicClassConvert.StringToMoneyMinDotTwo(text);
     }
 }

@@ -15,7 +15,7 @@ namespace CustomerApp.Views.InsurancePlan {
 			InitializeComponent ();
 			Premium = new PREMIUM_VALUE_MODEL ();
 			this.Premium = premium;
-			entrySaveMoney.Text = $"{PublicClass.PublicClassConvert.TextCommaInt (Premium.PremiumSave.ToString ())} บาท";
+			entrySaveMoney.Text = $"{TextCommaInt (Premium.PremiumSave.ToString ())} บาท";
 
 			entrySaveMoney.Focused += EntrySaveMoney_Focused;
 			entrySaveMoney.Unfocused += EntrySaveMoney_Unfocused;
@@ -35,7 +35,7 @@ namespace CustomerApp.Views.InsurancePlan {
 				Command = new Command (async () => {
 					if (FlagClick) {
 						FlagClick = false;
-						Premium.PremiumSave = PublicClass.PublicClassConvert.ChangeToNumeric (entrySaveMoney.Text.Replace (" บาท", ""));
+						Premium.PremiumSave = ChangeToNumeric (entrySaveMoney.Text.Replace (" บาท", ""));
 						await Navigation.PopAllPopupAsync ();
 						FlagClick = true;
 					}
@@ -61,7 +61,7 @@ namespace CustomerApp.Views.InsurancePlan {
 		private void EntrySaveMoney_TextChanged (object sender, TextChangedEventArgs e) {
 			Entry entrySaveMoney = (Entry) sender;
 			if (!entrySaveMoney.Text.Contains ("บาท")) {
-				entrySaveMoney.Text = PublicClass.PublicClassConvert.TextCommaInt (e.NewTextValue.Count () > 11 ? "999,999,999" : e.NewTextValue);
+				entrySaveMoney.Text = TextCommaInt (e.NewTextValue.Count () > 11 ? "999,999,999" : e.NewTextValue);
 			}
 		}
 	}

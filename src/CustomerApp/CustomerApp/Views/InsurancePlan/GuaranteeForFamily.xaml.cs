@@ -188,7 +188,7 @@ namespace CustomerApp.Views.InsurancePlan
             Entry txt = (Entry)sender;
             if (!txt.Text.Contains("บาท"))
             {
-                txt.Text = PublicClass.PublicClassConvert.TextCommaInt(e.NewTextValue.Count() > 11 ? "999,999,999" : e.NewTextValue);
+                txt.Text = TextCommaInt(e.NewTextValue.Count() > 11 ? "999,999,999" : e.NewTextValue);
             }
         }
         private void EntryAge_TextChanged(object sender, TextChangedEventArgs e)
@@ -196,7 +196,7 @@ namespace CustomerApp.Views.InsurancePlan
             Entry txt = (Entry)sender;
             if (!txt.Text.Contains("ปี"))
             {
-                txt.Text = PublicClass.PublicClassConvert.TextCommaInt(e.NewTextValue);
+                txt.Text = TextCommaInt(e.NewTextValue);
             }
         }
 

@@ -35,7 +35,7 @@ namespace CustomerApp.Views.CustomerProfile.Payment
             if (Pass)
             {
                 
-                AmountPay.Text = "จำนวนเงิน " + amount.StringToMoney() + " บาท";
+                AmountPay.Text = "จำนวนเงิน " + StringToMoney(amount) + " บาท";
             }
             else
             {
