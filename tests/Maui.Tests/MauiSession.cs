@@ -1,0 +1,58 @@
+// Test helper: a fresh server stand-in on one loopback port for the run, and the MAUI app started through MainApplication and MainActivity on the device, past the first run's terms.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Android.Runtime;
+using CustomerApp.Stubs;
+using Microsoft.AspNetCore.Builder;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Maui.Tests;
+
+public sealed class MauiSession : IDisposable
+{
+    public static readonly string Url = "http://127.0.0.1:" + FreePort();
+    public readonly WebApplication Server = CustomerApp.Server.Server.Build(new string[0]);
+    public readonly TextDevice Device;
+
+    public MauiSession(bool acceptTerms = true)
+    {
+        Server.Urls.Add(Url);
+        Server.StartAsync().GetAwaiter().GetResult();
+        Environment.SetEnvironmentVariable("CUSTOMERAPP_SERVER", Url);
+        Environment.SetEnvironmentVariable("CUSTOMERAPP_DATA", Directory.CreateTempSubdirectory().FullName);
+        Device = MauiDevice.Start(() => new CustomerApp.MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer), () => new CustomerApp.MainActivity());
+        Run("show");
+        if (acceptTerms) Run("tap I accept the terms", "tap Continue");
+    }
+
+    /// <summary>Runs the commands in turn and returns what the last one printed.</summary>
+    public string Run(params string[] commands)
+    {
+        var screen = "";
+        foreach (var command in commands) screen = Device.Run(command);
+        return screen;
+    }
+
+    /// <summary>Logs in from the Log in tab, as the keyboard's Done does after the password; returns the screen reached.</summary>
+    public string LogIn(string user = "alex@example.com", string password = "Drive#2024") =>
+        Run("tap Log in", "tap Get started", "type UsernameEntry " + user, "type PasswordEntry " + password);
+
+    static int FreePort()
+    {
+        var l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        var port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
+    }
+
+    public void Dispose()
+    {
+        Device.Dispose();
+        Server.StopAsync().GetAwaiter().GetResult();
+    }
+}
