@@ -206,6 +206,8 @@ namespace CustomerApp.Stubs
 
         public void Notify(IDictionary<string, string> data) => CrossFirebasePushNotification.Current.Open(data.ToDictionary(p => p.Key, p => (object)p.Value));
 
+        public void Open(string url) => Application.Current.SendOnAppLinkRequestReceived(new Uri(url));
+
         public void Set(string key, string value)
         {
             lock (Phone.Answers) Phone.Answers[key] = value;

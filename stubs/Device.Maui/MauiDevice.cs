@@ -300,6 +300,8 @@ namespace CustomerApp.Stubs
         public void Notify(IDictionary<string, string> data)
             => Activity.PerformNewIntent(new Intent().PutExtra("NotificationPayload", JsonSerializer.Serialize(new { CustomData = data })));
 
+        public void Open(string url) => Activity.PerformNewIntent(new Intent(Intent.ActionView) { DataString = url });
+
         public void Set(string key, string value)
         {
             lock (PhoneLog.Answers) PhoneLog.Answers[key] = value;

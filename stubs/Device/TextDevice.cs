@@ -46,6 +46,7 @@ namespace CustomerApp.Stubs
         bool Answer(string button);
         bool Back();
         void Notify(IDictionary<string, string> data);
+        void Open(string url);
         void Set(string key, string value);
     }
 
@@ -144,6 +145,7 @@ namespace CustomerApp.Stubs
                     var data = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split(new[] { '=' }, 2)).ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : "");
                     adapter.Invoke(() => { adapter.Notify(data); return 0; });
                     return;
+                case "open": adapter.Invoke(() => { adapter.Open(rest); return 0; }); return;
                 case "answer":
                     if (!adapter.Invoke(() => adapter.Answer(rest))) throw new DeviceException("no open alert has a button \"" + rest + "\"");
                     return;
@@ -164,7 +166,7 @@ namespace CustomerApp.Stubs
                     return;
                 default:
                     throw new DeviceException("unknown command \"" + verb + "\"; commands: tap NAME|TEXT, type NAME TEXT, pick NAME INDEX, select LIST INDEX, "
-                        + "answer BUTTON, back, browse URL, notify KEY=VALUE..., set KEY VALUE, wait [SECONDS], show, quit");
+                        + "answer BUTTON, back, browse URL, notify KEY=VALUE..., open URL, set KEY VALUE, wait [SECONDS], show, quit");
             }
         }
 
