@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using PanCardView;
@@ -102,7 +103,7 @@ namespace CustomerApp.Stubs
             switch (e)
             {
                 case Page p: n.Text = Blank(p.Title); break;
-                case Label l: n.Text = Blank(l.Text ?? l.FormattedText?.ToString()); break;
+                case Label l: n.Text = l.TextColor == Color.Transparent ? null : Blank(l.Text ?? l.FormattedText?.ToString()); break;
                 case Xamarin.Forms.Button b: n.Text = Blank(b.Text); break;
                 case InputView i:
                     n.Role = Role.Input;
@@ -117,9 +118,13 @@ namespace CustomerApp.Stubs
                 case Switch s: n.Text = s.IsToggled ? "on" : "off"; break;
                 case ProgressBar pb: n.Text = pb.Progress.ToString("P0"); break;
                 case ActivityIndicator a: n.Text = a.IsRunning ? "running" : null; break;
-                case WebView wv: n.Role = Role.Web; n.Text = wv.CurrentUrl ?? "about:blank"; break;
+                case WebView wv:
+                    n.Role = Role.Web;
+                    n.Text = wv.CurrentUrl ?? "about:blank";
+                    if (n.Text == "about:blank" && wv.Source is HtmlWebViewSource h) n.Hint = Blank(Regex.Replace(Regex.Replace(h.Html ?? "", "<(style|script)[^>]*>.*?</\\1>|<[^>]+>", " ", RegexOptions.Singleline), @"\s+", " ").Trim());
+                    break;
                 case ZXingBarcodeImageView z: n.Text = z.BarcodeValue; break;
-                case Image img: if (n.Name != null || n.Tappable) n.Text = img.Source?.ToString(); break;
+                case Image img: if (n.Name != null || n.Tappable || e.Parent is View pv && pv.GestureRecognizers.Count > 0) n.Text = img.Source?.ToString(); break;
                 case Pin pin: n.Text = pin.Label; break;
                 case CardsView cv: n.Role = Role.List; n.Hint = "card " + (cv.SelectedIndex + 1) + " of " + Items(cv.ItemsSource).Count; break;
                 case ListView _:

@@ -90,7 +90,8 @@ namespace CustomerApp.Server
                 var c = Cust(b);
                 return Hs(new { INFORMATION = new { NAME_ID = S(c, "NAME_ID"), TITLE = S(c, "TITLE"), NAME = S(c, "NAME"), SURNAME = S(c, "SURNAME"), CUSTOMER_NAME = FullName(c),
                     ID_CARD = S(c, "NATIONAL_ID"), SEX = S(c, "SEX"), BIRTH_DT = S(c, "BIRTH_DT"), BIRTH_DT_STR = ThaiDate(S(c, "BIRTH_DT")), MOBILE = S(c, "MOBILE"), MAIN_MOBILE = S(c, "MOBILE"),
-                    EMAIL = S(c, "EMAIL"), ADDRESS = S(c, "ADDRESS"), LINE_ID = S(c, "LINE_ID"), OCCUPATION = S(c, "OCCUPATION"), ACTIVITY = S(c, "ACTIVITY") } });
+                    EMAIL = S(c, "EMAIL"), ADDRESS = S(c, "ADDRESS"), LINE_ID = S(c, "LINE_ID"), FACEBOOK = S(c, "FACEBOOK"), OCCUPATION = S(c, "OCCUPATION"), ACTIVITY = S(c, "ACTIVITY") },
+                    ACTIVITY = Arr(Db["interests"]).Select(i => new { LOOKUP_CODE = S(i, "LOOKUP_CODE"), DESCRIPTION = S(i, "DESCRIPTION"), FLAG = (S(c, "ACTIVITY") ?? "").Split(',').Contains(S(i, "DESCRIPTION")) ? "Y" : "N" }) });
             });
             H("OTPSendSMS", b =>
             {

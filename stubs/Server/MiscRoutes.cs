@@ -29,7 +29,7 @@ namespace CustomerApp.Server
                 var c = FindCust(b);
                 if (c == null) return Hs(new { StatusUser = "NF" });
                 c["DELETION_TICKET"] = Guid.NewGuid().ToString("N");
-                return Hs(new { StatusUser = "FD", Ticket = S(c, "DELETION_TICKET"), Url = "https://mba.example/AccountDeletion?ticket=" + S(c, "DELETION_TICKET"), ErrorMessage = (string)null });
+                return Hs(new { StatusUser = "FD", AccessToken = S(c, "DELETION_TICKET"), Url = "https://mba.example/AccountDeletion?ticket=" + S(c, "DELETION_TICKET"), ErrorMessage = (string)null });
             });
 
             H("Master/GetFundType", b => J(new { status = true, textError = (string)null, output = new { fundtype_ORDER_BUY_SELL = new[] { "ATU", "RTU", "STP", "SWO" }.Select(t => new { FUND_TYPE = t, VALUE = t == "STP" ? "N" : "Y" }) } }));

@@ -34,11 +34,12 @@ public sealed class FormsSession : IDisposable
         return screen;
     }
 
-    /// <summary>Taps a tile or tab that needs a log-in and logs in through the popup and the PIN, past the privacy notice and the consent page where they show; returns the screen reached.</summary>
+    /// <summary>Taps a tile or tab that needs a log-in and logs in through the popup and the PIN (setting it first for a customer who has none), past the privacy notice and the consent page where they show; returns the screen reached.</summary>
     public string LogIn(string tile, string user = "somchai", string password = "Happy@2024", string pin = "123456")
     {
         Run("tap " + tile, "type EnUser " + user, "type EnPass " + password, "tap CheckRole", "tap GdLogInClick");
         var screen = Run(pin.Select(d => "tap x" + d).ToArray());
+        if (screen.Contains("popup: PopupLoginSettingPin")) screen = Run(new[] { "tap NextToLoginPin", "answer OK" }.Concat(pin.Select(d => "tap x" + d)).ToArray());
         if (screen.Contains("page: PopupTC")) screen = Run("tap ปิด");
         if (screen.Contains("page: ConsentLaunchPage")) screen = Run("tap consentList[0]/ยินยอม", "tap consentList[1]/ยินยอม", "tap submitBtn");
         return screen;

@@ -293,7 +293,7 @@ namespace CustomerApp.Views
 
         private async void RefreshData()
         {
-
+            loadAccountHome();
         }
 
         private async void Terms_Tapped(object sender, EventArgs e)
