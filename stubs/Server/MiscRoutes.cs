@@ -60,8 +60,9 @@ namespace CustomerApp.Server
 
             H("GetDataContractDetail", b =>
             {
-                var p = PolAny(b);
-                return Hs(Arr(p["BENEFITS"]).Select((x, i) => new { TITLE = S(x, "TITLE"), ASSU_SUMM = (decimal)x["AMOUNT"], MESSAGE_SUMM = S(x, "DETAIL"), PRINT_SEQ = i + 1 }));
+                var r = Customers.SelectMany(c => Arr(c["policies"])).SelectMany(p => Arr(p["RIDERS"])).FirstOrDefault(x => S(x, "RDPLAN_ID") == V(b, "p")) ?? throw new ApiError("ไม่พบข้อมูลสัญญาเพิ่มเติม");
+                var summ = decimal.Parse(V(b, "p2"));
+                return Hs(new { DATA_CONTRACT_DETAIL = Arr(r["CONTRACT"]).Select((x, i) => new { TITLE = S(x, "TITLE"), ASSU_SUMM = summ * (decimal)x["RATE"] / 100, MESSAGE_SUMM = Money(summ * (decimal)x["RATE"] / 100) + " บาท", PRINT_SEQ = i + 1 }) });
             });
             H("HealthOtherCoverage/GetDocument", b => Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" },
                 DATA_FILE = new { FileName = $"{V(b, "document_code")}.pdf", FileData = Pdf("Health coverage document", "Document " + V(b, "document_code"), "Image " + V(b, "img_id")) } }));

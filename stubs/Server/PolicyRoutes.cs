@@ -17,7 +17,7 @@ namespace CustomerApp.Server
         JsonObject Owner(JsonObject p) => Customers.First(c => Arr(c["policies"]).Contains(p));
         static bool Due(JsonObject p) => p["DUE"].AsObject().Any(x => (decimal)x.Value != 0);
         static bool CanLoan(JsonObject p) => S(p, "E_LOAN_FLG") == "Y" && (decimal)p["CV"] * 0.9m > (decimal)p["LOAN"];
-        static bool CanWithdraw(JsonObject p) => S(p, "E_WITHDRAW_FLG") == "Y" && Arr(p["FUNDS"]).Any();
+        static bool CanWithdraw(JsonObject p) => S(p, "E_WITHDRAW_FLG") == "Y" && (decimal)p["DEPOSIT"] > 0;
 
         static object Core(JsonObject p) => new
         {
@@ -46,9 +46,9 @@ namespace CustomerApp.Server
             foreach (var g in new[] { "DEATH", "MATURITY", "DEVIDEND", "PENSION", "BNS", "PE_RIDER" })
             {
                 var t = Benefit(p, g);
-                r[g + "_DETAIL"] = t; r[g + "_DETAIL_ALL"] = t; r[g + "_DETAIL_POPUP"] = t == "" ? "" : "Y";
+                r[g + "_DETAIL"] = t; r[g + "_DETAIL_ALL"] = new JsonArray(t.Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(x => (JsonNode)x).ToArray()); r[g + "_DETAIL_POPUP"] = t == "" ? "" : "Y";
             }
-            r["SPECIAL_BONUS_DETAIL"] = ""; r["PAR_DETAIL_ALL"] = ""; r["STR_SUMM_DTL"] = Money(p["SUMM"]) + " บาท"; r["DISPLAY_HL"] = "Y"; r["RDPLAN_ID"] = S(p, "PL_CODE");
+            r["SPECIAL_BONUS_DETAIL"] = ""; r["PAR_DETAIL_ALL"] = new JsonArray(); r["STR_SUMM_DTL"] = Money(p["SUMM"]) + " บาท"; r["DISPLAY_HL"] = "Y"; r["RDPLAN_ID"] = S(p, "PL_CODE"); r["PL_CODE2"] = S(p, "PL_CODE2");
             r["SUMM"] = Money(p["SUMM"]); r["PREMIUM"] = Money(p["PREMIUM"]); r["CV"] = Money(p["CV"]); r["LOAN"] = Money(p["LOAN"]); r["DEBT"] = Money(p["DEBT"]); r["DEPOSIT"] = Money(p["DEPOSIT"]);
             r["MAX_PAY_YR"] = S(p, "MAX_PAY_YR"); r["NEW_POL_YR"] = S(p, "POL_YR"); r["PAY_BENFEIT_OPTION"] = S(p, "PAY_BENFEIT_OPTION"); r["InsuranceUNLUnPay_FLG"] = S(p, "PRODUCT_TYPE") == "UNL" && Due(p) ? "Y" : "N";
             r["AGENT_DETAIL"] = p["AGENT"]?.DeepClone();
@@ -57,12 +57,14 @@ namespace CustomerApp.Server
             r["V_PAYMENT_LIST_Collection"] = JsonSerializerNode(Dues(p));
             return r;
         }
+        static object Rider(JsonObject r) => new { RDPLAN_ID = S(r, "RDPLAN_ID"), PLAN_TITLE = S(r, "PLAN_TITLE"), SUMM = (decimal)r["SUMM"], STR_SUMM_DTL = Money(r["SUMM"]) + " บาท", DISPLAY_HL = S(r, "DISPLAY_HL") };
         static JsonNode JsonSerializerNode(object o) => System.Text.Json.JsonSerializer.SerializeToNode(o, Opt);
         object Coverage(JsonObject c, Func<JsonObject, bool> which)
         {
             var pols = Arr(c["policies"]).Where(which).ToList();
             object Group(string g) { var l = pols.SelectMany(p => Arr(p["COVERAGES"]).Where(x => S(x, "COV_GROUP") == g).Select(x => (p, x))).ToList();
                 return new { GROUP_NAME = S(Db["coverageGroups"], g), COV_GROUP = g, SUM_BENEFIT = l.Sum(y => (decimal)y.x["BENEFIT"]), SUM_BENEFIT_DISPLAY = Money(l.Sum(y => (decimal)y.x["BENEFIT"])) + " บาท",
+                    POLICY_LIST_LEFT_HEADER = "กรมธรรม์", POLICY_LIST_LEFT_RIGHT_HEADER = "ผลประโยชน์", POLICY_DETAIL_METHOD = g is "LIFE_GROUP" or "PENSION_GROUP" ? "PolicyDetail" : "RiderDocument",
                     POLICY_LIST = l.Select((y, i) => new { TITLE = S(y.p, "TITLE"), POLICY_NO = S(y.p, "POLICY"), POLICY_ID = (long)y.p["POLICY_ID"], BENEFIT = (decimal)y.x["BENEFIT"], BENEFIT_DISPLAY = Money(y.x["BENEFIT"]) + " บาท", SEQ = i + 1 }) }; }
             return new { POLICY = pols.Count == 1 ? S(pols[0], "POLICY") : null, TITLE = pols.Count == 1 ? S(pols[0], "TITLE") : null, LIFE_GROUP = Group("LIFE_GROUP"), PENSION_GROUP = Group("PENSION_GROUP"), CI_GROUP = Group("CI_GROUP"),
                 TPD_GROUP = Group("TPD_GROUP"), IPD_GROUP = Group("IPD_GROUP"), DAILY_HOSPITAL_CASH_GROUP = Group("DAILY_HOSPITAL_CASH_GROUP") };
@@ -107,11 +109,11 @@ namespace CustomerApp.Server
             });
 
             H("GetCustomerPolicy", b => Hs(new { CUSTOMER_POLICY_DATA = Arr(Cust(b)["policies"]).Select(Core), ProcessResult = new { Successed = true, ErrorMessage = "" } }));
-            H("GetPolicyDetail", b => { var c = Cust(new JsonObject { ["t"] = V(b, "UserId") }); return Hs(Detail(Pol(b, c))); });
+            H("GetPolicyDetail", b => Hs(Detail(Pol(b, Cust(b)))));
             H("GetDataPolBenefitByPolicyId", b =>
             {
                 var p = PolAny(b);
-                return Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" }, DATA_POL_BENEFIT_BY_POLICY_ID = Arr(p["BENEFITS"]).Select(x => new { BENEFIT_GROUP = S(x, "GROUP"), BENEFIT_NAME = S(x, "TITLE"), BENEFIT_DETAIL = S(x, "DETAIL"), BENEFIT_AMOUNT = (decimal)x["AMOUNT"] }) });
+                return Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" }, DATA_POL_BENEFIT_BY_POLICY_ID = Arr(p["RIDERS"]).Any() ? Arr(p["RIDERS"]).Select(Rider) : null });
             });
             H("GetDataRiderBenefitByNameId", b =>
             {
@@ -121,7 +123,7 @@ namespace CustomerApp.Server
                 return Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" },
                     DATA_RIDER_BENEFIT_HEALTH_GROUPING_Coll = l.GroupBy(y => S(y.x, "COV_GROUP")).Select(g => new { GROUP_BENEFIT = g.Select(y => Row(g.Key, (decimal)y.x["BENEFIT"], $"{S(y.p, "TITLE")} ({S(y.p, "POLICY")})"))
                         .Prepend(Row(g.Key, g.Sum(y => (decimal)y.x["BENEFIT"]), S(Db["coverageGroups"], g.Key))) }),
-                    DATA_RIDER_BENEFIT_ARRAY = l.Select(y => y.p).Distinct().Select(p => new { PLAN_TITLE = S(p, "TITLE"), STR_SUMM_DTL = Money(p["SUMM"]) + " บาท" }) });
+                    DATA_RIDER_BENEFIT_ARRAY = Arr(Cust(b)["policies"]).SelectMany(p => Arr(p["RIDERS"])).Select(Rider) });
             });
 
             Func<JsonNode, IResult> payList = b =>
