@@ -164,9 +164,18 @@ namespace CustomerApp.Stubs
                         return 0;
                     });
                     return;
+                case "web":
+                    adapter.Invoke(() =>
+                    {
+                        var web = Top(false).Descendants.FirstOrDefault(n => n.Role == Role.Web) ?? throw new DeviceException("no web view on the screen");
+                        var call = web.Element.GetType().GetMethod("InvokeAction") ?? throw new DeviceException("the web view takes no calls from its page");
+                        call.Invoke(web.Element, rest.Split('|').Concat(new[] { "", "", "" }).Take(3).ToArray<object>());
+                        return 0;
+                    });
+                    return;
                 default:
                     throw new DeviceException("unknown command \"" + verb + "\"; commands: tap NAME|TEXT, type NAME TEXT, pick NAME INDEX, select LIST INDEX, "
-                        + "answer BUTTON, back, browse URL, notify KEY=VALUE..., open URL, set KEY VALUE, wait [SECONDS], show, quit");
+                        + "answer BUTTON, back, browse URL, web ACTION|PARAM|PARAM, notify KEY=VALUE..., open URL, set KEY VALUE, wait [SECONDS], show, quit");
             }
         }
 
