@@ -8,7 +8,7 @@ namespace CustomerApp.Utilitys
 
 		void SendEvent(string eventId, string paramName, string value);
 
-		void SendEvent(string eventId, IDictionary<string, string> parameters);
+		void SendEvent(string eventName, IDictionary<string, string> parameters);
 
 		void SetScreenName(string screenName, string screenClass = null);
 

@@ -157,7 +157,7 @@ namespace CustomerApp.Views.Helper
                                 }
                             };
                             publicClassApi.EventTrackingApiAsync(myEvent);
-                            eventTracker.SendEvent(eventId: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-hospitail_type_tab-โรงพยาบาลคู่สัญญา", "hospital_list"));
+                            eventTracker.SendEvent(eventName: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-hospitail_type_tab-โรงพยาบาลคู่สัญญา", "hospital_list"));
 
                         }
                         catch
@@ -199,7 +199,7 @@ namespace CustomerApp.Views.Helper
                                 }
                             };
                             publicClassApi.EventTrackingApiAsync(myEvent);
-                            eventTracker.SendEvent(eventId: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-hospitail_type_tab-โรงพยาบาลทั่วไป", "hospital_list"));
+                            eventTracker.SendEvent(eventName: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-hospitail_type_tab-โรงพยาบาลทั่วไป", "hospital_list"));
 
                         }
                         catch
@@ -309,7 +309,7 @@ namespace CustomerApp.Views.Helper
                             Event = "Innovation-map-search"
                         };
                         publicClassApi.EventTrackingApiAsync(eventMap);
-                        eventTracker.SendEvent(eventId: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-seach_hospital", null, null, null, null, ddlProvice.SelectedItem.ToString() ?? "", EntryHospitalName.Text));
+                        eventTracker.SendEvent(eventName: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-seach_hospital", null, null, null, null, ddlProvice.SelectedItem.ToString() ?? "", EntryHospitalName.Text));
                     }),
                 });
                 //Current position=====================================================
@@ -517,7 +517,7 @@ namespace CustomerApp.Views.Helper
                         IDialer dialer = DependencyService.Get<IDialer>();
                         if (dialer != null) dialer.makeCall(tel);
                     }
-                    eventTracker.SendEvent(eventId: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-hospitail_telephone", null, custom: txtHospitalNameTH ?? ""));
+                    eventTracker.SendEvent(eventName: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-hospitail_telephone", hospitalname: txtHospitalNameTH ?? ""));
 
                 }
             };
@@ -606,7 +606,7 @@ namespace CustomerApp.Views.Helper
                         }
                     };
                     publicClassApi.EventTrackingApiAsync(myEvent);
-                    eventTracker.SendEvent(eventId: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-hospitail_detail", null, custom: Hospitalname ?? ""));
+                    eventTracker.SendEvent(eventName: "claim", parameters: Utility.SetFirebaseAnalyticParam("click-hospitail_detail", hospitalname: Hospitalname ?? ""));
 
                 }
                 catch

@@ -340,14 +340,18 @@ namespace CustomerApp.Utilitys
         //Set Firebase Analytic Param
         public static Dictionary<string, string> SetFirebaseAnalyticParam
         (
-            String action, String screen_name = null, String policy = null, String gender = null, String room_rate = null, String province = null, String custom = null, String logintype = null, String planName = null, String screenName = null
+            String action = null, String screen_name = null, String policy = null, String gender = null, String room_rate = null, String province = null, String custom = null, String logintype = null, String planName = null, String screenName = null,
+            String screenClass = null, String payment = null, String Content = null, String ContentType = null, String hospitalname = null
         )
         {
+            if (action == null) { action = Content ?? screenName; screenName = ContentType ?? screenClass; }
             Dictionary<string, string> param = new Dictionary<string, string>
             {
                 { "event_action", action },
             };
             screen_name = screen_name ?? screenName;
+            policy = policy ?? payment;
+            custom = custom ?? hospitalname;
             if (screen_name.IsNotNull()) { param.Add("event_label", "screen-" + screen_name); }
             if (planName.IsNotNull()) { param.Add("plan_name", planName); }
             if (policy.IsNotNull()) { param.Add("event_label", "policy-" + policy); }

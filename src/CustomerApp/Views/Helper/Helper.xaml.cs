@@ -136,8 +136,8 @@ namespace CustomerApp.Views.Helper
                 };
                 publicClassApi.EventTrackingApiAsync(myEvent);
 
-                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(action: "click-assistant_menu-สาขาบริษัทฯ",
-                                                                                                        screen_name: "other_menu_assistant"));
+                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(Content: "click-assistant_menu-สาขาบริษัทฯ",
+                                                                                                        ContentType: "other_menu_assistant"));
 
                 FlagClick = true;
             }
@@ -169,8 +169,8 @@ namespace CustomerApp.Views.Helper
                 };
                 publicClassApi.EventTrackingApiAsync(myEvent);
 
-                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(action: "click-assistant_menu-สำนักงานตัวแทนฯ",
-                                                                                                        screen_name: "other_menu_assistant"));
+                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(Content: "click-assistant_menu-สำนักงานตัวแทนฯ",
+                                                                                                        ContentType: "other_menu_assistant"));
 
                 FlagClick = true;
             }
@@ -195,8 +195,8 @@ namespace CustomerApp.Views.Helper
                 };
                 publicClassApi.EventTrackingApiAsync(myEvent);
 
-                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(action: "click-assistant_menu-EveryCare",
-                                                                                                        screen_name: "other_menu_assistant"));
+                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(Content: "click-assistant_menu-EveryCare",
+                                                                                                        ContentType: "other_menu_assistant"));
 
                 FlagClick = true;
             }
@@ -221,8 +221,8 @@ namespace CustomerApp.Views.Helper
                 };
                 publicClassApi.EventTrackingApiAsync(myEvent);
 
-                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(action: "click-assistant_menu-บริการอื่นๆ",
-                                                                                                        screen_name: "other_menu_assistant"));
+                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(Content: "click-assistant_menu-บริการอื่นๆ",
+                                                                                                        ContentType: "other_menu_assistant"));
 
                 FlagClick = true;
             }
@@ -247,8 +247,8 @@ namespace CustomerApp.Views.Helper
                 };
                 publicClassApi.EventTrackingApiAsync(myEvent);
 
-                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(action: "click-assistant_menu-รายการที่บันทึกไว้",
-                                                                                                        screen_name: "other_menu_assistant"));
+                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(Content: "click-assistant_menu-รายการที่บันทึกไว้",
+                                                                                                        ContentType: "other_menu_assistant"));
 
                 FlagClick = true;
             }
@@ -273,8 +273,8 @@ namespace CustomerApp.Views.Helper
                 };
                 publicClassApi.EventTrackingApiAsync(myEvent);
 
-                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(action: "click-assistant_menu-โทรด่วน/เบอร์ฉุกเฉิน",
-                                                                                                        screen_name: "other_menu_assistant"));
+                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(Content: "click-assistant_menu-โทรด่วน/เบอร์ฉุกเฉิน",
+                                                                                                        ContentType: "other_menu_assistant"));
 
                 FlagClick = true;
             }
@@ -303,8 +303,8 @@ namespace CustomerApp.Views.Helper
                 };
                 publicClassApi.EventTrackingApiAsync(myEvent);
 
-                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(action: "click-assistant_menu-โรงพยาบาลคู่สัญญา",
-                                                                                                        screen_name: "other_menu_assistant"));
+                eventTracker.SendEvent("other_menu_assistant", Utility.SetFirebaseAnalyticParam(Content: "click-assistant_menu-โรงพยาบาลคู่สัญญา",
+                                                                                                        ContentType: "other_menu_assistant"));
 
                 FlagClick = true;
             }

@@ -54,7 +54,7 @@ namespace CustomerApp.Views.CustomerProfile.Benefit
                         myEvent.FormFields = eventTrackingModel;
                         publicClassApi.EventTrackingApiAsync(myEvent);
 
-                        eventTracker.SendEvent("insurance_benefits", Utility.SetFirebaseAnalyticParam(action: "click-policy_benefit_tab-รวมผลประโยชน์ของสัญญาเพิ่มเติม", screen_name: "insurance_benefits"));
+                        eventTracker.SendEvent("insurance_benefits", Utility.SetFirebaseAnalyticParam(screenName: "click-policy_benefit_tab-รวมผลประโยชน์ของสัญญาเพิ่มเติม", screenClass: "insurance_benefits"));
                         FlagClick = true;
                     }
                 })
@@ -105,7 +105,7 @@ namespace CustomerApp.Views.CustomerProfile.Benefit
             {
                 FlagClick = false;
                 await Navigation.PushAsync(new BenefitDetail(policY_ID), false);
-                eventTracker.SendEvent("insurance_benefits", Utility.SetFirebaseAnalyticParam(action: "click-policy_benefit_tab-รวมผลประโยชน์ของสัญญาเพิ่มเติม", screen_name: null, policy: policyname ?? ""));
+                eventTracker.SendEvent("insurance_benefits", Utility.SetFirebaseAnalyticParam(screenName: "click-policy_benefit_tab-รวมผลประโยชน์ของสัญญาเพิ่มเติม", payment: policyname ?? ""));
                 FlagClick = true;
             }
         }
