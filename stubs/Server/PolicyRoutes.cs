@@ -158,8 +158,7 @@ namespace CustomerApp.Server
 
             Post(HS + "LORNEVIA/ApiELoan/policys", b =>
             {
-                var c = FindCust(b);
-                var l = c == null ? Enumerable.Empty<JsonObject>() : Arr(c["policies"]).Where(CanLoan);
+                var l = Arr(Cust(b)["policies"]).Where(CanLoan);
                 return Hs(new { isSuccess = true, data = new { policys = l.Select(p => new { policyId = (long)p["POLICY_ID"], policyNo = S(p, "POLICY"), title = S(p, "TITLE"), loanMax = (decimal)p["CV"] * 0.9m - (decimal)p["LOAN"] }) } });
             }, HsErr);
             Post(HS + "LORNEVIA/ApiELoan/verification", b =>
