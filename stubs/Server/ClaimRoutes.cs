@@ -9,18 +9,22 @@ namespace CustomerApp.Server
 {
     public partial class Server
     {
-        object ClaimHead(JsonObject c, JsonObject x)
+        // One claim document: its rows (one for each policy it was paid from), summed.
+        object ClaimHead(JsonObject c, params JsonObject[] xs)
         {
-            var p = Arr(c["policies"]).First(y => S(y, "POLICY_ID") == S(x, "POLICY_ID"));
+            var x = xs[0];
             return new
             {
-                clmDocNo = S(x, "CLM_DOC_NO"), clmPayNo = S(x, "PAY_NO") == null ? Array.Empty<string>() : new[] { S(x, "PAY_NO") }, policyNumber = S(p, "POLICY"), certNumber = S(x, "CERT_NO"),
+                clmDocNo = S(x, "CLM_DOC_NO"), clmPayNo = xs.Select(y => S(y, "PAY_NO")).Where(n => n != null).ToArray(), policyNumber = PolNo(c, x), certNumber = S(x, "CERT_NO"),
                 claimDate = S(x, "ADMIT_DT"), clmDocDate = S(x, "CLAIM_DT"), hqRcvDate = DateTime.Parse(S(x, "CLAIM_DT")).AddDays(1).ToString("yyyy-MM-dd"), stepDetail = S(x, "STATUS_DESC"),
-                stepDetailDate = S(x, "PAY_DT") ?? S(x, "CLAIM_DT"), recieptAmounts = (decimal)x["CLAIM_AMOUNT"], payAmounts = (decimal)x["PAID_AMOUNT"], hospital = S(x, "HOSPITAL"), diagnosis = S(x, "DIAGNOSIS"),
-                nameCode = FullName(c), isBenfitGroupDetails = Arr(x["BENEFITS"]).Any(), isPolicyDetails = true, isPayReceiver = x["PAYEE"] != null, documentRequest = Array.Empty<object>()
+                stepDetailDate = S(x, "PAY_DT") ?? S(x, "CLAIM_DT"), recieptAmounts = xs.Sum(y => (decimal)y["CLAIM_AMOUNT"]), payAmounts = xs.Sum(y => (decimal)y["PAID_AMOUNT"]), hospital = S(x, "HOSPITAL"), diagnosis = S(x, "DIAGNOSIS"),
+                nameCode = FullName(c), isBenfitGroupDetails = xs.Any(y => y["PAY_NO"] != null && Arr(y["BENEFITS"]).Any()), isPolicyDetails = true, isPayReceiver = xs.Any(y => y["PAYEE"] != null),
+                documentRequest = xs.SelectMany(y => y["DOC_REQUEST"]?.AsArray() ?? new JsonArray()).Select(d => new { documentName = d.ToString() })
             };
         }
-        IEnumerable<JsonObject> Claims(JsonObject c, string type) => Arr(c["claims"]).Where(x => S(x, "TYPE") == type).OrderByDescending(x => S(x, "CLAIM_DT"));
+        string PolNo(JsonObject c, JsonObject x) => S(Arr(c["policies"]).First(y => S(y, "POLICY_ID") == S(x, "POLICY_ID")), "POLICY");
+        IEnumerable<JsonObject[]> Claims(JsonObject c, string type) => Arr(c["claims"]).Where(x => S(x, "TYPE") == type).GroupBy(x => S(x, "CLM_DOC_NO")).Select(g => g.ToArray())
+            .OrderByDescending(g => S(g[0], "CLAIM_DT"));
         IEnumerable<(JsonObject c, JsonObject x)> ClaimsByNo(JsonNode b)
         {
             var vals = Strs(b).ToHashSet();
@@ -30,14 +34,14 @@ namespace CustomerApp.Server
         {
             var c = Cust(b);
             var x = Claims(c, type).FirstOrDefault();
-            return x == null ? HsErr("ไม่พบข้อมูลการเรียกร้องสินไหม") : Hs(ClaimHead(c, x));
+            return x == null ? J(new { status = true, output = "", textError = (string)null }) : Hs(ClaimHead(c, x));
         }
         IResult Period(JsonNode b, string type, string from, string to)
         {
             var c = Cust(b);
             DateTime.TryParse(V(b, from), out var f);
             var t = DateTime.TryParse(V(b, to), out var e) ? e : DateTime.MaxValue;
-            return Hs(Claims(c, type).Where(x => DateTime.Parse(S(x, "CLAIM_DT")) >= f.Date && DateTime.Parse(S(x, "CLAIM_DT")) <= t).Select(x => ClaimHead(c, x)));
+            return Hs(Claims(c, type).Where(x => DateTime.Parse(S(x[0], "ADMIT_DT")) >= f.Date && DateTime.Parse(S(x[0], "ADMIT_DT")) <= t).Select(x => ClaimHead(c, x)));
         }
         IResult Payees(JsonNode b) => Hs(ClaimsByNo(b).Where(t => t.x["PAYEE"] != null).Select(t => new
         {
@@ -58,18 +62,18 @@ namespace CustomerApp.Server
                 .Select(g => new { benefitGroupCode = g.Key, benefitGroupName = S(g.First(), "benefitGroupName"), claimAmounts = g.Sum(y => (decimal)y["claimAmount"]), payAmounts = g.Sum(y => (decimal)y["paidAmount"]) })));
             H("ClaimsMedicalBenefitDetail", b =>
             {
-                var t = ClaimsByNo(b).FirstOrDefault();
+                var t = ClaimsByNo(b).FirstOrDefault(y => Strs(b).Contains(S(y.x, "CERT_NO")));
                 if (t.x == null) return HsErr("ไม่พบข้อมูลการเรียกร้องสินไหม");
                 var groups = Arr(t.x["BENEFITS"]).Select(y => S(y, "benefitGroupCode")).Distinct().ToList();
-                return Hs(groups.Select((g, i) => new
+                return Hs(groups.Select(g => new
                 {
-                    blockNumber = i + 1, benefitGroupName = Arr(t.x["BENEFITS"]).First(y => S(y, "benefitGroupCode") == g)["benefitGroupName"]?.ToString(),
-                    benefitDetails = Arr(t.x["BENEFITS"]).Where(y => S(y, "benefitGroupCode") == g).Select(y => new { clmDocNo = S(t.x, "CLM_DOC_NO"), policyNumber = S(t.x, "CERT_NO"), certNumber = S(t.x, "CERT_NO"),
+                    blockNumber = Array.IndexOf(new[] { "IPD", "PA", "OPD", "MR" }, g) + 1, benefitGroupName = Arr(t.x["BENEFITS"]).First(y => S(y, "benefitGroupCode") == g)["benefitGroupName"]?.ToString(),
+                    benefitDetails = Arr(t.x["BENEFITS"]).Where(y => S(y, "benefitGroupCode") == g).Select(y => new { clmDocNo = S(t.x, "CLM_DOC_NO"), policyNumber = PolNo(t.c, t.x), certNumber = S(t.x, "CERT_NO"),
                         benefitCode = S(y, "benefitCode"), benefitName = S(y, "benefitName"), claimAmounts = (decimal)y["claimAmount"], payAmounts = (decimal)y["paidAmount"] })
                 }));
             });
-            H("ClaimsCompensatedByClmDocNo", b => Hs(ClaimsByNo(b).Select(t => new { clmDocNo = S(t.x, "CLM_DOC_NO"), policyNumber = S(t.x, "CERT_NO"), certNumber = S(t.x, "CERT_NO"),
-                benefitName = S(t.x, "DIAGNOSIS"), payAmounts = (decimal)t.x["PAID_AMOUNT"], recieptAmounts = (decimal)t.x["CLAIM_AMOUNT"] })));
+            H("ClaimsCompensatedByClmDocNo", b => Hs(ClaimsByNo(b).SelectMany(t => Arr(t.x["BENEFITS"]).Select(y => new { clmDocNo = S(t.x, "CLM_DOC_NO"), policyNumber = PolNo(t.c, t.x),
+                certNumber = S(t.x, "CERT_NO"), benefitName = S(y, "benefitName"), payAmounts = (decimal)y["paidAmount"], recieptAmounts = (decimal)y["claimAmount"] }))));
             H("UploadRequestOnline", b =>
             {
                 var c = FindCust(b);

@@ -83,8 +83,8 @@ namespace CustomerApp.Server
             H("ClaimsGetGroupById", b =>
             {
                 var g = Arr(Db["claimForms"]).FirstOrDefault(x => Strs(b).Contains(S(x, "GROUP_ID"))) ?? throw new ApiError("ไม่พบกลุ่มเอกสาร");
-                return Hs(new { Success = true, DataGroup = Arr(g["DOCS"]).Select(x => new { GROUP_ID = (int)g["GROUP_ID"], DOC_ID = (int)x["DOC_ID"], DOC_NAME = S(x, "DOC_NAME"), DOCUMENT = S(x, "DOC_NAME"),
-                    URL = Self($"https://mba.example/HappylifeFSAPI/lornevia/ClaimForm/{x["DOC_ID"]}.pdf") }) });
+                return Hs(new { Success = true, DataGroup = new[] { new { GROUP_ID = (int)g["GROUP_ID"], DESCRIPTION = S(g, "DESCRIPTION"), ACTIVE = S(g, "ACTIVE"), DOCUMENT = Arr(g["DOCS"]).Select(x => new { GROUP_ID = (int)g["GROUP_ID"],
+                    DOC_ID = (int)x["DOC_ID"], DOC_NAME = S(x, "DOC_NAME"), URL = Self($"https://mba.example/HappylifeFSAPI/lornevia/ClaimForm/{x["DOC_ID"]}.pdf") }) } } });
             });
             app.MapGet(HS + "lornevia/ClaimForm/{id}.pdf", (string id) => Results.File(Pdf("Claim form " + id, "Please fill in and send with the medical certificate."), "application/pdf"));
 
