@@ -36,6 +36,8 @@ public class ClaimsTests : IClassFixture<SomchaiAtClaims>
         return string.IsNullOrEmpty(output) ? null : JsonNode.Parse(output);
     }
 
+    static string Get(string url) => new HttpClient().GetStringAsync(url).Result;
+
     static string Baht(JsonNode n) => ((decimal)n).ToString("N2", CultureInfo.InvariantCulture);
 
     [Fact]
@@ -43,7 +45,7 @@ public class ClaimsTests : IClassFixture<SomchaiAtClaims>
     {
         Assert.Contains("== page: HowToClaim \"", app.Run("tap วิธีการ / ข้อแนะนำการเคลม"));
         Assert.Contains("== page: HowToClaimHospital", app.Run("tap ClaimHospital"));
-        var hospitals = JsonNode.Parse(new HttpClient().GetStringAsync(FormsSession.Url + "/hpl.example/lornevia_SmcMobile/api/v1/hospitals/list/0,1000").Result).AsArray();
+        var hospitals = JsonNode.Parse(Get(FormsSession.Url + "/hpl.example/lornevia_SmcMobile/api/v1/hospitals/list/0,1000")).AsArray();
         var screen = app.Run("tap รายชื่อโรงพยาบาลคู่สัญญา");
         Assert.Contains("== page: Hospital ", screen);
         foreach (var h in hospitals.Where(h => (bool)h["IsPartner"])) Assert.Contains((string)h["Name"], screen);
@@ -73,7 +75,7 @@ public class ClaimsTests : IClassFixture<SomchaiAtClaims>
         screen = app.Run("tap downloadBlue.png");
         Assert.Contains("== page: WebShowPDF", screen);
         Assert.Contains((string)docs[0]["URL"], screen);
-        Assert.StartsWith("%PDF", new HttpClient().GetStringAsync((string)docs[0]["URL"]).Result);
+        Assert.StartsWith("%PDF", Get((string)docs[0]["URL"]));
         Assert.Contains("[phone] open: " + docs[0]["URL"], app.Run("tap MenuBell", "answer ตกลง"));
     }
 
