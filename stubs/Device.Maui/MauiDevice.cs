@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
@@ -35,7 +36,9 @@ namespace CustomerApp.Stubs
             {
                 foreach (var a in Alert.Open) a.Answer(null);
                 MopupService.Instance.PopAllAsync();
-                createApplication().OnCreate();
+                var app = createApplication();
+                app.OnCreate();
+                Firebase.Messaging.FirebaseMessagingService.IssueToken(app.GetType().Assembly);
                 adapter.Activity = createActivity();
                 adapter.Activity.Intent = new Intent("android.intent.action.MAIN");
                 adapter.Activity.PerformCreate(null);
@@ -137,13 +140,14 @@ namespace CustomerApp.Stubs
                 case Label l: n.Text = Blank(l.Text ?? l.FormattedText?.ToString()); break;
                 case Span s: n.Text = s.Text; return n.Tappable ? n : null;
                 case Button b: n.Text = Blank(b.Text); break;
-                case MenuItem m: n.Text = Blank(m.Text); break;
+                case MenuItem m: n.Text = Blank(m.Text) ?? m.IconImageSource?.ToString(); break;
                 case ImageButton ib: n.Text = ib.Source?.ToString(); break;
                 case Image img: if (n.Name != null || n.Tappable) n.Text = img.Source?.ToString(); break;
                 case InputView i:
                     n.Role = Role.Input;
                     n.Text = i is Entry en && en.IsPassword ? new string('*', i.Text?.Length ?? 0) : i.Text ?? "";
                     n.Hint = Blank(i.Placeholder);
+                    n.Add(Invalid(i));
                     break;
                 case DatePicker d: n.Role = Role.Input; n.Text = d.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture); break;
                 case Picker p:
@@ -164,6 +168,10 @@ namespace CustomerApp.Stubs
             foreach (var c in e.LogicalChildren.ToList()) n.Add(Build(c));
             return n;
         }
+
+        /// <summary>The form's message for an input whose text is bound to a property of a view model that validates it (INotifyDataErrorInfo).</summary>
+        static Node Invalid(InputView i) => i.BindingOf(InputView.TextProperty) is Binding { Source: null } b && i.BindingContext is INotifyDataErrorInfo v
+            && v.GetErrors(b.Path).Cast<object>().FirstOrDefault() is { } e ? new Node { Kind = "Error", Text = e.ToString() } : null;
 
         static bool Grouped(ItemsView v) => v is GroupableItemsView g && g.IsGrouped;
 

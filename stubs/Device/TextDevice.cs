@@ -217,16 +217,22 @@ namespace CustomerApp.Stubs
         }
 
         /// <summary>An element of a layer by name, else by its text, hint or kind, else by part of its text; at each step one that is preferred, if any.
-        /// LIST[ROW]/KEY looks for KEY inside that row of the list.</summary>
+        /// LIST[ROW]/KEY looks for KEY inside that row of the list; NAME/KEY inside the element of that x:Name.</summary>
         static Node Find(Node layer, string key, Role? role, Func<Node, bool> preferred = null)
         {
             var row = System.Text.RegularExpressions.Regex.Match(key, @"^(\S+)\[(\d+)\]/(.+)$");
+            var part = System.Text.RegularExpressions.Regex.Match(key, @"^([^\s/\[]+)/(.+)$");
             if (row.Success)
             {
                 var list = Find(layer, row.Groups[1].Value, Role.List);
                 layer = list.Children.FirstOrDefault(n => n.Role == Role.Item && n.Index == int.Parse(row.Groups[2].Value))
                     ?? throw new DeviceException("no row " + row.Groups[2].Value + " in " + row.Groups[1].Value);
                 key = row.Groups[3].Value;
+            }
+            else if (part.Success && layer.Descendants.FirstOrDefault(n => n.Name == part.Groups[1].Value) is { } named)
+            {
+                layer = named;
+                key = part.Groups[2].Value;
             }
             var all = layer.Descendants.Where(n => role == null || n.Role == role).OrderBy(n => preferred?.Invoke(n) == false).ToList();
             bool Is(string s) => string.Equals(s?.Trim(), key, StringComparison.OrdinalIgnoreCase);

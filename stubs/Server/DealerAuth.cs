@@ -87,7 +87,7 @@ namespace CustomerApp.Server
             app.MapGet("/account.example/lo/reset", (string ticket) =>
             {
                 lock (Dealer) return Ticket(ticket) == null ? Web("This link has expired", "", 400)
-                    : Web("Change your password", $"<form method='post'><input type='hidden' name='ticket' value='{ticket}'/><input type='password' name='password'/><button type='submit'>Reset password</button></form>");
+                    : Web("Change your password", $"<form method='post'><input type='hidden' name='ticket' value='{ticket}'/><input type='password' name='password'/><input type='password' name='confirm'/><button type='submit'>Reset password</button></form>");
             });
             app.MapPost("/account.example/lo/reset", async (HttpContext c) =>
             {
@@ -97,6 +97,7 @@ namespace CustomerApp.Server
                 {
                     var m = Ticket(f["ticket"]);
                     if (m == null) return Web("This link has expired", "", 400);
+                    if (f.ContainsKey("confirm") && f["confirm"] != pw) return Web("Passwords do not match", "<p>Please enter the same password twice.</p>", 400);
                     if (pw == null || pw.Length < 8 || !pw.Any(char.IsUpper) || !pw.Any(char.IsLower) || !pw.Any(char.IsDigit))
                         return Web("Password is too weak", "<p>Use at least 8 characters with upper and lower case letters and a number.</p>", 400);
                     var u = Users.First(x => S(x, "email") == S(m, "to"));

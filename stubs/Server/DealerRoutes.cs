@@ -54,6 +54,10 @@ namespace CustomerApp.Server
         static HttpError Missing(string m) => new(404, m);
         static JsonArray JA(IEnumerable<JsonNode> xs) => new(xs.ToArray());
         static JsonNode Copy(JsonNode n) => n?.DeepClone();
+        static void Merge(JsonObject to, JsonObject from)
+        {
+            foreach (var (k, v) in from.ToList()) if (v is JsonObject o && to[k] is JsonObject t) Merge(t, o); else to[k] = Copy(v);
+        }
 
         IEnumerable<JsonObject> Users => Arr(Dealer["users"]);
         static IEnumerable<JsonObject> Cars(JsonObject u) => Arr(u["purchases"]).Where(p => (bool?)p["archived"] != true);
@@ -119,6 +123,12 @@ namespace CustomerApp.Server
             MapDealerAuth();
             MapCharge();
             app.MapGet("/_stub/dealer", () => { lock (Dealer) return J(Dealer); });
+            // The operator's console: merges the posted JSON into the data (objects key by key, other values replaced), e.g. {"auth0":{"tokenLifetime":300}}.
+            app.MapMethods("/_stub/dealer", new[] { "PATCH" }, async (HttpContext c) =>
+            {
+                var b = (await JsonNode.ParseAsync(c.Request.Body)).AsObject();
+                lock (Dealer) { Merge(Dealer, b); return J(Dealer); }
+            });
 
             D("GET", "/dashboard", (u, b, r) => new JsonObject
             {
@@ -218,12 +228,14 @@ namespace CustomerApp.Server
                 List(u, "installations").Add(new JsonObject(keys.Select(k => KeyValuePair.Create(k, (JsonNode)Txt(b, k)))));
                 return Results.Text(id);
             });
+            // The app deletes its installation as it signs out, after it has dropped its tokens: the installation's id is enough.
             D("DELETE", "/notifications/installations/{installationId}", (u, b, r) =>
             {
-                var i = Arr(u["installations"]).FirstOrDefault(x => S(x, "installationId") == (string)r.RouteValues["installationId"]) ?? throw Missing("Installation not found");
-                ((JsonArray)u["installations"]).Remove(i);
+                var l = (u == null ? Users : new[] { u }).Select(x => List(x, "installations")).FirstOrDefault(l => l.Any(x => S(x, "installationId") == (string)r.RouteValues["installationId"]))
+                    ?? throw Missing("Installation not found");
+                l.Remove(l.First(x => S(x, "installationId") == (string)r.RouteValues["installationId"]));
                 return null;
-            });
+            }, true);
             D("POST", "/notifications/sync", (u, b, r) =>
             {
                 var since = DateTime.TryParse(Txt(b, "lastSync"), Inv, DateTimeStyles.AdjustToUniversal, out var l) ? l : DateTime.MinValue;

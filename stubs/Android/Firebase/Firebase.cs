@@ -1,4 +1,4 @@
-// Stand-in for the Xamarin.Firebase bindings: Analytics (events kept in a list), Remote Config (defaults, or values fetched from the server stand-in), Installations.
+// Stand-in for the Xamarin.Firebase bindings: Analytics (events kept in a list), Remote Config (defaults, or values fetched from the server stand-in), Installations, Cloud Messaging (the registration token).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -133,5 +133,21 @@ namespace Firebase.RemoteConfig
         public string GetString(string key) => Value(key) ?? string.Empty;
         public bool GetBoolean(string key) => Value(key)?.ToLowerInvariant() is "true" or "1" or "yes" or "on";
         public double GetDouble(string key) => double.TryParse(Value(key), NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : 0;
+    }
+}
+
+namespace Firebase.Messaging
+{
+    /// <summary>Firebase Cloud Messaging's service base: the app's subclass (declared in its manifest) is handed the phone's registration token.</summary>
+    public class FirebaseMessagingService : Android.Content.ContextWrapper
+    {
+        public virtual void OnNewToken(string token) { }
+
+        /// <summary>What Google Play services does when the app starts: it hands a token for this installation to the app's messaging services.</summary>
+        public static void IssueToken(System.Reflection.Assembly app)
+        {
+            foreach (var t in app.GetTypes().Where(t => typeof(FirebaseMessagingService).IsAssignableFrom(t) && !t.IsAbstract))
+                ((FirebaseMessagingService)Activator.CreateInstance(t)).OnNewToken("fcm-" + Installations.FirebaseInstallations.Instance.Id);
+        }
     }
 }

@@ -160,6 +160,8 @@ namespace Microsoft.Maui.Controls
                 if (b is Binding { Source: RelativeBindingSource }) b.Apply(ContextFor(p));
         }
 
+        internal BindingBase BindingOf(BindableProperty property) => _bindings.GetValueOrDefault(property);
+
         public void RemoveBinding(BindableProperty property)
         {
             if (_bindings.Remove(property, out var b)) b.Detach();
@@ -270,16 +272,17 @@ namespace Microsoft.Maui.Controls
             foreach (var part in Parts)
             {
                 if (obj == null) return BindableProperty.UnsetValue;
+                var (name, key) = part.EndsWith(']') && part.IndexOf('[') is var k and >= 0 ? (part[..k], part[(k + 1)..^1]) : (part, null);
                 if (obj is INotifyPropertyChanged npc && EffectiveMode != BindingMode.OneTime && Target != null)
                 {
-                    var name = part;
                     PropertyChangedEventHandler h = (s, e) => { if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == name) Refresh(); };
                     npc.PropertyChanged += h;
                     _subs.Add((npc, h));
                 }
-                var p = obj.GetType().GetProperty(part, BindingFlags.Public | BindingFlags.Instance);
-                if (p == null) return BindableProperty.UnsetValue;
-                obj = p.GetValue(obj);
+                var p = name == "" ? null : obj.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
+                if (p == null && name != "") return BindableProperty.UnsetValue;
+                obj = p == null ? obj : p.GetValue(obj);
+                if (key != null) obj = obj is System.Collections.IDictionary d ? (d.Contains(key) ? d[key] : null) : obj is System.Collections.IList l && int.TryParse(key, out var i) && i < l.Count ? l[i] : null;
             }
             return Converter != null ? Converter.Convert(obj, targetType, ConverterParameter, CultureInfo.CurrentCulture) : obj;
         }

@@ -41,7 +41,7 @@ namespace Microsoft.Maui.Dispatching
             var end = DateTime.UtcNow + timeout;
             while (DateTime.UtcNow < end)
             {
-                if (Pending == 0 && (Volatile.Read(ref _asyncOps) == 0 || Microsoft.Maui.StandIn.Alert.Open.Count > 0)) return true;
+                if (Pending == 0 && (Volatile.Read(ref _asyncOps) == 0 || Microsoft.Maui.StandIn.Alert.Open.Count > 0 || Mopups.Services.MopupService.Instance.PopupStack.Count > 0)) return true;
                 Thread.Sleep(10);
             }
             return false;

@@ -33,7 +33,7 @@ namespace Microsoft.Maui.Networking
     {
         sealed class Impl : IConnectivity
         {
-            public NetworkAccess NetworkAccess => Enum.Parse<NetworkAccess>(PhoneLog.Answer("network", "Internet"), true);
+            public NetworkAccess NetworkAccess => PhoneLog.Answer("connected", "true") == "false" ? NetworkAccess.None : Enum.Parse<NetworkAccess>(PhoneLog.Answer("network", "Internet"), true);
             public IEnumerable<ConnectionProfile> ConnectionProfiles => PhoneLog.Answer("profiles", "WiFi").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(p => Enum.Parse<ConnectionProfile>(p.Trim(), true)).ToList();
             public event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged;
             public void Raise() => ConnectivityChanged?.Invoke(this, new ConnectivityChangedEventArgs(NetworkAccess, ConnectionProfiles));
@@ -218,7 +218,7 @@ namespace Microsoft.Maui.ApplicationModel
     {
         sealed class Impl : ILauncher
         {
-            public Task<bool> OpenAsync(Uri uri) { PhoneLog.Ask("open " + uri); return Task.FromResult(true); }
+            public Task<bool> OpenAsync(Uri uri) { PhoneLog.Ask("open " + uri.OriginalString); return Task.FromResult(true); }
             public Task<bool> OpenAsync(OpenFileRequest request) { PhoneLog.Ask($"open file {request.File?.FullPath} ({request.Title})"); return Task.FromResult(true); }
             public async Task<bool> TryOpenAsync(Uri uri) => bool.Parse(PhoneLog.Answer("launcher", "true")) && await OpenAsync(uri);
         }

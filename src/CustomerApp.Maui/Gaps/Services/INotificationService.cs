@@ -9,7 +9,7 @@ public interface INotificationService
     bool AreNotificationPermissionsEnabled();
     void ReceivedNotification();
     Task<bool> HandleNotification(int notificationId, Dictionary<string, string> data, bool fromPushNotification = false);
-    Task<List<Notification>> GetNotifications(bool isConnected, bool shouldRefresh = true);
+    Task<List<Notification>> GetNotifications(bool isConnected, bool shouldRefresh = false);
     Task<bool> DeleteAllNotificationsAsync();
     Task<bool> DeleteNotificationAsync(int notificationId);
     Task<int> GetUnreadNotificationCount();
