@@ -98,7 +98,7 @@ namespace CustomerApp.Stubs
             var n = new Node
             {
                 Kind = e.GetType().Name, Name = e.StyleId, Element = e, Disabled = e is VisualElement ve && !ve.IsEnabled,
-                Tappable = e is Xamarin.Forms.Button || e is Switch || e is Pin || e is View w && w.GestureRecognizers.OfType<TapGestureRecognizer>().Any(),
+                Tappable = e is Xamarin.Forms.Button || e is Switch || e is CheckBox || e is Pin || e is View w && w.GestureRecognizers.OfType<TapGestureRecognizer>().Any(),
             };
             switch (e)
             {
@@ -116,11 +116,13 @@ namespace CustomerApp.Stubs
                     n.Hint = string.Join(" ", new[] { p.Title }.Concat(p.Items.Select((s, k) => "[" + k + "] " + s)).Where(s => s != null));
                     break;
                 case Switch s: n.Text = s.IsToggled ? "on" : "off"; break;
+                case CheckBox cb: n.Text = cb.IsChecked ? "on" : "off"; break;
                 case ProgressBar pb: n.Text = pb.Progress.ToString("P0"); break;
                 case ActivityIndicator a: n.Text = a.IsRunning ? "running" : null; break;
                 case WebView wv:
                     n.Role = Role.Web;
                     n.Text = wv.CurrentUrl ?? "about:blank";
+                    if (wv.GetType().GetProperty("Headers")?.GetValue(wv) is IDictionary<string, string> hs && hs.Count > 0) n.Hint = "sends " + string.Join(", ", hs.Select(p => p.Key + ": " + p.Value));
                     if (n.Text == "about:blank" && wv.Source is HtmlWebViewSource h) n.Hint = Blank(Regex.Replace(Regex.Replace(h.Html ?? "", "<(style|script)[^>]*>.*?</\\1>|<[^>]+>", " ", RegexOptions.Singleline), @"\s+", " ").Trim());
                     break;
                 case ZXingBarcodeImageView z: n.Text = z.BarcodeValue; break;
@@ -150,6 +152,7 @@ namespace CustomerApp.Stubs
                 case PopupPage p: p.SendBackgroundClick(); break;
                 case Xamarin.Forms.Button b: b.SendClicked(); break;
                 case Switch s: s.IsToggled = !s.IsToggled; break;
+                case CheckBox c: c.IsChecked = !c.IsChecked; break;
                 case Pin p: p.SendMarkerClick(); break;
                 case object _ when node.Role == Role.Item: Select(node.Parent, node.Index); break;
                 case View v: foreach (var t in v.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) t.SendTapped(v); break;
@@ -186,6 +189,11 @@ namespace CustomerApp.Stubs
                 case CollectionView c: c.SelectedItem = items[index]; break;
                 case CardsView c: c.SelectedIndex = index; break;
             }
+        }
+
+        public void Scroll(Node list)
+        {
+            if (list.Element is ItemsView v && v.RemainingItemsThreshold >= 0) v.SendRemainingItemsThresholdReached();
         }
 
         public void Browse(Node web, string url)

@@ -42,6 +42,7 @@ namespace CustomerApp.Stubs
         void Type(Node input, string text);
         void Pick(Node picker, string choice);
         void Select(Node list, int index);
+        void Scroll(Node list) => throw new DeviceException("this list doesn't scroll");
         void Browse(Node web, string url);
         bool Answer(string button);
         bool Back();
@@ -156,6 +157,7 @@ namespace CustomerApp.Stubs
                 case "type": Act(key, Role.Input, n => adapter.Type(n, arg)); return;
                 case "pick": Act(key, Role.Picker, n => adapter.Pick(n, arg)); return;
                 case "select": Act(key, Role.List, n => adapter.Select(n, int.Parse(arg, CultureInfo.InvariantCulture))); return;
+                case "scroll": Act(rest, Role.List, adapter.Scroll); return;
                 case "browse":
                     adapter.Invoke(() =>
                     {
@@ -174,7 +176,7 @@ namespace CustomerApp.Stubs
                     });
                     return;
                 default:
-                    throw new DeviceException("unknown command \"" + verb + "\"; commands: tap NAME|TEXT, type NAME TEXT, pick NAME INDEX, select LIST INDEX, "
+                    throw new DeviceException("unknown command \"" + verb + "\"; commands: tap NAME|TEXT, type NAME TEXT, pick NAME INDEX, select LIST INDEX, scroll LIST, "
                         + "answer BUTTON, back, browse URL, web ACTION|PARAM|PARAM, notify KEY=VALUE..., open URL, set KEY VALUE, wait [SECONDS], show, quit");
             }
         }

@@ -51,8 +51,12 @@ namespace CustomerApp.Server
             foreach (var x in Arr(c["history"]))
             {
                 var p = Arr(c["policies"]).First(y => S(y, "POLICY_ID") == S(x, "POLICY_ID"));
-                yield return (S(x, "TransactionType"), S(x, "TransactionTitle"), S(x, "TransactionNo"), S(x, "TransactionDate"), p, new { TransactionTitle = S(x, "TransactionTitle"), TransactionDate = ThaiDate(S(x, "TransactionDate")),
-                    ApplicationNo = S(x, "TransactionNo"), Status = S(x["Detail"], "Status"), IsShowMemo = false, Memo = Array.Empty<object>() });
+                var d = x["Detail"].DeepClone().AsObject();
+                d["TransactionTitle"] = S(x, "TransactionTitle");
+                foreach (var k in new[] { "TransactionDate", "PaymentDate", "ProcessDate" }) d[k] = ThaiDate(S(x, "TransactionDate"));
+                d["ApplicationNo"] = S(x, "TransactionNo");
+                d["PolicyNo"] = S(p, "POLICY");
+                yield return (S(x, "TransactionType"), S(x, "TransactionTitle"), S(x, "TransactionNo"), S(x, "TransactionDate"), p, d);
             }
         }
 
