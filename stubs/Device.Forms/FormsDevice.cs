@@ -98,7 +98,7 @@ namespace CustomerApp.Stubs
             var n = new Node
             {
                 Kind = e.GetType().Name, Name = e.StyleId, Element = e, Disabled = e is VisualElement ve && !ve.IsEnabled,
-                Tappable = e is Xamarin.Forms.Button || e is Switch || e is CheckBox || e is Pin || e is View w && w.GestureRecognizers.OfType<TapGestureRecognizer>().Any(),
+                Tappable = e is Xamarin.Forms.Button || e is Switch || e is CheckBox || e is Pin || e is SwipeItem || e is View w && w.GestureRecognizers.OfType<TapGestureRecognizer>().Any(),
             };
             switch (e)
             {
@@ -126,7 +126,8 @@ namespace CustomerApp.Stubs
                     if (n.Text == "about:blank" && wv.Source is HtmlWebViewSource h) n.Hint = Blank(Regex.Replace(Regex.Replace(h.Html ?? "", "<(style|script)[^>]*>.*?</\\1>|<[^>]+>", " ", RegexOptions.Singleline), @"\s+", " ").Trim());
                     break;
                 case ZXingBarcodeImageView z: n.Text = z.BarcodeValue; break;
-                case Image img: if (n.Name != null || n.Tappable || e.Parent is View pv && pv.GestureRecognizers.Count > 0) n.Text = img.Source?.ToString(); break;
+                case Image img: if (n.Name != null || n.Tappable || e.Parent is View pv && pv.GestureRecognizers.Count > 0 || img.Source is UriImageSource) n.Text = img.Source?.ToString(); break;
+                case SwipeItem si: n.Text = Blank(si.Text); break;
                 case Pin pin: n.Text = pin.Label; break;
                 case CardsView cv: n.Role = Role.List; n.Hint = "card " + (cv.SelectedIndex + 1) + " of " + Items(cv.ItemsSource).Count; break;
                 case ListView _:
@@ -140,6 +141,9 @@ namespace CustomerApp.Stubs
                     return n;
             }
             foreach (var c in e.LogicalChildren.ToList()) n.Add(Build(c));
+            // A tile that shows no text is known by its icon.
+            if (n.Tappable && n.Text == null && !n.Descendants.Any(d => d.Text != null))
+                n.Text = n.Descendants.Select(d => d.Element).OfType<Image>().FirstOrDefault()?.Source?.ToString();
             return n;
         }
 
@@ -154,8 +158,19 @@ namespace CustomerApp.Stubs
                 case Switch s: s.IsToggled = !s.IsToggled; break;
                 case CheckBox c: c.IsChecked = !c.IsChecked; break;
                 case Pin p: p.SendMarkerClick(); break;
+                case SwipeItem si: si.SendInvoked(); break;
                 case object _ when node.Role == Role.Item: Select(node.Parent, node.Index); break;
                 case View v: foreach (var t in v.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) t.SendTapped(v); break;
+            }
+        }
+
+        public void Scroll(Node node)
+        {
+            switch (node.Element)
+            {
+                case ItemsView v: if (v.RemainingItemsThreshold >= 0) v.SendRemainingItemsThresholdReached(); break;
+                case ScrollView s: s.ScrollToAsync(0, Math.Max(0, s.ContentSize.Height - s.Height), false); break;
+                default: throw new DeviceException((node.Name ?? node.Kind) + " doesn't scroll");
             }
         }
 
@@ -189,11 +204,6 @@ namespace CustomerApp.Stubs
                 case CollectionView c: c.SelectedItem = items[index]; break;
                 case CardsView c: c.SelectedIndex = index; break;
             }
-        }
-
-        public void Scroll(Node list)
-        {
-            if (list.Element is ItemsView v && v.RemainingItemsThreshold >= 0) v.SendRemainingItemsThresholdReached();
         }
 
         public void Browse(Node web, string url)

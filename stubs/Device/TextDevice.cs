@@ -42,7 +42,8 @@ namespace CustomerApp.Stubs
         void Type(Node input, string text);
         void Pick(Node picker, string choice);
         void Select(Node list, int index);
-        void Scroll(Node list) => throw new DeviceException("this list doesn't scroll");
+        /// <summary>Scrolls a list or scroll view to its end, as a swipe up does.</summary>
+        void Scroll(Node node) => throw new DeviceException("this screen doesn't scroll");
         void Browse(Node web, string url);
         bool Answer(string button);
         bool Back();
@@ -157,7 +158,7 @@ namespace CustomerApp.Stubs
                 case "type": Act(key, Role.Input, n => adapter.Type(n, arg)); return;
                 case "pick": Act(key, Role.Picker, n => adapter.Pick(n, arg)); return;
                 case "select": Act(key, Role.List, n => adapter.Select(n, int.Parse(arg, CultureInfo.InvariantCulture))); return;
-                case "scroll": Act(rest, Role.List, adapter.Scroll); return;
+                case "scroll": Act(key, null, adapter.Scroll); return;
                 case "browse":
                     adapter.Invoke(() =>
                     {
@@ -189,7 +190,7 @@ namespace CustomerApp.Stubs
             return top;
         }
 
-        void Act(string key, Role role, Action<Node> act) => adapter.Invoke(() =>
+        void Act(string key, Role? role, Action<Node> act) => adapter.Invoke(() =>
         {
             var n = Find(Top(false), key, role);
             if (n.Disabled) throw new DeviceException(key + " is disabled");

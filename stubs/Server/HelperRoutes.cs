@@ -61,9 +61,10 @@ namespace CustomerApp.Server
                     SUMM_FAM_RECOMMAND_FIX = income * 12 * 5, OLD_HEA_ROOM_RATE = 0, OLD_CIS_SUM = 0, V_TAX_DISCOUNT = Tax(FindCust(b), income) });
             });
 
+            Get("/_stub/messages", r => Db["messages"]);
             H("SendMessage", b =>
             {
-                string msg = V(b, "MESSAGE"), mail = V(b, "EMAIL");
+                string msg = System.Net.WebUtility.UrlDecode(V(b, "MESSAGE")), mail = V(b, "EMAIL");
                 if (string.IsNullOrWhiteSpace(msg)) return Hs(Done(false, "กรุณากรอกข้อความ"));
                 if (string.IsNullOrWhiteSpace(mail) || !mail.Contains('@')) return Hs(Done(false, "กรุณากรอกอีเมลให้ถูกต้อง"));
                 List(Db, "messages").Add(new JsonObject { ["NAME_ID"] = V(b, "NAME_ID"), ["FULLNAME"] = V(b, "FULLNAME"), ["EMAIL"] = mail, ["MB_PHONE"] = V(b, "MB_PHONE"), ["MESSAGE"] = msg, ["DATE"] = DateTime.Now.ToString("s") });

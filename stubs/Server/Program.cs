@@ -85,7 +85,7 @@ namespace CustomerApp.Server
             try
             {
                 var d = rsa.Decrypt(Convert.FromBase64String(s), RSAEncryptionPadding.Pkcs1);
-                return d.Length > 1 && d[1] == 0 ? Encoding.Unicode.GetString(d) : Encoding.UTF8.GetString(d);
+                return d.Length > 1 && (d[1] == 0 || d[1] == 0x0E) ? Encoding.Unicode.GetString(d) : Encoding.UTF8.GetString(d); // UTF-16 starting with a Latin or Thai letter
             }
             catch { return s; }
         }
