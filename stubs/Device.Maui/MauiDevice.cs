@@ -279,6 +279,7 @@ namespace CustomerApp.Stubs
             var v = (ItemsView)list.Element;
             var items = Flat(v);
             if (index < 0 || index >= items.Count) throw new DeviceException((list.Name ?? list.Kind) + " has no item " + index);
+            if (v is StructuredItemsView { ItemsLayout: LinearItemsLayout { Orientation: ItemsLayoutOrientation.Horizontal } } && !Selects(v)) { v.ScrollTo(index); return; }
             if (!Selects(v)) throw new DeviceException((list.Name ?? list.Kind) + " doesn't select items: tap something in one");
             if (v is CarouselView c) c.Position = index;
             else ((SelectableItemsView)v).SelectedItem = items[index];

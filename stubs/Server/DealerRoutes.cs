@@ -144,7 +144,8 @@ namespace CustomerApp.Server
             D("GET", "/vehicles/{registration}/mot", (u, b, r) =>
             {
                 var reg = Norm((string)r.RouteValues["registration"]);
-                var p = CarByReg(u, reg) ?? throw Missing("No MOT record found for " + reg);
+                var p = CarByReg(u, reg);
+                if (p?["mot"] == null) throw Missing("No MOT record found for " + reg);
                 var due = Dt(p["mot"]["dueDate"]).Value;
                 int months = Months(DateTime.Today, due);
                 bool booked = Arr(u["bookings"]).Any(x => S(x, "vehicleId") == S(p, "vehicleId") && S(x, "serviceType") is "Mot" or "ServiceAndMot" && S(x, "status") == "Booked" && Dt(x["appointmentDateTime"]) > DateTime.Now);

@@ -613,7 +613,16 @@ namespace Microsoft.Maui.Controls
         public ItemSizingStrategy ItemSizingStrategy { get; set; }
     }
 
+    [System.ComponentModel.TypeConverter(typeof(ItemsLayoutTypeConverter))]
     public interface IItemsLayout { }
+
+    /// <summary>"VerticalList" or "HorizontalList", as XAML names a list's layout.</summary>
+    public class ItemsLayoutTypeConverter : System.ComponentModel.TypeConverter
+    {
+        public override bool CanConvertFrom(System.ComponentModel.ITypeDescriptorContext context, Type sourceType) => sourceType == typeof(string);
+        public override object ConvertFrom(System.ComponentModel.ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value)
+            => (string)value == "HorizontalList" ? LinearItemsLayout.Horizontal : LinearItemsLayout.Vertical;
+    }
     public enum ItemSizingStrategy { MeasureAllItems, MeasureFirstItem }
 
     public class SelectableItemsView : StructuredItemsView

@@ -125,10 +125,11 @@ namespace Microsoft.Maui.Controls.Xaml
             {
                 foreach (XmlAttribute a in el.Attributes)
                 {
-                    if (a.NamespaceURI == "" && !(obj is Style && a.LocalName == "TargetType"))
+                    var attached = a.NamespaceURI != "" && a.LocalName.Contains('.') && !X2009.Is(a.NamespaceURI);
+                    if ((a.NamespaceURI == "" || attached) && !(obj is Style && a.LocalName == "TargetType"))
                     {
                         if (obj is Setter s && a.LocalName == "Property") s.Property = SetterProperty(el, a.Value);
-                        else SetAttribute(obj, el, a.LocalName, a.Value);
+                        else SetAttribute(obj, el, attached ? a.Name : a.LocalName, a.Value);
                     }
                 }
                 if (obj is Setter { Property: not null, Value: string sv } st) st.Value = To(sv, st.Property.ReturnType);

@@ -63,6 +63,9 @@ namespace CustomerApp.Models.Dashboard
 
     public class MotTest
     {
+        public DateTime CompletedDate { get; set; }
+        public string? TestResult { get; set; }
+        public int OdometerValue { get; set; }
         public List<MotComment> RfrAndComments { get; set; } = new();
         [JsonIgnore] public List<MotComment> DangerousFails { get; } = new();
         [JsonIgnore] public List<MotComment> MajorFails { get; } = new();
