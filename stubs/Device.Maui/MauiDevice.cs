@@ -161,7 +161,7 @@ namespace CustomerApp.Stubs
                 case RadioButton r: n.Text = (r.IsChecked ? "(o) " : "( ) ") + r.Content; break;
                 case ProgressBar pb: n.Text = pb.Progress.ToString("P0"); break;
                 case ActivityIndicator a: n.Text = a.IsRunning ? "running" : null; break;
-                case WebView w: n.Role = Role.Web; n.Text = w.Url ?? "about:blank"; break;
+                case WebView w: n.Role = Role.Web; n.Text = w.Url ?? "about:blank"; n.Hint = PageData(w); break;
                 case Pin pin: n.Text = Blank(pin.Label); n.Tappable = true; break;
                 case ItemsView iv: return List(n, iv);
             }
@@ -172,6 +172,10 @@ namespace CustomerApp.Stubs
         /// <summary>The form's message for an input whose text is bound to a property of a view model that validates it (INotifyDataErrorInfo).</summary>
         static Node Invalid(InputView i) => i.BindingOf(InputView.TextProperty) is Binding { Source: null } b && i.BindingContext is INotifyDataErrorInfo v
             && v.GetErrors(b.Path).Cast<object>().FirstOrDefault() is { } e ? new Node { Kind = "Error", Text = e.ToString() } : null;
+
+        /// <summary>The data a web view's start script hands its page (window.initialContext's customData), if it has one.</summary>
+        static string PageData(WebView w) => w.GetType().GetProperty("DocumentStart")?.GetValue(w) is string s
+            && System.Text.RegularExpressions.Regex.Match(s, "\"customData\":(\\{[^}]*\\})") is { Success: true } m ? "page data " + m.Groups[1].Value : null;
 
         static bool Grouped(ItemsView v) => v is GroupableItemsView g && g.IsGrouped;
 

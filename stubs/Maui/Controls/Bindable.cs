@@ -220,6 +220,7 @@ namespace Microsoft.Maui.Controls
             if (value == null && TargetNullValue != null) value = TargetNullValue;
             if (value == BindableProperty.UnsetValue) value = FallbackValue ?? Property.DefaultValue;
             if (StringFormat != null && value != null) value = value is object[] a ? string.Format(CultureInfo.CurrentCulture, StringFormat, a) : string.Format(CultureInfo.CurrentCulture, StringFormat, value);
+            if (value == null && Property.ReturnType.IsValueType && Nullable.GetUnderlyingType(Property.ReturnType) == null) return; // as MAUI: null doesn't convert, the target keeps its value
             Updating = true;
             try { Target.SetValueCore(Property, value, false); }
             finally { Updating = false; }
@@ -314,8 +315,11 @@ namespace Microsoft.Maui.Controls
             var p = obj?.GetType().GetProperty(parts[^1]);
             if (p == null || !p.CanWrite) return;
             if (Converter != null) value = Converter.ConvertBack(value, p.PropertyType, ConverterParameter, CultureInfo.CurrentCulture);
+            // As MAUI does: an empty text sets a nullable source to null, a value that doesn't convert leaves the source as it was.
+            value = value is "" && Nullable.GetUnderlyingType(p.PropertyType) != null ? null : BindableObject.ConvertTo(value, p.PropertyType);
+            if (value != null && !p.PropertyType.IsInstanceOfType(value)) return;
             Updating = true;
-            try { p.SetValue(obj, BindableObject.ConvertTo(value, p.PropertyType)); }
+            try { p.SetValue(obj, value); }
             finally { Updating = false; }
         }
 
