@@ -219,7 +219,13 @@ namespace Microsoft.Maui.ApplicationModel
         sealed class Impl : ILauncher
         {
             public Task<bool> OpenAsync(Uri uri) { PhoneLog.Ask("open " + uri.OriginalString); return Task.FromResult(true); }
-            public Task<bool> OpenAsync(OpenFileRequest request) { PhoneLog.Ask($"open file {request.File?.FullPath} ({request.Title})"); return Task.FromResult(true); }
+            public Task<bool> OpenAsync(OpenFileRequest request) { PhoneLog.Ask($"open file {request.File?.FullPath} ({request.Title})" + PdfText(request.File?.FullPath)); return Task.FromResult(true); }
+
+            // What a PDF viewer shows of a simple PDF: the text of its Tj operators, line by line.
+            static string PdfText(string path) => path != null && path.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase) && System.IO.File.Exists(path)
+                ? ": " + string.Join(" / ", System.Text.RegularExpressions.Regex.Matches(System.IO.File.ReadAllText(path, System.Text.Encoding.Latin1), @"\(((?:\\.|[^\\)])*)\)\s*Tj")
+                    .Select(m => System.Text.RegularExpressions.Regex.Replace(m.Groups[1].Value, @"\\(.)", "$1")))
+                : "";
             public async Task<bool> TryOpenAsync(Uri uri) => bool.Parse(PhoneLog.Answer("launcher", "true")) && await OpenAsync(uri);
         }
 

@@ -54,6 +54,6 @@ public partial class ConfirmArchiveVehicleViewModel : ViewModelBase<Purchase, bo
     {
         await NavigationService.ClosePopupAsync();
 
-        _resultCompletionSource.TrySetResult(output);
+        ResultCompletionSource.TrySetResult(output);
     }
 }
