@@ -112,6 +112,7 @@ namespace CustomerApp.Stubs
         {
             var n = Build(page) ?? new Node { Kind = page.GetType().Name };
             n.Role = role;
+            n.PassThrough = page is PopupPage { BackgroundInputTransparent: true };
             return n;
         }
 
@@ -237,6 +238,7 @@ namespace CustomerApp.Stubs
                 case object _ when node.Role == Role.Item: Select(node.Parent, node.Index); break;
                 case Page tab when node.Kind == "Tab": ((TabbedPage)tab.Parent).CurrentPage = tab; break;
                 case PopupPage p: p.SendBackgroundClick(); break;
+                case RefreshView rv: rv.SendRefresh(); break;
                 case Button b: b.SendClicked(); break;
                 case ImageButton ib: ib.SendClicked(); break;
                 case MenuItem m: m.SendClicked(); break;

@@ -16,7 +16,7 @@ namespace CustomerApp.Stubs
     {
         public Role Role;
         public string Kind, Name, Text, Hint;
-        public bool Tappable, Disabled;
+        public bool Tappable, Disabled, PassThrough;
         public int Index;
         public object Element;
         public Node Parent;
@@ -155,6 +155,7 @@ namespace CustomerApp.Stubs
                     if (!adapter.Invoke(() => { Top(false); return adapter.Back(); })) Say("(nothing to go back to: the app would close)");
                     return;
                 case "tap": adapter.Invoke(() => { Tap(rest); return 0; }); return;
+                case "pull": adapter.Invoke(() => { adapter.Tap(Find(Top(false), rest == "" ? "RefreshView" : rest, null)); return 0; }); return;
                 case "type": Act(key, Role.Input, n => adapter.Type(n, arg)); return;
                 case "pick": Act(key, Role.Picker, n => adapter.Pick(n, arg)); return;
                 case "select": Act(key, Role.List, n => adapter.Select(n, int.Parse(arg, CultureInfo.InvariantCulture))); return;
@@ -177,7 +178,7 @@ namespace CustomerApp.Stubs
                     });
                     return;
                 default:
-                    throw new DeviceException("unknown command \"" + verb + "\"; commands: tap NAME|TEXT, type NAME TEXT, pick NAME INDEX, select LIST INDEX, scroll LIST, "
+                    throw new DeviceException("unknown command \"" + verb + "\"; commands: tap NAME|TEXT, pull [NAME], type NAME TEXT, pick NAME INDEX, select LIST INDEX, scroll LIST, "
                         + "answer BUTTON, back, browse URL, web ACTION|PARAM|PARAM, notify KEY=VALUE..., open URL, set KEY VALUE, wait [SECONDS], show, quit");
             }
         }
@@ -192,7 +193,7 @@ namespace CustomerApp.Stubs
 
         void Act(string key, Role? role, Action<Node> act) => adapter.Invoke(() =>
         {
-            var n = Find(Top(false), key, role);
+            var n = FindThrough(Top(false), key, role).Node;
             if (n.Disabled) throw new DeviceException(key + " is disabled");
             act(n);
             return 0;
@@ -207,9 +208,22 @@ namespace CustomerApp.Stubs
                 return;
             }
             if (top.Role == Role.Popup && key == "outside") { adapter.Tap(top); return; }
-            var n = Target(Find(top, key, null, x => Target(x, top) != null), top) ?? throw new DeviceException(key + " can't be tapped");
+            var (f, layer) = FindThrough(top, key, null, x => Target(x, null) != null);
+            var n = Target(f, layer) ?? throw new DeviceException(key + " can't be tapped");
             if (n.Disabled) throw new DeviceException(key + " is disabled");
             adapter.Tap(n);
+        }
+
+        /// <summary>An element of the top layer, else of the layers under it while the ones above let touches through (a snackbar).</summary>
+        (Node Node, Node Layer) FindThrough(Node top, string key, Role? role, Func<Node, bool> preferred = null)
+        {
+            var layers = adapter.Layers();
+            for (var i = layers.Count - 1; ; i--)
+            {
+                var layer = i == layers.Count - 1 ? top : layers[i];
+                try { return (Find(layer, key, role, preferred), layer); }
+                catch (DeviceException) when (layer.PassThrough && i > 0) { }
+            }
         }
 
         /// <summary>The element itself or its nearest ancestor in the layer that takes a tap.</summary>

@@ -322,9 +322,12 @@ namespace CustomerApp.Server
             {
                 byte[] img;
                 try { img = Convert.FromBase64String(Txt(b, "imageData") ?? ""); } catch (FormatException) { throw Bad("imageData must be base64"); }
-                if (img.Length < 4 || img[0] != 0xFF || img[1] != 0xD8) throw Bad("imageData must be a JPEG image");
-                var text = Encoding.Latin1.GetString(img).ToUpperInvariant().Replace(" ", "");
-                var car = Arr(Dealer["stock"]).FirstOrDefault(x => text.Contains(S(x, "registration")));
+                using var bmp = img.Length > 3 && img[0] == 0xFF && img[1] == 0xD8 ? SkiaSharp.SKBitmap.Decode(img) : null;
+                if (bmp == null) throw Bad("imageData must be a JPEG image");
+                // The plate reader stands in as a barcode reader: the registration is read from a barcode in the photo.
+                var format = bmp.ColorType == SkiaSharp.SKColorType.Rgba8888 ? ZXing.RGBLuminanceSource.BitmapFormat.RGBA32 : ZXing.RGBLuminanceSource.BitmapFormat.BGRA32;
+                var reg = Norm(new ZXing.BarcodeReaderGeneric { AutoRotate = true, Options = { TryHarder = true } }.Decode(new ZXing.RGBLuminanceSource(bmp.Bytes, bmp.Width, bmp.Height, format))?.Text);
+                var car = Arr(Dealer["stock"]).FirstOrDefault(x => reg != null && Norm(S(x, "registration")) == reg);
                 return new { success = car != null, redirectUrl = S(car, "url"), errorMessage = car == null ? "We couldn't find a car for sale with that registration" : null };
             }, true);
         }

@@ -16,7 +16,7 @@ public sealed class MauiSession : IDisposable
 {
     public static readonly string Url = "http://127.0.0.1:" + FreePort();
     public readonly WebApplication Server = CustomerApp.Server.Server.Build(new string[0]);
-    public readonly TextDevice Device;
+    public TextDevice Device;
 
     public MauiSession(bool acceptTerms = true)
     {
@@ -24,9 +24,19 @@ public sealed class MauiSession : IDisposable
         Server.StartAsync().GetAwaiter().GetResult();
         Environment.SetEnvironmentVariable("CUSTOMERAPP_SERVER", Url);
         Environment.SetEnvironmentVariable("CUSTOMERAPP_DATA", Directory.CreateTempSubdirectory().FullName);
+        CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Reset(); // the app's messenger is static: earlier sessions' view models stop listening
         Device = MauiDevice.Start(() => new CustomerApp.MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer), () => new CustomerApp.MainActivity());
         Run("show");
         if (acceptTerms) Run("tap I accept the terms", "tap Continue");
+    }
+
+    /// <summary>Closes the app and starts it again on the same phone data, as reopening it does; returns the first screen.</summary>
+    public string Restart()
+    {
+        Device.Dispose();
+        CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Reset();
+        Device = MauiDevice.Start(() => new CustomerApp.MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer), () => new CustomerApp.MainActivity());
+        return Run("show");
     }
 
     /// <summary>Runs the commands in turn and returns what the last one printed.</summary>

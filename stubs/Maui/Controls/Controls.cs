@@ -502,8 +502,15 @@ namespace Microsoft.Maui.Controls
 
         public void GoForward() { }
         public void Reload() { if (Url != null) GoTo(Url, WebNavigationEvent.Refresh); }
-        public void Eval(string script) => _scripts.Add(script);
-        public Task<string> EvaluateJavaScriptAsync(string script) { _scripts.Add(script); return Task.FromResult<string>(null); }
+        public void Eval(string script) { _scripts.Add(script); Run(script); }
+        public Task<string> EvaluateJavaScriptAsync(string script) { _scripts.Add(script); Run(script); return Task.FromResult<string>(null); }
+
+        // The one script the stand-in browser acts on: the page sent to another address.
+        void Run(string script)
+        {
+            var m = System.Text.RegularExpressions.Regex.Match(script, @"^\s*window\.location\.href\s*=\s*""([^""]*)"";?\s*$");
+            if (m.Success) Dispatcher.Dispatch(() => GoTo(System.Text.RegularExpressions.Regex.Unescape(m.Groups[1].Value)));
+        }
     }
 
     public enum SelectionMode { None, Single, Multiple }

@@ -129,6 +129,7 @@ namespace Microsoft.Maui.Controls
             var old = app.VisiblePage;
             page.Parent = app;
             app.Modals.Add(page);
+            Dispatching.Dispatcher.Main.PageOpened();
             old?.SendDisappearing();
             page.SendAppearing();
             return Task.CompletedTask;
@@ -142,6 +143,7 @@ namespace Microsoft.Maui.Controls
             var page = app?.Modals.LastOrDefault();
             if (page == null) return Task.FromResult<Page>(null);
             app.Modals.Remove(page);
+            Dispatching.Dispatcher.Main.PageClosed();
             page.SendDisappearing();
             page.Parent = null;
             app.VisiblePage?.SendAppearing();
@@ -277,6 +279,7 @@ namespace Microsoft.Maui.Controls
         {
             var old = CurrentPage;
             Add(page);
+            Dispatching.Dispatcher.Main.PageOpened();
             if (IsAppeared) { old?.SendDisappearing(); page.SendAppearing(); }
             Pushed?.Invoke(this, new NavigationEventArgs(page));
             return Task.CompletedTask;
@@ -289,6 +292,7 @@ namespace Microsoft.Maui.Controls
             if (Stack.Count < 2) return Task.FromResult<Page>(null);
             var page = CurrentPage;
             Stack.RemoveAt(Stack.Count - 1);
+            Dispatching.Dispatcher.Main.PageClosed();
             page.SendDisappearing();
             page.Parent = null;
             if (IsAppeared) CurrentPage.SendAppearing();

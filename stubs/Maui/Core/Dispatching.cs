@@ -34,14 +34,23 @@ namespace Microsoft.Maui.Dispatching
 
         int _asyncOps;
         public override void OperationStarted() => Interlocked.Increment(ref _asyncOps);
-        public override void OperationCompleted() => Interlocked.Decrement(ref _asyncOps);
+        public override void OperationCompleted()
+        {
+            var n = Interlocked.Decrement(ref _asyncOps);
+            if (n < Volatile.Read(ref _waiting)) Volatile.Write(ref _waiting, n);
+        }
+
+        // The async work in flight when a page opens waits for the user on that page (as it does under an alert or popup), until a page closes.
+        int _waiting;
+        public void PageOpened() => Dispatch(() => Volatile.Write(ref _waiting, Volatile.Read(ref _asyncOps)));
+        public void PageClosed() => Volatile.Write(ref _waiting, 0);
 
         public bool WaitIdle(TimeSpan timeout)
         {
             var end = DateTime.UtcNow + timeout;
             while (DateTime.UtcNow < end)
             {
-                if (Pending == 0 && (Volatile.Read(ref _asyncOps) == 0 || Microsoft.Maui.StandIn.Alert.Open.Count > 0 || Mopups.Services.MopupService.Instance.PopupStack.Count > 0)) return true;
+                if (Pending == 0 && (Volatile.Read(ref _asyncOps) <= Volatile.Read(ref _waiting) || Microsoft.Maui.StandIn.Alert.Open.Count > 0 || Mopups.Services.MopupService.Instance.PopupStack.Count > 0)) return true;
                 Thread.Sleep(10);
             }
             return false;
