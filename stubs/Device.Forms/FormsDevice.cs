@@ -103,7 +103,10 @@ namespace CustomerApp.Stubs
             switch (e)
             {
                 case Page p: n.Text = Blank(p.Title); break;
-                case Label l: n.Text = l.TextColor == Color.Transparent ? null : Blank(l.Text ?? l.FormattedText?.ToString()); break;
+                case Label l:
+                    n.Text = l.TextColor == Color.Transparent ? null : Blank(l.Text ?? l.FormattedText?.ToString());
+                    if (n.Text != null && l.FontFamily?.Contains("code128") == true) n.Hint = "barcode: " + Read(() => Bars(l.Text));
+                    break;
                 case Xamarin.Forms.Button b: n.Text = Blank(b.Text); break;
                 case InputView i:
                     n.Role = Role.Input;
@@ -125,7 +128,7 @@ namespace CustomerApp.Stubs
                     if (wv.GetType().GetProperty("Headers")?.GetValue(wv) is IDictionary<string, string> hs && hs.Count > 0) n.Hint = "sends " + string.Join(", ", hs.Select(p => p.Key + ": " + p.Value));
                     if (n.Text == "about:blank" && wv.Source is HtmlWebViewSource h) n.Hint = Blank(Regex.Replace(Regex.Replace(h.Html ?? "", "<(style|script)[^>]*>.*?</\\1>|<[^>]+>", " ", RegexOptions.Singleline), @"\s+", " ").Trim());
                     break;
-                case ZXingBarcodeImageView z: n.Text = z.BarcodeValue; break;
+                case ZXingBarcodeImageView z: n.Text = z.BarcodeFormat + " image"; n.Hint = "reads: " + Read(() => z.Barcode); break;
                 case Image img: if (n.Name != null || n.Tappable || e.Parent is View pv && pv.GestureRecognizers.Count > 0 || img.Source is UriImageSource) n.Text = img.Source?.ToString(); break;
                 case SwipeItem si: n.Text = Blank(si.Text); break;
                 case Pin pin: n.Text = pin.Label; break;
@@ -145,6 +148,29 @@ namespace CustomerApp.Stubs
             if (n.Tappable && n.Text == null && !n.Descendants.Any(d => d.Text != null))
                 n.Text = n.Descendants.Select(d => d.Element).OfType<Image>().FirstOrDefault()?.Source?.ToString();
             return n;
+        }
+
+        /// <summary>What a scanner reads off a barcode image, its black modules drawn as dark pixels.</summary>
+        static string Read(Func<ZXing.Common.BitMatrix> draw)
+        {
+            try
+            {
+                var m = draw();
+                var px = new byte[m.Width * m.Height];
+                for (var k = 0; k < px.Length; k++) px[k] = m[k % m.Width, k / m.Width] ? (byte)0 : (byte)255;
+                return new ZXing.BarcodeReaderGeneric().Decode(new ZXing.RGBLuminanceSource(px, m.Width, m.Height, ZXing.RGBLuminanceSource.BitmapFormat.Gray8))?.Text ?? "nothing";
+            }
+            catch (Exception) { return "nothing"; }
+        }
+
+        /// <summary>Text drawn in a Code 128 barcode font: characters 32-126 are the symbols 0-94, 195-206 the symbols 95-106 (starts and stop).</summary>
+        static ZXing.Common.BitMatrix Bars(string text)
+        {
+            var patterns = (int[][])typeof(ZXing.OneD.Code128Reader).GetField("CODE_PATTERNS", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            var widths = text.SelectMany(c => patterns[c < 195 ? c - 32 : c - 100]).ToList();
+            var m = new ZXing.Common.BitMatrix(widths.Sum() + 20, 10);
+            for (int k = 0, x = 10; k < widths.Count; x += widths[k++]) if (k % 2 == 0) m.setRegion(x, 0, widths[k], 10);
+            return m;
         }
 
         static List<object> Items(IEnumerable source) => source?.Cast<object>().ToList() ?? new List<object>();

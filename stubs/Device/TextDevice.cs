@@ -235,6 +235,7 @@ namespace CustomerApp.Stubs
 
         /// <summary>An element of a layer by name, else by its text, hint or kind, else by part of its text; at each step one that is preferred, if any.
         /// LIST[ROW]/KEY looks for KEY inside that row of the list; NAME/KEY inside the element of that x:Name.</summary>
+        /// LIST[ROW]/KEY looks for KEY inside that row of the list; KEY[N] is the N-th (from 0) of the elements that match KEY.</summary>
         static Node Find(Node layer, string key, Role? role, Func<Node, bool> preferred = null)
         {
             var row = System.Text.RegularExpressions.Regex.Match(key, @"^(\S+)\[(\d+)\]/(.+)$");
@@ -251,11 +252,14 @@ namespace CustomerApp.Stubs
                 layer = named;
                 key = part.Groups[2].Value;
             }
+            var nth = System.Text.RegularExpressions.Regex.Match(key, @"^(.+)\[(\d+)\]$");
+            var skip = nth.Success ? int.Parse(nth.Groups[2].Value) : 0;
+            if (nth.Success) key = nth.Groups[1].Value;
             var all = layer.Descendants.Where(n => role == null || n.Role == role).OrderBy(n => preferred?.Invoke(n) == false).ToList();
             bool Is(string s) => string.Equals(s?.Trim(), key, StringComparison.OrdinalIgnoreCase);
-            return all.FirstOrDefault(n => Is(n.Name)) ?? all.FirstOrDefault(n => Is(n.Text)) ?? all.FirstOrDefault(n => Is(n.Hint))
-                ?? all.FirstOrDefault(n => Is(n.Kind)) ?? all.FirstOrDefault(n => key != "" && n.Text?.IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0)
-                ?? throw new DeviceException("no " + (role == null ? "element" : role.ToString().ToLowerInvariant()) + " \"" + key + "\" on the screen");
+            return new Func<Node, bool>[] { n => Is(n.Name), n => Is(n.Text), n => Is(n.Hint), n => Is(n.Kind), n => key != "" && n.Text?.IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0 }
+                .Select(f => all.Where(f).ToList()).FirstOrDefault(m => m.Count > 0)?.ElementAtOrDefault(skip)
+                ?? throw new DeviceException("no " + (role == null ? "element" : role.ToString().ToLowerInvariant()) + " \"" + key + "\"" + (nth.Success ? "[" + skip + "]" : "") + " on the screen");
         }
 
         /// <summary>Lets the app's queued work run until it has been idle a little while, or the timeout.</summary>

@@ -8,12 +8,12 @@ using System.Threading.Tasks;
 
 namespace Xamarin.Forms
 {
-    /// <summary>A child list whose members get the owner as parent.</summary>
+    /// <summary>A child list whose members get the owner as parent; adding a child already in it does nothing, as in Xamarin.Forms.</summary>
     internal class ElementCollection<T> : ObservableCollection<T> where T : Element
     {
         readonly Element owner;
         public ElementCollection(Element owner) { this.owner = owner; }
-        protected override void InsertItem(int index, T item) { base.InsertItem(index, item); owner.Adopt(item); }
+        protected override void InsertItem(int index, T item) { if (Contains(item)) return; base.InsertItem(index, item); owner.Adopt(item); }
         protected override void RemoveItem(int index) { var item = this[index]; base.RemoveItem(index); owner.Disown(item); }
         protected override void SetItem(int index, T item) { owner.Disown(this[index]); base.SetItem(index, item); owner.Adopt(item); }
         protected override void ClearItems() { var old = this.ToList(); base.ClearItems(); foreach (var i in old) owner.Disown(i); }

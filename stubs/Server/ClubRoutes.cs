@@ -1,6 +1,7 @@
 // Stand-in for the insurer's HappyLifeClub services: member card, privileges, favourites, coupons and their redemption.
 using System;
 using System.Linq;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Http;
 
@@ -12,19 +13,31 @@ namespace CustomerApp.Server
         static bool Expired(JsonObject c) => DateTime.Parse(S(c, "CodeExpiredDate")) < DateTime.Today;
         object PrivItem(JsonObject p, int i = 0) => new
         {
-            PrivilegeId = (int)p["ID"], PrivilegeName = S(p, "Title"), PrivilegeImage = S(p, "Photo"), PrivilegeImages = new[] { S(p, "Photo") }, CategoryId = (int)p["Type"], PrivilegeGroupId = (int)p["Type"],
+            PrivilegeId = (int)p["ID"], PrivilegeName = S(p, "Title"), PrivilegeImage = S(p, "Photo"), PrivilegeImages = new[] { new { PrivilegeImage = S(p, "Photo") } }, CategoryId = (int)p["Type"], PrivilegeGroupId = (int)p["Type"],
             PrivilegeGroupType = (int)p["Type"], ProductType = (int)p["Type"], SeqNo = i + 1, IsHot = (int)p["Stock"] < 10, IsNew = i == 0, IsFullCode = (int)p["Stock"] <= 0, IsUnlimited = false,
             RemainingFullCode = (int)p["Stock"], PercentRemainingCode = Math.Min(100, (int)p["Stock"]), PercentColorCode = (int)p["Stock"] < 10 ? "#E53935" : "#43A047", LorneviaId = S(p, "ID"),
             PrivilegeDetail = S(p, "Detail"), PrivilegeCondition = $"ใช้ได้ถึง {ThaiDate(S(p, "ExpiredDate"))} สำหรับสมาชิกระดับ {p["MinTier"]} ขึ้นไป", PrivilegeMobileDes = S(p, "Title"), PrivilegeUrl = S(p, "ShareURL"),
             TypeRedeem = 1, UserMaxQuota = (int)p["Limit"]
         };
+        // A privilege as the signed-in customer sees it: with the redemptions left of the limit.
+        JsonObject Mine(JsonObject p, JsonObject c)
+        {
+            var o = JsonSerializer.SerializeToNode(PrivItem(p), Opt).AsObject();
+            var used = Arr(c["coupons"]).Count(x => S(x, "PrivilegeId") == S(p, "ID"));
+            o["UserUsedQuota"] = used;
+            o["UserRemainingQuota"] = (int)p["Limit"] - used;
+            o["IsRedeem"] = used > 0;
+            o["RedeemByCode"] = 1;
+            return o;
+        }
         object Coupon(JsonObject c, JsonObject x)
         {
-            var p = Priv(S(x, "PrivilegeId"));
-            return new { CodeId = (int)x["CodeId"], PrivilegeId = (int)p["ID"], PrivilegeName = S(p, "Title"), PrivilegeImage = S(p, "Photo"), PrivilegeImages = new[] { S(p, "Photo") }, RedeemCode = S(x, "Code"),
+            var o = Mine(Priv(S(x, "PrivilegeId")), c);
+            foreach (var f in JsonSerializer.SerializeToNode(new { CodeId = (int)x["CodeId"], RedeemCode = S(x, "Code"),
                 RedeemByCode = 1, IsRedeem = true, IsUserUsed = (bool)x["Used"], IsExpired = Expired(x), IsNearExpired = !Expired(x) && DateTime.Parse(S(x, "CodeExpiredDate")) < DateTime.Today.AddDays(7),
-                RedeemDateTime = ThaiDate(S(x, "RedeemDate")), CodeExpiredDateTime = ThaiDate(S(x, "CodeExpiredDate")), CodeExpiredDateStringDisplay = ThaiDate(S(x, "CodeExpiredDate")),
-                PrivilegeDetail = S(p, "Detail"), PrivilegeMobileDes = S(p, "Title"), NameId = S(c, "NAME_ID") };
+                RedeemDateTime = ThaiDate(S(x, "RedeemDate")), RedeemDateStringDisplay = ThaiDate(S(x, "RedeemDate")), CodeExpiredDateTime = ThaiDate(S(x, "CodeExpiredDate")), CodeExpiredDateStringDisplay = ThaiDate(S(x, "CodeExpiredDate")),
+                NameId = S(c, "NAME_ID") }, Opt).AsObject().ToList()) o[f.Key] = f.Value?.DeepClone();
+            return o;
         }
         static IResult PR(object data, string err = null, string code = null) => J(new { IsSuccess = err == null, Successed = err == null, ErrorMessage = err, ErrorCode = code, Data = data });
         void P(string name, Func<JsonNode, IResult> f) => Post(PRIV + name, f, m => PR(null, m, "99"));
@@ -80,18 +93,25 @@ namespace CustomerApp.Server
                     EveryCare = Arr(Db["privilegeCategories"]).Where(x => S(x, "ID") == "2").Select((x, i) => new { EveryCareId = (int)x["ID"], EveryCareName = S(x, "Title"), EveryCareIcon = S(x, "Icon"), SeqNo = i + 1 }),
                     PrivilegeByProduct = Arr(Db["privileges"]).Where(p => c == null || (int)p["MinTier"] <= (int)c["TIER_LEVEL"]).Select(PrivItem) });
             });
-            P("privilegebycategory", b => PR(Arr(Db["privilegeCategories"]).Select(x => new { CategoryId = (int)x["ID"], CategoryName = S(x, "Title"), CategoryIcon = S(x, "Icon"),
-                Privileges = Arr(Db["privileges"]).Where(p => S(p, "Type") == S(x, "ID")).Select(PrivItem) })));
-            P("everycare", b => PR(new { EveryCare = Arr(Db["privileges"]).Where(p => S(p, "Type") == "2").Select(PrivItem) }));
+            P("privilegebycategory", b => PR(new { NameId = S(Cust(b), "NAME_ID"), PrivilegeByCategory = Arr(Db["privilegeCategories"]).Select((x, i) => new { CategoryId = (int)x["ID"], CategoryName = S(x, "Title"),
+                CategoryIcon = S(x, "Icon"), SeqNo = i + 1, PrivilegeList = Arr(Db["privileges"]).Where(p => S(p, "Type") == S(x, "ID")).Select(PrivItem) }) }));
+            P("everycare", b => PR(new { NameId = S(Cust(b), "NAME_ID"), EveryCare = Arr(Db["privilegeCategories"]).Where(x => S(x, "ID") == "2").Select((x, i) => new { EveryCareId = (int)x["ID"],
+                EveryCareName = S(x, "Title"), EveryCareIcon = S(x, "Icon"), SeqNo = i + 1, PrivilegeList = Arr(Db["privileges"]).Where(p => S(p, "Type") == S(x, "ID")).Select(PrivItem) }) }));
             P("mycoupon", b =>
             {
                 var c = Cust(b);
-                var take = int.TryParse(V(b, "Take") ?? V(b, "PageSize"), out var t) ? t : 100;
+                var size = int.TryParse(V(b, "Take") ?? V(b, "PageSize"), out var t) ? t : 100;
+                var page = int.TryParse(V(b, "PageNumber"), out var n) ? n : 1;
                 var all = Arr(c["coupons"]).Where(x => V(b, "CodeStatusId") != "1" || (!(bool)x["Used"] && !Expired(x))).Select(x => Coupon(c, x)).ToList();
-                return PR(new { Data = new { MyCoupon = all.Take(take), Total = all.Count } });
+                return PR(new { Data = new { MyCoupon = all.Skip((page - 1) * size).Take(size), Total = all.Count, TotalPage = (all.Count + size - 1) / size } });
             });
             P("favoritePrivilege", b => PR(new { Privileges = (b?["privilegeId"] as JsonArray ?? new JsonArray()).Select(x => Priv(x.ToString())).Select(PrivItem) }));
-            P("product", b => PR(new { PrivilegeByProduct = PrivItem(Priv(V(b, "PrivilegeId"))) }));
+            P("product", b =>
+            {
+                var c = Cust(b);
+                var p = Priv(V(b, "PrivilegeId"));
+                return (int)c["TIER_LEVEL"] < (int)p["MinTier"] ? PR(null, $"สิทธิพิเศษนี้สำหรับสมาชิกระดับ {p["MinTier"]} ขึ้นไป", "01") : PR(new { PrivilegeByProduct = Mine(p, c) });
+            });
             P("coupondetail", b =>
             {
                 var c = Cust(b);

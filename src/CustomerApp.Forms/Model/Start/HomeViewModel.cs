@@ -6,6 +6,10 @@ namespace CustomerApp.Model
     public class HomeViewModel
     {
         public string ImageUrl { get; set; }
+        public Xamarin.Forms.ImageSource ImageSource { get; set; }
+        public int? PrivilegeID { get; set; }
+        public int? ActivityID { get; set; }
+        public string Url { get; set; }
     }
 
     public class BannerModel

@@ -1,6 +1,4 @@
 using Acr.UserDialogs;
-using CustomerApp.Connectivity;
-using CustomerApp.CustomControls;
 using CustomerApp.Model;
 using CustomerApp.Utilitys.Extensions;
 using FFImageLoading.Forms;
@@ -17,69 +15,16 @@ using Xamarin.Forms.Xaml.Diagnostics;
 
 namespace CustomerApp.Views.HappyLifeClub
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PrivilegeDetailV3 : ContentPage
     {
         #region "Properties"
-        public PriV3Model viewModel { get; set; }
-        private IList<HomeViewModel> lstData;
         public int CurrentImageIndex { get; set; }
-        public bool FormClosePopup { get; set; }
-
-        private PrivilegeDataModel _Data;
-        private bool Flag_fav { get; set; }
-        private bool IsCanRedeem { get; set; }
-        private bool IsUnlimited { get; set; }
-        private double height_DC { get; set; }
         private bool FirstLoadBanner { get; set; }
-        private string Detail_ori { get; set; }
-        private string Condition_ori { get; set; }
-        private string Url { get; set; }
-        private int TypeRedeem { get; set; }
-        private string _PrivilegeMenuName { get; set; }
-        private PriRedeem Redeem_Data { get; set; }
-        private double MaxWidth { get; set; }
         private CachedImage CodeFullPic { get; set; }
         private CachedImage NotAvailablePic { get; set; }
         #endregion
-        public PrivilegeDetailV3(PrivilegeDataModel PriData)
+        private async System.Threading.Tasks.Task RefreshData()
         {
-            InitializeComponent();
-
-            __PrivilegeV3Model callCodeResult = CustomerApp.RealmData.DatabaseManager.getPrivilegeV3Model();
-            if (callCodeResult.PrivilegeData.Count != 0)
-            {
-                MaxWidth = double.Parse(callCodeResult.PrivilegeData[0].WidthSize);
-            }
-            else
-            {
-                MaxWidth = double.Parse(CustomerApp.PublicClass.WidthDevice.MyProperty);
-            }
-            _Data = PriData;
-            _PrivilegeMenuName = "";
-        }
-
-        public PrivilegeDetailV3(string PrivilegeMenuName, PrivilegeDataModel PriData)
-        {
-            InitializeComponent();
-
-            __PrivilegeV3Model callCodeResult = CustomerApp.RealmData.DatabaseManager.getPrivilegeV3Model();
-            if(callCodeResult.PrivilegeData.Count != 0)
-            {
-                MaxWidth = double.Parse(callCodeResult.PrivilegeData[0].WidthSize);
-            }
-            else
-            {
-                MaxWidth = double.Parse(CustomerApp.PublicClass.WidthDevice.MyProperty);
-            }
-
-            _Data = PriData;
-            _PrivilegeMenuName = PrivilegeMenuName;
-        }
-
-        protected override async void OnAppearing()
-        {
-            base.OnAppearing();
             try
             {
                 MaxWidth = double.Parse(PublicClass.WidthDevice.MyProperty);
@@ -328,7 +273,7 @@ namespace CustomerApp.Views.HappyLifeClub
                                 IsCanRedeem = false;
                                 lbRedeem.Text = "แสดงสิทธิ์";
 
-                                Device.BeginInvokeOnMainThread(hwk);
+                                Device.BeginInvokeOnMainThread(InitData);
 
                                 if (_Data.FlagFav == true)
                                 {
@@ -646,7 +591,7 @@ namespace CustomerApp.Views.HappyLifeClub
                                     IsCanRedeem = false;
                                 }
 
-                                Device.BeginInvokeOnMainThread(hwl);
+                                Device.BeginInvokeOnMainThread(InitData);
 
                                 if (_Data.FlagFav == true)
                                 {

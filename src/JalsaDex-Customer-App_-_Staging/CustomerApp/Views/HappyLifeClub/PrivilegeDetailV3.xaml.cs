@@ -41,30 +41,6 @@ namespace CustomerApp.Views.HappyLifeClub
             RelativeBanner.Children.Add(pagerIndicator);
         }
 
-        private async System.Threading.Tasks.Task RefreshData()
-        {
-            viewModel.Pages = lstData;
-            viewModel.CurrentPage = viewModel.Pages.First();
-            if (TappedIs == "C")
-            {
-                lbC.TextColor = Color.FromHex("#F2F2F2");
-                lbD.TextColor = Color.FromHex("#D3D3D3");
-                viewModel.webViewSource = new HtmlWebViewSource() { Html = FillHtml(Condition_ori) };
-            }
-            else
-            {
-                lbC.TextColor = Color.FromHex("#D3D3D3");
-                lbD.TextColor = Color.FromHex("#F2F2F2");
-                viewModel.webViewSource = new HtmlWebViewSource() { Html = FillHtml(Detail_ori) };
-            }
-            viewModel.webViewSourceCon = new HtmlWebViewSource() { Html = FillHtml(Condition_ori) };
-            MainStack.BindingContext = viewModel;
-            CarouselLayout carousel = CreatePagesCarousel();
-            View indicatorContainer = CreatePagerIndicatorContainer();
-            StkBanner.Children.Add(carousel);
-            RelativeBanner.Children.Add(indicatorContainer);
-        }
-
         private async void Condition_Tapped(object sender, EventArgs e)
         {
             eventTracker.SendEvent("privilege", Utility.SetFirebaseAnalyticParam("click-privilege_tab-เงือนไขการรับสิทธิ์", "privilege_detail", null, null, null, null, null, null));
