@@ -44,7 +44,7 @@ namespace CustomerApp.Server
         IResult Fav(JsonNode b, bool add, bool v2)
         {
             var c = Cust(b);
-            var id = V(b, v2 ? "PRIVILEGE_ID" : "IS_PRIVILEGE_ID");
+            var id = V(b, v2 ? "PRIVILEGE_ID" : "IS_PRIVILEGE_ID") ?? V(b, "i_PrivilegeID") ?? V(b, "PromotionId");
             Priv(id);
             var favs = List(c, "favourites");
             var old = favs.FirstOrDefault(x => x.ToString() == id);
@@ -53,13 +53,13 @@ namespace CustomerApp.Server
             return v2 ? Hs(Done()) : HsOk(true);
         }
 
-        JsonObject Redeem(JsonObject c, JsonObject p, out string err)
+        JsonObject Redeem(JsonObject c, JsonObject p, out string err, bool check = false)
         {
             err = (int)c["TIER_LEVEL"] < (int)p["MinTier"] ? $"สิทธิพิเศษนี้สำหรับสมาชิกระดับ {p["MinTier"]} ขึ้นไป" : (int)p["Stock"] <= 0 ? "สิทธิพิเศษนี้ถูกแลกครบจำนวนแล้ว"
                 : Arr(c["coupons"]).Count(x => S(x, "PrivilegeId") == S(p, "ID")) >= (int)p["Limit"] ? "ท่านใช้สิทธิ์ครบตามจำนวนที่กำหนดแล้ว" : null;
-            if (err != null) return null;
+            if (err != null || check) return null;
             p["Stock"] = (int)p["Stock"] - 1;
-            var x = new JsonObject { ["CodeId"] = int.Parse(NewId()), ["PrivilegeId"] = (int)p["ID"], ["Code"] = "HLC-" + NewId(), ["Title"] = S(p, "Title"), ["RedeemDate"] = DateTime.Today.ToString("yyyy-MM-dd"),
+            var x = new JsonObject { ["CodeId"] = int.Parse(NewId()), ["PrivilegeId"] = (int)p["ID"], ["Code"] = NewId() + NewId(), ["Title"] = S(p, "Title"), ["RedeemDate"] = DateTime.Today.ToString("yyyy-MM-dd"),
                 ["CodeExpiredDate"] = DateTime.Today.AddDays(30).ToString("yyyy-MM-dd"), ["Used"] = false };
             List(c, "coupons").Add(x);
             return x;
@@ -82,7 +82,7 @@ namespace CustomerApp.Server
             H("RemoveFavouritePrivilege", b => Fav(b, false, false));
             H("AddFavouritePrivilegeV2", b => Fav(b, true, true));
             H("RemoveFavouritePrivilegeV2", b => Fav(b, false, true));
-            H("GetDataFavouritePrivilegeByNameId", b => Hs(Arr(Db["privileges"]).Where(p => List(Cust(b), "favourites").Any(f => f.ToString() == S(p, "ID")))));
+            H("GetDataFavouritePrivilegeByNameId", b => HsOk(List(Cust(b), "favourites").Select(f => Priv(f.ToString())).Select(p => new { PRIVILEGE_ID = (int)p["ID"] })));
             H("GetDataFavouritePrivilegeByNameIdV2", b => Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" },
                 DATA_FAVOURITE_PRIVILEGE_ARRAY = List(Cust(b), "favourites").Select(f => Priv(f.ToString())).Select(p => new { PRIVILEGE_ID = (int)p["ID"], CATEGORY_ID = (int)p["Type"], MEMBER_NO = "" }) }));
 
@@ -129,9 +129,10 @@ namespace CustomerApp.Server
             {
                 var c = Cust(new JsonObject { ["t"] = V(b, "member_id") });
                 var p = Priv(V(b, "privilege_id"));
-                bool has = Arr(c["coupons"]).Any(x => S(x, "PrivilegeId") == S(p, "ID") && !Expired(x));
-                bool ok = has || (int)c["TIER_LEVEL"] >= (int)p["MinTier"];
-                return J(new { result = ok, type = has ? 1 : 2, message = ok ? "" : $"สิทธิพิเศษนี้สำหรับสมาชิกระดับ {p["MinTier"]} ขึ้นไป" });
+                var card = S(p, "PromotionType") == "1";
+                Redeem(c, p, out var err, true);
+                var ok = card ? (int)c["TIER_LEVEL"] >= (int)p["MinTier"] : err == null;
+                return J(new { result = ok, type = card ? 1 : 2, message = ok ? "" : err });
             }, m => J(new { result = false, type = 0, message = m }));
             Post(EDDY + "privileges2/confirm", b =>
             {

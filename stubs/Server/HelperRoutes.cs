@@ -27,7 +27,7 @@ namespace CustomerApp.Server
             Get(EDDY + "css", r => Db["css"]);
             Get(EDDY + "activities/list/{range}", r => Page(Db["activities"], (string)r.RouteValues["range"]));
             Get(EDDY + "activities/Detail/{id}", r => Arr(Db["activities"]).FirstOrDefault(a => S(a, "ID") == (string)r.RouteValues["id"]) ?? throw new ApiError("ไม่พบกิจกรรม"));
-            Get(EDDY + "magazine", r => Arr(Db["magazines"]).Select(m => { var o = m.DeepClone().AsObject(); o["PDFFileUrl"] = Self(S(m, "PDFFileUrl")); return o; }));
+            Get(EDDY + "magazine", r => { var o = Arr(Db["magazines"]).First().DeepClone().AsObject(); o["PDFFileUrl"] = Self(S(o, "PDFFileUrl")); return o; });
             Get(EDDY + "productrecommendation/list/{type}/{range}", r => Page(new JsonArray(Arr(Db["products"]).Where(p => S(p, "ProductType") == (string)r.RouteValues["type"]).Select(p => p.DeepClone()).ToArray()), (string)r.RouteValues["range"]));
 
             H("getReward", b => Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" },
