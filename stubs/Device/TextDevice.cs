@@ -234,8 +234,7 @@ namespace CustomerApp.Stubs
         }
 
         /// <summary>An element of a layer by name, else by its text, hint or kind, else by part of its text; at each step one that is preferred, if any.
-        /// LIST[ROW]/KEY looks for KEY inside that row of the list; NAME/KEY inside the element of that x:Name.</summary>
-        /// LIST[ROW]/KEY looks for KEY inside that row of the list; KEY[N] is the N-th (from 0) of the elements that match KEY.</summary>
+        /// LIST[ROW]/KEY looks for KEY inside that row of the list; NAME/KEY inside the element of that x:Name; KEY[N] is the N-th (from 0) of the elements that match KEY.</summary>
         static Node Find(Node layer, string key, Role? role, Func<Node, bool> preferred = null)
         {
             var row = System.Text.RegularExpressions.Regex.Match(key, @"^(\S+)\[(\d+)\]/(.+)$");
