@@ -129,7 +129,7 @@ namespace CustomerApp.Stubs
                     if (n.Text == "about:blank" && wv.Source is HtmlWebViewSource h) n.Hint = Blank(Regex.Replace(Regex.Replace(h.Html ?? "", "<(style|script)[^>]*>.*?</\\1>|<[^>]+>", " ", RegexOptions.Singleline), @"\s+", " ").Trim());
                     break;
                 case ZXingBarcodeImageView z: n.Text = z.BarcodeFormat + " image"; n.Hint = "reads: " + Read(() => z.Barcode); break;
-                case Image img: if (n.Name != null || n.Tappable || e.Parent is View pv && pv.GestureRecognizers.Count > 0 || img.Source is UriImageSource) n.Text = img.Source?.ToString(); break;
+                case Image img: if (n.Name != null || n.Tappable || e.Parent is View pv && pv.GestureRecognizers.Count > 0 || img.Source is UriImageSource) n.Text = img.Source is StreamImageSource s ? Decoded(s) : img.Source?.ToString(); break;
                 case SwipeItem si: n.Text = Blank(si.Text); break;
                 case Pin pin: n.Text = pin.Label; break;
                 case CardsView cv: n.Role = Role.List; n.Hint = "card " + (cv.SelectedIndex + 1) + " of " + Items(cv.ItemsSource).Count; break;
@@ -171,6 +171,16 @@ namespace CustomerApp.Stubs
             var m = new ZXing.Common.BitMatrix(widths.Sum() + 20, 10);
             for (int k = 0, x = 10; k < widths.Count; x += widths[k++]) if (k % 2 == 0) m.setRegion(x, 0, widths[k], 10);
             return m;
+        }
+
+        /// <summary>An image from a stream, as a phone camera would read it: the text of the QR code it shows, if any.</summary>
+        static string Decoded(StreamImageSource s)
+        {
+            using var stream = s.Stream(default).Result;
+            using var bmp = SkiaSharp.SKBitmap.Decode(stream);
+            using var bgra = bmp?.Copy(SkiaSharp.SKColorType.Bgra8888);
+            var qr = bgra == null ? null : new ZXing.BarcodeReaderGeneric().Decode(new ZXing.RGBLuminanceSource(bgra.Bytes, bgra.Width, bgra.Height, ZXing.RGBLuminanceSource.BitmapFormat.BGRA32));
+            return qr == null ? s.ToString() : "QR code: " + qr.Text;
         }
 
         static List<object> Items(IEnumerable source) => source?.Cast<object>().ToList() ?? new List<object>();

@@ -39,7 +39,7 @@ namespace CustomerApp.Server
             foreach (var p in Arr(c["policies"]))
                 foreach (var x in Arr(p["PAYMENTS"]))
                     yield return ("PaymentPremium", "ชำระเบี้ยประกันภัย", S(x, "RECEIPT_NO"), S(x, "PAY_DT"), p, new { TransactionTitle = "ชำระเบี้ยประกันภัย", PolicyNo = S(p, "POLICY"), PaymentDate = ThaiDate(S(x, "PAY_DT")),
-                        PaymentAmount = Money(x["AMOUNT"]), PaymentOption = S(x, "CHANNEL"), YearLot = $"{x["POL_YR"]}/{x["POL_LT"]}", Mode = S(p, "P_MODE"), NextDue = ThaiDate(S(p, "NXTDUE_DT")), MaturityDate = ThaiDate(S(p, "MAT_DT")) });
+                        PaymentAmount = Money(x["AMOUNT"]), PaymentOption = S(x, "CHANNEL"), YearLot = $"{x["POL_YR"]}/{x["POL_LT"]}", Mode = S(p, "P_MODE_DESC"), NextDue = ThaiDate(S(p, "NXTDUE_DT")), MaturityDate = ThaiDate(S(p, "MAT_DT")) });
             foreach (var x in Arr(c["claims"]))
             {
                 var p = Arr(c["policies"]).First(y => S(y, "POLICY_ID") == S(x, "POLICY_ID"));

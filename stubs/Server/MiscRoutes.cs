@@ -89,7 +89,7 @@ namespace CustomerApp.Server
             app.MapGet(HS + "lornevia/ClaimForm/{id}.pdf", (string id) => Results.File(Pdf("Claim form " + id, "Please fill in and send with the medical certificate."), "application/pdf"));
 
             G("GenerateLinkSystemLeadAndCampaign", b => { var c = Token(b); return new { UrlSystem = "https://mba.example/LeadCampaign/Index", HeaderName = "X-Customer-Token", HeaderToken = S(c, "NAME_ID") }; });
-            G("GenerateLinkSystemOutstandingBalance", b => { var c = Token(b); return new { UrlSystem = "https://mba.example/OutstandingBalance/Index", HeaderName = "X-Customer-Token", HeaderToken = S(c, "NAME_ID") }; });
+            G("GenerateLinkSystemOutstandingBalance", b => { var c = Token(b); c["LINK_TOKEN"] = Guid.NewGuid().ToString("N"); return new { UrlSystem = Self("https://mba.example/OutstandingBalance/Index?token=" + S(c, "LINK_TOKEN")), HeaderName = "X-Customer-Token", HeaderToken = S(c, "NAME_ID") }; });
             G("GetDataTouchPointSurvey", b => { var c = Token(b); return new { Link = $"https://survey.example/touchpoint?key={V(b, "TouchPointKey")}&customer={S(c, "NAME_ID")}" }; });
 
             app.MapGet("/hpl.example/magazine/{name}.pdf", (string name) => Arr(Db["magazines"]).FirstOrDefault(m => S(m, "PDFFileUrl").EndsWith("/" + name + ".pdf")) is JsonObject m

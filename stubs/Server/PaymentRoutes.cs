@@ -24,8 +24,10 @@ namespace CustomerApp.Server
             foreach (var l in Arr(o["LINES"])) p["DUE"][S(l, "AMOUNT_TYPE")] = decimal.Parse(Math.Max(0, (decimal)p["DUE"][S(l, "AMOUNT_TYPE")] - (decimal)l["AMOUNT"]).ToString("0.##"));
             if (Arr(o["LINES"]).Any(l => S(l, "AMOUNT_TYPE") == "PPM"))
             {
-                p["NXTDUE_DT"] = DateTime.Parse(S(p, "NXTDUE_DT")).AddYears(1).ToString("yyyy-MM-dd");
-                p["POL_YR"] = (int)p["POL_YR"] + 1;
+                int mode = int.Parse(S(p, "P_MODE")), lot = (int)p["POL_LT"] % mode + 1;
+                p["NXTDUE_DT"] = DateTime.Parse(S(p, "NXTDUE_DT")).AddMonths(12 / mode).ToString("yyyy-MM-dd");
+                p["POL_LT"] = lot;
+                if (lot == 1) p["POL_YR"] = (int)p["POL_YR"] + 1;
             }
             var no = "R" + S(o, "ORDER_REF").Substring(2);
             List(p, "PAYMENTS").Insert(0, new JsonObject { ["PAY_DT"] = DateTime.Today.ToString("yyyy-MM-dd"), ["AMOUNT"] = (decimal)o["AMOUNT"], ["POL_YR"] = (int)p["POL_YR"], ["POL_LT"] = (int)p["POL_LT"], ["CHANNEL"] = S(o, "PAY_OPTION"), ["RECEIPT_NO"] = no });
@@ -33,6 +35,14 @@ namespace CustomerApp.Server
             List(c, "notifications").Add(new JsonObject { ["NOTI_ID"] = "N" + NewId(), ["NOTIFICATION_GROUP"] = "POLICY", ["NOTIFICATION_DT"] = DateTime.Now.ToString("s"), ["TITLE"] = "ชำระเงินสำเร็จ",
                 ["MSG"] = $"ได้รับชำระเงินกรมธรรม์ {S(p, "POLICY")} จำนวน {Money(o["AMOUNT"])} บาท", ["ACTION_TYPE"] = "PAGE", ["ACTION_TITLE"] = "ดูใบเสร็จ", ["ACTION_URL"] = "DocElc", ["IMPORTANT_FLG"] = "N",
                 ["READ_FLG"] = "N", ["FAVOURITE_FLG"] = "N", ["SAVE_FLG"] = "N", ["DELETE_FLG"] = "N" });
+        }
+        // A Thai QR code as the app shows it: a PNG of the text the payer's bank reads, in base64.
+        static string Qr(string text)
+        {
+            var m = new ZXing.QrCode.QRCodeWriter().encode(text, ZXing.BarcodeFormat.QR_CODE, 240, 240);
+            using var bmp = new SkiaSharp.SKBitmap(m.Width, m.Height);
+            for (int y = 0; y < m.Height; y++) for (int x = 0; x < m.Width; x++) bmp.SetPixel(x, y, m[x, y] ? SkiaSharp.SKColors.Black : SkiaSharp.SKColors.White);
+            return Convert.ToBase64String(bmp.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100).ToArray());
         }
         static string Html(string title, string body) => $"<html><head><meta charset='utf-8'><title>{title}</title></head><body><h3>{title}</h3>{body}</body></html>";
 
@@ -43,8 +53,9 @@ namespace CustomerApp.Server
                 var c = Cust(new JsonObject { ["t"] = V(b, "CustomerToken") });
                 var p = Pol(new JsonObject { ["p"] = V(b, "PolicyToken") }, c);
                 var d = p["DUE"];
+                var rtu = (decimal?)p["RTU"] ?? 0;
                 return new { Payments = new[] { new { POLICY = S(p, "POLICY"), TITLE = S(p, "TITLE"), PLAN = S(p, "PL_CODE"), P_MODE = S(p, "P_MODE"), PAY_TYPE = V(b, "PaymentType"), CREDIT_CARD_FLG = "Y",
-                    BC_PREMIUM = S(p, "PRODUCT_TYPE") == "UNL" ? ((decimal)p["PREMIUM"]).ToString("#,##0") : null, REGULAR_PREMIUM = (string)null, T_PREMIUM = (decimal)d["PPM"] + (decimal)d["PMI"], INFSUMM = (decimal)p["SUMM"], LNP = (decimal)d["LNP"], LNA = (decimal)d["LNA"], PPM = (decimal)d["PPM"], PMI = (decimal)d["PMI"] } },
+                    BC_PREMIUM = S(p, "PRODUCT_TYPE") == "UNL" ? ((decimal)p["PREMIUM"] - rtu).ToString("#,##0") : null, REGULAR_PREMIUM = rtu > 0 ? rtu.ToString("#,##0") : null, T_PREMIUM = (decimal)d["PPM"] + (decimal)d["PMI"], INFSUMM = (decimal)p["SUMM"], LNP = (decimal)d["LNP"], LNA = (decimal)d["LNA"], PPM = (decimal)d["PPM"], PMI = (decimal)d["PMI"] } },
                     OnlinePayments = Lines(p, V(b, "PaymentType")), Discount = new { PREMDISCOUNT = 0.0, DISCOUNT = 0.0, RATEDISCOUNT = 0.0 } };
             });
             H("GetPayOption", b => Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" }, V_PAY_OPTION_Collection = Db["payOptions"] }));
@@ -72,7 +83,7 @@ namespace CustomerApp.Server
                 List(Db, "orders").Add(o);
                 // Mobile banking opens the bank's own page for the order; Thai QR carries the address the payer's bank opens.
                 if (V(b, "MOBILE_PLATFORM") != null) token = Self($"https://mba.example/HappyLifeSCB/Home/Index?orderRef={refNo}");
-                return Hs(new { ORDER_REF = refNo, token, qrcode = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(Self(pay))),
+                return Hs(new { ORDER_REF = refNo, token, qrcode = Qr(Self(pay)),
                     DeeplinkAndroid = $"mbank://payment?orderRef={refNo}&amount={amount:0.00}", DeeplinkIOS = $"mbank://payment?orderRef={refNo}&amount={amount:0.00}", AMOUNT = amount });
             });
             H("GetDataPolicyPayment", b =>
@@ -118,6 +129,17 @@ namespace CustomerApp.Server
                 var o = Order(new JsonObject { ["t"] = token });
                 return o == null ? Results.Content(Html("ไม่พบรายการ", ""), "text/html", null, 404)
                     : Results.Content(Html("ชำระเงิน " + Money(o["AMOUNT"]) + " บาท", $"<a href='/svc.example/PaymentGatewayOnline/Main/Success?orderRef={S(o, "ORDER_REF")}'>ชำระเงิน</a> <a href='/svc.example/PaymentGatewayOnline/Main/Cancel'>ยกเลิก</a>"), "text/html");
+            });
+            // The outstanding balance page that the app opens in the browser: what each of the customer's policies still owes.
+            app.MapGet("/mba.example/OutstandingBalance/Index", (HttpRequest r) =>
+            {
+                lock (Db)
+                {
+                    var c = Customers.FirstOrDefault(x => S(x, "LINK_TOKEN") == (string)r.Query["token"]);
+                    decimal Owed(JsonObject p) => new[] { "PPM", "PMI", "LNP", "LNA" }.Sum(k => (decimal)p["DUE"][k]);
+                    return c == null ? Results.Content(Html("ไม่พบข้อมูล", ""), "text/html", null, 404) : Results.Content(Html("ยอดค้างชำระ", string.Concat(Arr(c["policies"]).Where(p => Owed(p) > 0)
+                        .Select(p => $"<p>{S(p, "POLICY")} {S(p, "TITLE")}: {Money(Owed(p))} บาท</p>"))), "text/html");
+                }
             });
             app.MapGet("/mba.example/HappyLifeSCB/Home/Index", (HttpRequest r) =>
             {

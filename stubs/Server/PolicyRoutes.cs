@@ -22,7 +22,7 @@ namespace CustomerApp.Server
         static object Core(JsonObject p) => new
         {
             POLICY_ID = (long)p["POLICY_ID"], POLICY = S(p, "POLICY"), TITLE = S(p, "TITLE"), PLAN_TITLE = S(p, "TITLE"), PL_CODE = S(p, "PL_CODE"), PL_BLOCK = S(p, "PL_BLOCK"), PRODUCT_TYPE = S(p, "PRODUCT_TYPE"),
-            STATUS = S(p, "STATUS"), STATUS_CODE = S(p, "STATUS_CODE"), SUBSTATUS_CODE = S(p, "SUBSTATUS_CODE"), SUMM = (decimal)p["SUMM"], PREMIUM = (decimal)p["PREMIUM"], P_MODE = S(p, "P_MODE"),
+            STATUS = S(p, "STATUS"), STATUS_CODE = S(p, "STATUS_CODE"), SUBSTATUS_CODE = S(p, "SUBSTATUS_CODE"), SUMM = (decimal)p["SUMM"], PREMIUM = (decimal)p["PREMIUM"], P_MODE = S(p, "P_MODE_DESC"),
             ISU_DT = S(p, "ISU_DT"), ISU_DT_STR = ThaiDate(S(p, "ISU_DT")), MAT_DT = S(p, "MAT_DT"), MAT_DT_STR = ThaiDate(S(p, "MAT_DT")), NXTDUE_DT = S(p, "NXTDUE_DT"), NXTDUE_DT_STR = ThaiDate(S(p, "NXTDUE_DT")),
             PAY_TERM = (int)p["PAY_TERM"], ASS_TERM = (int)p["ASS_TERM"], PAY_PREMIUM_FLG = S(p, "PAY_PREMIUM_FLG")
         };
