@@ -95,7 +95,7 @@ public class PaymentTests
         using var app = new FormsSession();
         app.LogIn(Tile);
 
-        Assert.Contains("page: PayMentFrom", Pay(app, "ชำระเบี้ย", "RECURRING"));
+        Assert.Contains("page: PayMentFrom", app.Run("tap tabIPayment", "tap ชำระเบี้ย", "tap SelectBankPay", "tap RECURRING"));
         Assert.Contains("กรุณากรอกหมายเลขบัตรให้ถูกต้อง", app.Run("tap btnSubmit"));
         app.Run("answer ตกลง", "tap CheckType1", "pick pickTypeCradits Visa", "pick pickContractBank 1", "type entryNum1 4111", "type entryNum2 1111", "type entryNum3 1111",
             "type entryNum4 1111", "type entryCardName SOMCHAI JAIDEE", "pick pickMouth 11", "pick pickYear 3", "type entryFullNameTH สมชาย ใจดี", "type entryFullNameEN SOMCHAI JAIDEE",
