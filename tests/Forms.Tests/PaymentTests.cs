@@ -63,9 +63,7 @@ public class PaymentTests
     public void A_loan_repayment_adds_up_what_the_customer_chooses_to_repay()
     {
         using var app = new FormsSession();
-        app.Run("tap " + Tile, "type EnUser suda", "type EnPass Suda#5678", "tap CheckRole", "tap GdLogInClick", "tap x2", "tap x4", "tap x6", "tap x8", "tap x0", "tap x2");
-        if (app.Run("tap NextToLoginPin", "answer OK").Contains("popup: PopupLoginPin")) app.Run("tap x2", "tap x4", "tap x6", "tap x8", "tap x0", "tap x2");
-        app.Run("tap ปิด", "tap consentList[0]/ยินยอม", "tap consentList[1]/ยินยอม", "tap submitBtn");
+        app.LogIn(Tile, "suda", "Suda#5678", "246802");
 
         var loan = app.Run("tap tabIPayment", "tap ชำระเงินกู้");
         Assert.Contains("page: InsurancePaydayloan", loan);
