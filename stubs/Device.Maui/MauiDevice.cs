@@ -151,6 +151,7 @@ namespace CustomerApp.Stubs
                     n.Add(Invalid(i));
                     break;
                 case DatePicker d: n.Role = Role.Input; n.Text = d.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture); break;
+                case TimePicker tp: n.Role = Role.Input; n.Text = tp.Time.ToString(@"hh\:mm", CultureInfo.InvariantCulture); break;
                 case Picker p:
                     n.Role = Role.Picker;
                     var choices = p.DisplayItems.ToList();
@@ -260,6 +261,12 @@ namespace CustomerApp.Stubs
             {
                 if (!DateTime.TryParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date)) throw new DeviceException("a date is typed as yyyy-MM-dd");
                 d.Date = date;
+                return;
+            }
+            if (input.Element is TimePicker tp)
+            {
+                if (!TimeSpan.TryParseExact(text, @"hh\:mm", CultureInfo.InvariantCulture, out var time)) throw new DeviceException("a time is typed as HH:mm");
+                tp.Time = time;
                 return;
             }
             var i = (InputView)input.Element;

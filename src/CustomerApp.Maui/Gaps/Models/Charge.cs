@@ -76,6 +76,14 @@ public class ChargeHistoryBooking
 
 public class Cdr
 {
+    public string? Id { get; set; }
+    public DateTime StartDateTime { get; set; }
+    public DateTime EndDateTime { get; set; }
+    public decimal TotalEnergy { get; set; }
+    public decimal TotalTime { get; set; }
+    public decimal PricePerkWh { get; set; }
+    public decimal TotalCost { get; set; }
+    public string? Currency { get; set; }
 }
 
 public class ChargeTariff

@@ -46,6 +46,7 @@ public sealed partial class SelectChargeDateViewModel : ViewModelBase<SelectChar
     {
         _parameters = parameter;
         ConnectorTypes = parameter.ChargeLocation?.Chargers.SelectMany(c => c.Connectors ?? []).Select(c => c.Standard).Distinct().ToList() ?? new List<ConnectorType>();
+        OnPropertyChanged(nameof(ConnectorTypes));
         SelectedConnectorType = parameter.ConnectorType ?? ConnectorTypes.FirstOrDefault();
 
         var slot = parameter.SelectedSlot;
@@ -100,7 +101,11 @@ public sealed partial class SelectChargeDateViewModel : ViewModelBase<SelectChar
     }
 
     [RelayCommand]
-    private Task Close() => NavigationService.PopAsync();
+    private Task Close()
+    {
+        ResultCompletionSource.TrySetResult(null);
+        return NavigationService.PopAsync();
+    }
 
     private void SelectDate(SelectableDate date)
     {

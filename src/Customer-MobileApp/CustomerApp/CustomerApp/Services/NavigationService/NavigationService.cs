@@ -333,7 +333,7 @@ public class NavigationService : INavigationService
             return;
 
         var page = ResolvePage<TViewModel>();
-        var viewModel = page.BindingContext as IViewModel<object>;
+        var viewModel = page.BindingContext as IViewModel;
 
         await ShowPage(page, viewModel).ConfigureAwait(false);
     }
