@@ -21,7 +21,7 @@ namespace CustomerApp.Server
         static readonly Regex RelDate = new(@"^@([+-]\d+)([hdmy])(?: (\d\d:\d\d))?$");
         JsonObject Dealer;
 
-        // dealer.json beside the data file (else beside the program); "@+3d", "@-2m 09:30", "@+2h" become dates relative to now.
+        // dealer.json beside the data file (else beside the program); "@+3d", "@-2m 09:30", "@+2h" become dates relative to now (hours from the current quarter hour).
         static JsonObject LoadDealer(string dataFile)
         {
             var f = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(dataFile ?? Path.Combine(AppContext.BaseDirectory, "data.json"))), "dealer.json");
@@ -36,7 +36,7 @@ namespace CustomerApp.Server
                 if (v is not JsonValue jv || !jv.TryGetValue(out string s) || RelDate.Match(s) is not { Success: true } m) { Relative(v); return null; }
                 int k = int.Parse(m.Groups[1].Value);
                 var t = DateTime.Today;
-                var d = m.Groups[2].Value switch { "h" => new DateTime((DateTime.Now.AddHours(k).Ticks / Quarter + 1) * Quarter), "d" => t.AddDays(k), "m" => t.AddMonths(k), _ => t.AddYears(k) };
+                var d = m.Groups[2].Value switch { "h" => new DateTime(DateTime.Now.AddHours(k).Ticks / Quarter * Quarter), "d" => t.AddDays(k), "m" => t.AddMonths(k), _ => t.AddYears(k) };
                 return Iso(m.Groups[3].Success ? d.Date + TimeSpan.Parse(m.Groups[3].Value, Inv) : d);
             }
             if (n is JsonObject o) foreach (var k in o.Select(p => p.Key).ToList()) { if (R(o[k]) is { } r) o[k] = r; }
