@@ -267,6 +267,8 @@ namespace CustomerApp.Stubs
 
         public void Open(string url) => Application.Current.SendOnAppLinkRequestReceived(new Uri(url));
 
+        public void Resume() { Application.Current.SendSleep(); Application.Current.SendResume(); }
+
         public void Set(string key, string value)
         {
             lock (Phone.Answers) Phone.Answers[key] = value;

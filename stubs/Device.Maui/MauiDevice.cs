@@ -324,6 +324,8 @@ namespace CustomerApp.Stubs
 
         public void Open(string url) => Activity.PerformNewIntent(new Intent(Intent.ActionView) { DataString = url });
 
+        public void Resume() { Activity.PerformPause(); Activity.PerformResume(); }
+
         public void Set(string key, string value)
         {
             lock (PhoneLog.Answers) PhoneLog.Answers[key] = value;

@@ -49,6 +49,8 @@ namespace CustomerApp.Stubs
         bool Back();
         void Notify(IDictionary<string, string> data);
         void Open(string url);
+        /// <summary>The app goes to the background and comes back (the home button, then its icon).</summary>
+        void Resume();
         void Set(string key, string value);
     }
 
@@ -148,6 +150,7 @@ namespace CustomerApp.Stubs
                     adapter.Invoke(() => { adapter.Notify(data); return 0; });
                     return;
                 case "open": adapter.Invoke(() => { adapter.Open(rest); return 0; }); return;
+                case "resume": adapter.Invoke(() => { adapter.Resume(); return 0; }); return;
                 case "answer":
                     if (!adapter.Invoke(() => adapter.Answer(rest))) throw new DeviceException("no open alert has a button \"" + rest + "\"");
                     return;
@@ -179,7 +182,7 @@ namespace CustomerApp.Stubs
                     return;
                 default:
                     throw new DeviceException("unknown command \"" + verb + "\"; commands: tap NAME|TEXT, pull [NAME], type NAME TEXT, pick NAME INDEX, select LIST INDEX, scroll LIST, "
-                        + "answer BUTTON, back, browse URL, web ACTION|PARAM|PARAM, notify KEY=VALUE..., open URL, set KEY VALUE, wait [SECONDS], show, quit");
+                        + "answer BUTTON, back, browse URL, web ACTION|PARAM|PARAM, notify KEY=VALUE..., open URL, resume, set KEY VALUE, wait [SECONDS], show, quit");
             }
         }
 

@@ -50,15 +50,24 @@ namespace CustomerApp.Server
                 var type = S(Db["productGroups"], group ?? "");
                 var plans = (b?["PLAN_IDs"] as JsonArray)?.Select(x => x.ToString()).ToList();
                 var list = Arr(Db["products"]).Where(x => (type == null || S(x, "ProductType") == type) && (plans == null || plans.Count == 0 || plans.Contains(S(x, "PlanID")))).ToList();
+                int child = int.TryParse(V(b, "CHILD_AGE"), out var ch) ? ch : 0, occ = int.TryParse(V(b, "OCP_CLASS"), out var oc) ? oc : 1;
+                if (group == "EDU" && (child < 0 || child > 17)) return Hs(new { ProcessResult = new { Successed = false, ErrorMessage = "อายุบุตรต้องอยู่ระหว่าง 0 - 17 ปี" } });
                 decimal yearly = income > 0 ? Math.Round(income * 12 * 0.1m) : 0, ageLoad = 1 + Math.Max(0, age - 30) * 0.02m;
+                var cust = FindCust(b);
+                var own = Arr(cust?["policies"]).Where(x => S(x, "STATUS_CODE") == "IF").ToList();
                 var recs = list.Select(x =>
                 {
-                    decimal rate = (decimal)x["RATE"] * ageLoad, prem = given > 0 ? given : yearly > 0 ? yearly : 10000, summ = Math.Round(prem / rate / 1000) * 1000;
-                    return new { PLAN_ID = S(x, "PlanID"), PREMIUM = Math.Round(prem), RECOMMEND_SUMM = summ, OLD_SUMM = 0m, SUMM = summ, Sequene = 0 };
+                    // The cover asked for (critical illness sum, daily room rate, yearly pension, the plan's accident or education sum) at the plan's rate; else the premium given, or 10% of the yearly income, buys the sum.
+                    decimal cover = group switch { "CIS" => decimal.TryParse(V(b, "SUMM"), out var m) ? m : 0, "HEA" => decimal.TryParse(V(b, "ROOM_RATE"), out var r) ? r : 0,
+                        "RTI" => (decimal.TryParse(V(b, "PENSION_PER_MONTH"), out var n) ? n : 0) * 12, "ACC" or "EDU" => (decimal?)x["SUMM"] ?? 0, _ => 0 };
+                    decimal rate = (decimal)x["RATE"] * (group == "ACC" ? occ * (V(b, "MOTORCYCLE_USED") == "Y" ? 1.5m : 1) : ageLoad) / (group == "EDU" ? Math.Max(1, 18 - child) : 1),
+                        prem = cover > 0 ? cover * rate : given > 0 ? given : yearly > 0 ? yearly : 10000, summ = cover > 0 ? cover : Math.Round(prem / rate / 1000) * 1000;
+                    return new { PLAN_ID = S(x, "PlanID"), PREMIUM = Math.Round(prem), RECOMMEND_SUMM = summ, OLD_SUMM = own.Where(o => S(o, "PL_CODE") == S(x, "PlanID")).Sum(o => (decimal)o["SUMM"]), SUMM = summ, Sequene = 0 };
                 }).ToList();
                 return Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" }, V_PRODUCT_RECOMMEND_Collection = recs,
                     MSG_NOTFOUND = recs.Any() ? null : "ไม่มีแบบประกันที่เข้ากับข้อมูลที่ท่านเลือก", PREMIUM_SAV_RECOMMAND_FIX = yearly, PREMIUM_FAM_RECOMMAND_FIX = yearly,
-                    SUMM_FAM_RECOMMAND_FIX = income * 12 * 5, OLD_HEA_ROOM_RATE = 0, OLD_CIS_SUM = 0, V_TAX_DISCOUNT = Tax(FindCust(b), income) });
+                    SUMM_FAM_RECOMMAND_FIX = income * 12 * 5, OLD_HEA_ROOM_RATE = own.Sum(o => (long?)o["ROOM_RATE"] ?? 0),
+                    OLD_CIS_SUM = own.Where(o => list.Any(x => S(x, "PlanID") == S(o, "PL_CODE"))).Sum(o => group == "CIS" ? (long)o["SUMM"] : 0), V_TAX_DISCOUNT = Tax(cust, income) });
             });
 
             Get("/_stub/messages", r => Db["messages"]);

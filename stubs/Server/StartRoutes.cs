@@ -23,6 +23,12 @@ namespace CustomerApp.Server
                 return J(new { NewVersion = Older(v, S(a, "LatestVersion")), ForceUpdate = Older(v, S(a, "MinimumVersion")),
                     Url = S(a["StoreUrl"], V(b, "Platform") ?? "") ?? S(a["StoreUrl"], "Android"), ErrorMessage = (string)null });
             }, m => J(new { ErrorMessage = m }, 400));
+            // The operator's console: merges the posted JSON into the app settings (versions, store addresses, maintenance), e.g. {"MinimumVersion":"2.0.0"}.
+            app.MapMethods("/_stub/app", new[] { "PATCH" }, async (HttpContext c) =>
+            {
+                var b = (await JsonNode.ParseAsync(c.Request.Body)).AsObject();
+                lock (Db) { Merge(a.AsObject(), b); return J(a); }
+            });
             app.MapGet(MAINT + "Maintenance", (HttpRequest r) => r.Query["ApplicationCode"] == S(a, "ApplicationCode")
                 ? J(a["Maintenance"]) : J(new { ErrorMessage = "ไม่พบ ApplicationCode" }, 400));
 
