@@ -67,7 +67,7 @@ namespace CustomerApp.Server
                 return Hs(new { ProcessResult = new { Successed = true, ErrorMessage = "" }, V_PRODUCT_RECOMMEND_Collection = recs,
                     MSG_NOTFOUND = recs.Any() ? null : "ไม่มีแบบประกันที่เข้ากับข้อมูลที่ท่านเลือก", PREMIUM_SAV_RECOMMAND_FIX = yearly, PREMIUM_FAM_RECOMMAND_FIX = yearly,
                     SUMM_FAM_RECOMMAND_FIX = income * 12 * 5, OLD_HEA_ROOM_RATE = own.Sum(o => (long?)o["ROOM_RATE"] ?? 0),
-                    OLD_CIS_SUM = own.Where(o => list.Any(x => S(x, "PlanID") == S(o, "PL_CODE"))).Sum(o => group == "CIS" ? (long)o["SUMM"] : 0), V_TAX_DISCOUNT = Tax(cust, income) });
+                    OLD_CIS_SUM = group == "CIS" ? own.Where(o => list.Any(x => S(x, "PlanID") == S(o, "PL_CODE"))).Sum(o => (long)o["SUMM"]) : 0, V_TAX_DISCOUNT = Tax(cust, income) });
             });
 
             Get("/_stub/messages", r => Db["messages"]);

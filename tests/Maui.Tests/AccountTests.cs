@@ -17,14 +17,13 @@ public class AccountTests
 {
     static readonly HttpClient Http = new() { BaseAddress = new Uri(MauiSession.Url) };
 
-    static JsonNode Dealer() => JsonNode.Parse(Http.GetStringAsync("/_stub/dealer").Result)!;
-    static JsonNode Alex() => Dealer()["users"]!.AsArray().First(u => (string)u!["email"]! == "alex@example.com")!;
+    static JsonNode Alex() => MauiSession.Dealer()["users"]!.AsArray().First(u => (string)u!["email"]! == "alex@example.com")!;
 
     static string Post(string path, params (string, string)[] form) =>
         Http.PostAsync(path, new FormUrlEncodedContent(form.Select(f => KeyValuePair.Create(f.Item1, f.Item2)))).Result.Content.ReadAsStringAsync().Result;
 
     /// <summary>The address of the last reset link e-mailed to the user, on the stand-in.</summary>
-    static string ResetLink(string to) => (string)Dealer()["mail"]!.AsArray().Last(m => (string)m!["to"]! == to)!["link"]!;
+    static string ResetLink(string to) => (string)MauiSession.Dealer()["mail"]!.AsArray().Last(m => (string)m!["to"]! == to)!["link"]!;
 
     static string Ticket(string link) => link.Split("ticket=")[1];
 
@@ -95,11 +94,11 @@ public class AccountTests
 
         var screen = app.Run("type Entry alex@example.com", "tap Reset password");
         Assert.Contains("If there is an account registered to the address entered, you’ll receive an email to reset your password.", screen);
-        Assert.Contains("Hello Alex, choose a new password here: https://account.example/lo/reset?ticket=", (string)Dealer()["mail"]![0]!["text"]!);
+        Assert.Contains("Hello Alex, choose a new password here: https://account.example/lo/reset?ticket=", (string)MauiSession.Dealer()["mail"]![0]!["text"]!);
 
         screen = app.Run("tap OK", "tap Forgotten your password?", "type Entry nobody@example.com", "tap Reset password");
         Assert.Contains("If there is an account registered to the address entered", screen);
-        Assert.Single(Dealer()["mail"]!.AsArray());
+        Assert.Single(MauiSession.Dealer()["mail"]!.AsArray());
     }
 
     [Fact]
@@ -184,7 +183,7 @@ public class AccountTests
 
         Assert.Contains("Your request to delete your account has been sent", screen);
         Assert.Contains("PrivacySettingsPage", screen);
-        var sent = Dealer()["support"]!.AsArray().Single()!;
+        var sent = MauiSession.Dealer()["support"]!.AsArray().Single()!;
         Assert.Equal("Account deletion: I don't use the app", (string)sent["issueType"]!);
         Assert.Equal("Moving abroad", (string)sent["description"]!);
         Assert.Equal("accountDeletion", (string)sent["supportFormType"]!);
@@ -280,7 +279,7 @@ public class AccountTests
         screen = app.Run("tap Submit");
         Assert.Contains("Your support enquiry has been successfully submitted", screen);
         Assert.Contains("MyCarPage", screen);
-        var sent = Dealer()["support"]!.AsArray().Single()!;
+        var sent = MauiSession.Dealer()["support"]!.AsArray().Single()!;
         Assert.Equal(("Alex Morgan", "alex@example.com", "LD19KFM", "App feedback", "Great app"),
             ((string)sent["customerName"]!, (string)sent["emailAddress"]!, (string)sent["vehicleRegistration"]!, (string)sent["issueType"]!, (string)sent["description"]!));
 
@@ -309,7 +308,7 @@ public class AccountTests
             app.LogIn();
             app.Run("tap Support", "type NameEntry Alex Morgan", "type RegistrationEntry LD19KFM", "tap App feedback", "type Editor Great app", "set connected false");
             Assert.Contains("popup: ConnectionErrorPopup", app.Run("tap Submit"));
-            Assert.Empty(Dealer()["support"]!.AsArray());
+            Assert.Empty(MauiSession.Dealer()["support"]!.AsArray());
 
             var screen = app.Run("tap Close", "tap Discover more", "tap Sign out", "answer OK", "type UsernameEntry alex@example.com", "type PasswordEntry Drive#2024");
             Assert.Contains("We’re unable to log you in right now. Please check your connection and try again.", screen);

@@ -12,9 +12,7 @@ public class ChargingTests
     const string Today = "e1b2c3d4-5f60-4a71-8b92-a3b4c5d6e701", York = "e1b2c3d4-5f60-4a71-8b92-a3b4c5d6e702", Sheffield = "e1b2c3d4-5f60-4a71-8b92-a3b4c5d6e706";
     static readonly HttpClient Http = new(new HttpClientHandler { AllowAutoRedirect = false });
 
-    static JsonObject Dealer() => JsonNode.Parse(Http.GetStringAsync(MauiSession.Url + "/_stub/dealer").Result)!.AsObject();
-
-    static JsonObject Booking(string id) => Dealer()["chargeBookings"]!.AsArray().Select(b => b!.AsObject()).First(b => (string)b["id"]! == id);
+    static JsonObject Booking(string id) => MauiSession.Dealer()["chargeBookings"]!.AsArray().Select(b => b!.AsObject()).First(b => (string)b["id"]! == id);
 
     static string Day(int days, string format = "dd/MM/yyyy") => DateTime.Today.AddDays(days).ToString(format);
 
@@ -41,7 +39,7 @@ public class ChargingTests
         Assert.Contains("View more", screen);
         Assert.Contains("Pin [tap] \"Example Motors York\"", screen);
 
-        var bookings = Dealer()["chargeBookings"]!.AsArray();
+        var bookings = MauiSession.Dealer()["chargeBookings"]!.AsArray();
         bookings.First(b => (string)b!["id"]! == Sheffield)!["status"] = "Cancelled"; // cancelled elsewhere: the pull shows it gone
         Assert.True(Http.Send(new HttpRequestMessage(HttpMethod.Patch, MauiSession.Url + "/_stub/dealer")
         {
@@ -72,7 +70,7 @@ public class ChargingTests
         Assert.Contains($"{Day(3)} 12:00", app.Run("type TimePicker 12:00", "tap Confirm"));
         Assert.Contains("Booking created", app.Run("tap Confirm booking"));
 
-        var stored = Dealer()["chargeBookings"]!.AsArray().Last()!;
+        var stored = MauiSession.Dealer()["chargeBookings"]!.AsArray().Last()!;
         Assert.Equal($"{DateTime.Today.AddDays(3):yyyy-MM-dd}T12:00:00", (string)stored["appointmentStartDateTime"]!);
         Assert.Equal("YRK-01", (string)stored["evseName"]!);
     }
@@ -88,7 +86,7 @@ public class ChargingTests
         Assert.Contains("Unable to create session", app.Run("tap Confirm booking"));
 
         Assert.Contains("Your bookings", app.Run("tap Close", "tap Cancel booking"));
-        Assert.Equal(8, Dealer()["chargeBookings"]!.AsArray().Count);
+        Assert.Equal(8, MauiSession.Dealer()["chargeBookings"]!.AsArray().Count);
     }
 
     [Fact]
@@ -128,7 +126,7 @@ public class ChargingTests
 
         Assert.Contains("Please tell us more about what happened", app.Run("tap OK", "tap Something else", "tap Submit feedback"));
         Assert.Contains("Feedback submitted", app.Run("tap I forgot about this session", "tap Submit feedback"));
-        Assert.Equal("I forgot about this session", (string)Dealer()["support"]!.AsArray().Last()!["description"]!);
+        Assert.Equal("I forgot about this session", (string)MauiSession.Dealer()["support"]!.AsArray().Last()!["description"]!);
     }
 
     [Fact]

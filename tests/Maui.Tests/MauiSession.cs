@@ -3,7 +3,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using Android.Runtime;
 using CustomerApp.Stubs;
 using Microsoft.AspNetCore.Builder;
@@ -46,6 +48,9 @@ public sealed class MauiSession : IDisposable
         foreach (var command in commands) screen = Device.Run(command);
         return screen;
     }
+
+    /// <summary>The dealer's data as the server stand-in holds it now (`GET /_stub/dealer`).</summary>
+    public static JsonObject Dealer() => JsonNode.Parse(new HttpClient().GetStringAsync(Url + "/_stub/dealer").Result)!.AsObject();
 
     /// <summary>Logs in from the Log in tab, as the keyboard's Done does after the password; returns the screen reached.</summary>
     public string LogIn(string user = "alex@example.com", string password = "Drive#2024") =>

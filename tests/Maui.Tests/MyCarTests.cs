@@ -17,9 +17,7 @@ public class MyCarTests
     const string Focus = "3f6c1a2e-8b4d-4e1f-9c2a-7d5b8e1f0a11", Ev = "9a2b7c4d-1e3f-4a5b-8c6d-0e1f2a3b4c22";
     static readonly HttpClient Http = new();
 
-    static JsonObject Dealer() => JsonNode.Parse(Http.GetStringAsync(MauiSession.Url + "/_stub/dealer").Result)!.AsObject();
-
-    static JsonObject Car(string vehicleId) => Dealer()["users"]![0]!["purchases"]!.AsArray().Select(p => p!.AsObject()).First(p => (string)p["vehicleId"]! == vehicleId);
+    static JsonObject Car(string vehicleId) => MauiSession.Dealer()["users"]![0]!["purchases"]!.AsArray().Select(p => p!.AsObject()).First(p => (string)p["vehicleId"]! == vehicleId);
 
     static string Day(int days) => DateTime.Today.AddDays(days).ToString("dd/MM/yyyy");
 
@@ -313,7 +311,7 @@ public class MyCarTests
         app.Run("tap Set of all-weather mats");
         Assert.Contains("Your Set of all-weather mats will be available", app.Run("tap Submit"));
         Assert.Contains("Your gift: Set of all-weather mats", app.Run("tap OK"));
-        Assert.Equal(2, (int)Dealer()["users"]![0]!["giftOrders"]![0]!["giftSelectionItemId"]!);
+        Assert.Equal(2, (int)MauiSession.Dealer()["users"]![0]!["giftOrders"]![0]!["giftSelectionItemId"]!);
 
         var screen = app.Run("tap Rewards");
         Assert.Contains("HybridWebView #webView \"" + MauiSession.Url + "/www.selnevo.com/customer-rewards/\"", app.Run("pull"));
