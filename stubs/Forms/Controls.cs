@@ -318,7 +318,7 @@ namespace Xamarin.Forms
         {
             if (o is INotifyCollectionChanged oc) oc.CollectionChanged -= SourceCollectionChanged;
             if (n is INotifyCollectionChanged nc) nc.CollectionChanged += SourceCollectionChanged;
-            Refill();
+            if (n == null) items.Clear(); else Refill();
         }
 
         void SourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => Refill();

@@ -36,7 +36,7 @@ namespace CustomerApp.Server
             {
                 var c = FindCust(b);
                 return c == null ? Hs(new { ProcessResult = new { Successed = false, ErrorMessage = "ไม่พบข้อมูลลูกค้า" } })
-                    : Hs(new { currentAge = Age(S(c, "BIRTH_DT")), sex = S(c, "SEX"), ProcessResult = new { Successed = true, ErrorMessage = "" } });
+                    : Hs(new { currentAge = Age(S(c, "BIRTH_DT")), sex = S(c, "SEX") == "M" ? "ชาย" : "หญิง", ProcessResult = new { Successed = true, ErrorMessage = "" } });
             });
             H("GetAgeRange", b => Hs(new { V_AGE_RANGE_Collection = Db["ageRanges"], ProcessResult = new { Successed = true, ErrorMessage = "" } }));
             H("GetOccupation", b => Hs(new { V_OCCUPATION_Collection = Db["occupations"], ProcessResult = new { Successed = true, ErrorMessage = "" } }));

@@ -175,6 +175,7 @@ public class AccountTests
         screen = app.Run("back", "tap แนะนำการใช้งาน");
         Assert.Contains("\"เริ่มต้นใช้งานแอป\"", screen);
         Assert.DoesNotContain("ฟีเจอร์ที่กำลังจะมา", screen);
+        Assert.Contains("[phone] browser (External): https://www.youtube.com/watch?v=", app.Run("select tutorList 1")); // the security video, an outside site
         Assert.Contains("\"ดูกรมธรรม์ทั้งหมดในที่เดียว\"", app.Run("select tutorList 0"));
         Assert.Contains("Switch [tap] \"off\"\n  Label \"เปิดใช้งานระบบสแกนลายนิ้วมือ/ใบหน้า\"", app.Run("back", "back").Replace("\r", ""));
 

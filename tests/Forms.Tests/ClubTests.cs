@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Xunit;
 using static Club;
 
@@ -113,6 +114,7 @@ public class ClubTests : IClassFixture<ClubSession>
     {
         var events = app.Run(Links + "activity");
         var detail = app.Run("tap สัมมนาวางแผนเกษียณ");
+        var again = app.Run("back");
         app.Run(Links);
         var banner = app.Run("tap banner_run.jpg");
         var passed = app.Run(Links + "reward", "tap กิจกรรมที่ผ่านมา");
@@ -121,6 +123,7 @@ public class ClubTests : IClassFixture<ClubSession>
         Assert.Contains("== page: HappyEvent", events);
         Assert.Contains("วิ่งการกุศล Happy Run 2027", events);
         Assert.Contains("(เรียนรู้การวางแผนการเงินเพื่อวัยเกษียณ)", detail);
+        Assert.Single(Regex.Matches(again, "\"สัมมนาวางแผนเกษียณ\""));
         Assert.Contains("(ร่วมวิ่ง 5 กม. เพื่อการกุศล ลงทะเบียนฟรีสำหรับสมาชิก)", banner);
         Assert.Contains("กิจกรรมตอบคำถามชิงรางวัล 2568", passed);
         Assert.Contains("ประกาศรายชื่อผู้โชคดี Happy Run 2568", passed);

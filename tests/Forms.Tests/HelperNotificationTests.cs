@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -40,6 +41,10 @@ public class HelperTests : IClassFixture<FormsSession>
         Assert.Contains("#LbAddress \"20 ถนนนิมมานเหมินท์ เชียงใหม่\"", screen);
         Assert.Contains("[phone] dial: 0537778888", app.Run("tap LbTel"));
         Assert.Contains("[phone] open: https://www.google.com/maps/dir/?api=1&origin=&destination=18.7996,98.9679", app.Run("tap BtGoogle"));
+
+        // Back on the list: each partner once on the map, and a search sends its analytics event once.
+        Assert.Equal(partners.Count, Regex.Matches(app.Run("back"), "CustomPin ").Count);
+        Assert.Single(Regex.Matches(app.Run("tap ImageSerach"), "event_action=click-seach_hospital"));
     }
 
     [Fact]

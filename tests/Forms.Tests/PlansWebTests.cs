@@ -29,8 +29,9 @@ public class PlansWebTests : IClassFixture<PlansWebTests.LoggedIn>
     public void Each_calculator_prices_the_cover_asked_for_at_the_servers_rates()
     {
         app.Run(Plans);
+        Assert.Matches("#CheckSexMale \\[tap\\]\\s+Image \"CircleSelectIcon.png\"", app.Run("tap โรคร้ายแรง")); // somchai is "ชาย"
         Assert.Contains($"\"เบี้ยประกันปีละ {(decimal)Plan(9)["RATE"] * 300000:#,##0} บาท\"",
-            app.Run("tap โรคร้ายแรง", "type entryAge 30", "tap CheckSexMale", "pick sick 2", "tap btnSearch"));
+            app.Run("type entryAge 30", "tap CheckSexMale", "pick sick 2", "tap btnSearch"));
         // somchai's health policy pays a room of 2,500 a day; the medical plan is priced on the room rate chosen, loaded 2% a year of age over 30.
         var medical = app.Run("back", "back", "tap ค่ารักษาพยาบาล", "pick roomprice 2", "type entryAge 40", "tap CheckSexMale", "tap btnSearch");
         Assert.Contains("#lb5 \"2,500 บาท\"", medical);
@@ -39,6 +40,9 @@ public class PlansWebTests : IClassFixture<PlansWebTests.LoggedIn>
             app.Run("back", "back", "tap วางแผนเกษียณ", "tap CheckSexMale", "type entryAge 30", "type MoneyRetire 20000", "tap btnSearch"));
         Assert.Contains($"\"เบี้ยประกันปีละ {(decimal)Plan(14)["SUMM"] * (decimal)Plan(14)["RATE"] * 3 * 1.5m:#,##0} บาท\"",
             app.Run("back", "back", "tap อุบัติเหตุ", "pick vocationGroup 1", "pick vocation 1", "tap CheckNo", "type entryAge 30", "tap btnSearch"));
+        // Another group clears the occupation picked: an office job (class 1) is priced as such.
+        Assert.Contains($"\"เบี้ยประกันปีละ {(decimal)Plan(14)["SUMM"] * (decimal)Plan(14)["RATE"] * 1.5m:#,##0} บาท\"",
+            app.Run("back", "pick vocationGroup 0", "pick vocation 1", "tap btnSearch"));
         Assert.Contains($"\"เบี้ยประกันปีละ {(decimal)Plan(5)["SUMM"] * (decimal)Plan(5)["RATE"] / 13:#,##0} บาท\"",
             app.Run("back", "back", "tap การศึกษา", "type entryChild_Age 5", "type entryAge 30", "tap CheckSexMale", "tap btnSearch"));
         app.Run("back", "back", "back");

@@ -116,6 +116,8 @@ public class PolicyTileTests
         var maturity = Policy("T1234567")["BENEFITS"].AsArray().First(b => (string)b["GROUP"] == "MATURITY");
         Assert.Contains($"\"{maturity["TITLE"]}: {maturity["DETAIL"]} ({Money(maturity["AMOUNT"])} บาท)\"", detail);
         Assert.Contains($"\"{Policy("T1234567")["RIDERS"][0]["PLAN_TITLE"]} : \"", detail);
+        var death = Policy("U8880001")["BENEFITS"].AsArray().First(b => (string)b["GROUP"] == "DEATH");
+        Assert.Contains($"\"{death["TITLE"]}: {death["DETAIL"]} ({Money(death["AMOUNT"])} บาท)\"", s.Run("back", "tap U8880001"));
 
         s.Run("back", "tap btnViewFull");
         var all = s.Run("tap LabelPayMent");

@@ -12,7 +12,7 @@ namespace CustomerApp.PublicClass
 {
     partial class publicClassApi
     {
-        // The setting CUSTOMERAPP_SERVER points every address of this class at that server, the host as the first path segment,
+        // The setting CUSTOMERAPP_SERVER points every address of this class but the security video (an outside site) at that server, the host as the first path segment,
         // and the values the app encrypts go to it under its own public key.
         static readonly string Server = Environment.GetEnvironmentVariable("CUSTOMERAPP_SERVER")?.TrimEnd('/');
         static readonly Lazy<string> serverPublicKey = new Lazy<string>(() => new HttpClient().GetStringAsync(Server + "/_stub/publickey").Result);
@@ -22,7 +22,7 @@ namespace CustomerApp.PublicClass
         {
             if (string.IsNullOrEmpty(Server)) return;
             foreach (FieldInfo field in typeof(publicClassApi).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                if (!field.IsLiteral && !field.IsInitOnly && field.GetValue(null) is string url && url.StartsWith("http"))
+                if (!field.IsLiteral && !field.IsInitOnly && field.Name != nameof(UrlSecurityVideo) && field.GetValue(null) is string url && url.StartsWith("http"))
                     field.SetValue(null, Server + "/" + url.Substring(url.IndexOf("//") + 2));
         }
 

@@ -115,6 +115,7 @@ namespace CustomerApp.Views.Helper
         {
             base.OnDisappearing();
             if (MainStack.Children != null) MainStack.Children.Clear();
+            if (MyMap.Pins != null) MyMap.Pins.Clear();
         }
         public Hospital(bool value)
         {
@@ -277,6 +278,7 @@ namespace CustomerApp.Views.Helper
                 }
                 ddlProvice.SelectedIndex = 0;
 
+                ImageSerach.GestureRecognizers.Clear();
                 ImageSerach.GestureRecognizers.Add(new TapGestureRecognizer
                 {
                     Command = new Command(() =>

@@ -41,6 +41,7 @@ namespace CustomerApp.Views.HappyLifeClub
                         Width = new GridLength(1, GridUnitType.Star)
                     });
                 }
+                MainStack.Children.Clear();
                 int rowCount = -1;
                 System.Globalization.CultureInfo cultures = new System.Globalization.CultureInfo("TH-th");
 
