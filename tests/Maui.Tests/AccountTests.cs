@@ -6,9 +6,6 @@ using System.Net.Http;
 using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
-using CustomerApp.ViewModels;
-using Mopups.Pages;
-using Mopups.Services;
 using Xunit;
 
 namespace Maui.Tests;
@@ -147,18 +144,14 @@ public class AccountTests
     [Fact]
     public void Change_password_emails_a_reset_link_logs_out_and_only_the_new_password_signs_in()
     {
-        var alerts = new List<string?>();
-        EventHandler<PopupPage> pushed = (_, p) => alerts.Add((p.BindingContext as AlertPopupViewModel)?.Message);
         using var app = new MauiSession();
         app.LogIn();
-        MopupService.Instance.Pushed += pushed;
-        try
-        {
-            Assert.Contains("Entry \"alex@example.com\"", app.Run("tap Discover more", "tap Change password"));
-            Assert.Contains("LoginPage", app.Run("tap Change password"));
-        }
-        finally { MopupService.Instance.Pushed -= pushed; }
-        Assert.Contains("You’ll receive an email to reset your password.", alerts);
+        Assert.Contains("Entry \"alex@example.com\"", app.Run("tap Discover more", "tap Change password"));
+        var screen = app.Run("tap Change password");
+        Assert.Contains("LoginPage", screen);
+        Assert.Contains("popup: AlertPopup \"Change password\"", screen);
+        Assert.Contains("You’ll receive an email to reset your password.", screen);
+        Assert.DoesNotContain("popup:", app.Run("tap OK"));
 
         var link = ResetLink("alex@example.com");
         Assert.Contains("Change your password", Http.GetStringAsync(link.Replace("https://", "/")).Result);
@@ -177,6 +170,8 @@ public class AccountTests
         app.LogIn();
 
         Assert.Contains("DeleteAccountPage", app.Run("tap Discover more", "tap Privacy settings", "tap Request account deletion"));
+        Assert.Contains("Label #ErrorLabel \"Please select a reason\"", app.Run("tap Submit"));
+        Assert.Empty(MauiSession.Dealer()["support"]!.AsArray());
         Assert.Contains("popup: CustomPickerPopup", app.Run("tap Issue"));
         app.Run("tap I don't use the app", "type Editor Moving abroad");
         var screen = app.Run("tap Submit");

@@ -14,6 +14,23 @@ public class ChargingTests
 
     static JsonObject Booking(string id) => MauiSession.Dealer()["chargeBookings"]!.AsArray().Select(b => b!.AsObject()).First(b => (string)b["id"]! == id);
 
+    /// <summary>Changes a booking on the server, as the operator's console does (`PATCH /_stub/dealer`).</summary>
+    static void Change(string id, Action<JsonObject> change)
+    {
+        var bookings = MauiSession.Dealer()["chargeBookings"]!.AsArray();
+        change(bookings.First(b => (string)b!["id"]! == id)!.AsObject());
+        Assert.True(Http.Send(new HttpRequestMessage(HttpMethod.Patch, MauiSession.Url + "/_stub/dealer")
+        {
+            Content = new StringContent(new JsonObject { ["chargeBookings"] = bookings.DeepClone() }.ToJsonString(), System.Text.Encoding.UTF8, "application/json"),
+        }).IsSuccessStatusCode);
+    }
+
+    static void MoveToday(DateTime start, DateTime end) => Change(Today, b =>
+    {
+        b["appointmentStartDateTime"] = start.ToString("s");
+        b["appointmentEndDateTime"] = end.ToString("s");
+    });
+
     static string Day(int days, string format = "dd/MM/yyyy") => DateTime.Today.AddDays(days).ToString(format);
 
     /// <summary>Logs in as alex and opens My charge from the bell's "Charging booked" notification.</summary>
@@ -34,17 +51,15 @@ public class ChargingTests
         Assert.Contains("Charging costs £0.55 per kWh", screen);
         Assert.Contains("Today's charge", screen);
         Assert.Contains("CanBeStarted", screen);
+        Assert.Contains("Button [tap] \"Start charging\"", screen);
+        Assert.Contains("Button [tap] \"Directions\"", screen);
+        foreach (var other in new[] { "Edit", "Stop charging", "View receipt", "Submit feedback" }) Assert.DoesNotContain($"\"{other}\"", screen);
         Assert.Contains($"{Day(3)} 10:00", screen);
         Assert.Contains($"{Day(4)} 17:00", screen);
         Assert.Contains("View more", screen);
         Assert.Contains("Pin [tap] \"Example Motors York\"", screen);
 
-        var bookings = MauiSession.Dealer()["chargeBookings"]!.AsArray();
-        bookings.First(b => (string)b!["id"]! == Sheffield)!["status"] = "Cancelled"; // cancelled elsewhere: the pull shows it gone
-        Assert.True(Http.Send(new HttpRequestMessage(HttpMethod.Patch, MauiSession.Url + "/_stub/dealer")
-        {
-            Content = new StringContent(new JsonObject { ["chargeBookings"] = bookings.DeepClone() }.ToJsonString(), System.Text.Encoding.UTF8, "application/json"),
-        }).IsSuccessStatusCode);
+        Change(Sheffield, b => b["status"] = "Cancelled"); // cancelled elsewhere: the pull shows it gone
         Assert.DoesNotContain($"{Day(4)} 17:00", app.Run("pull", "wait 1"));
 
         screen = app.Run("tap Pin[2]", "wait 1");
@@ -118,13 +133,39 @@ public class ChargingTests
         var returnAddress = Http.GetAsync(payPage).Result.Headers.Location!.ToString();
         screen = app.Run("browse " + MauiSession.Url + returnAddress, "wait 1");
         Assert.Contains("InProgress", screen);
+        Assert.Contains("Button [tap] \"Stop charging\"", screen);
+        foreach (var other in new[] { "Start charging", "Directions", "View receipt", "Submit feedback" }) Assert.DoesNotContain($"\"{other}\"", screen);
         Assert.Equal("Ongoing", (string)Booking(Today)["status"]!);
 
         Assert.Contains("Are you sure you want to end your charging session?", app.Run("tap Stop charging"));
         Assert.Contains("Session complete", app.Run("tap Yes, end charging session"));
         Assert.Equal("Completed", (string)Booking(Today)["status"]!);
 
-        Assert.Contains("Please tell us more about what happened", app.Run("tap OK", "tap Something else", "tap Submit feedback"));
+        screen = app.Run("tap OK");
+        Assert.Contains("Finished", screen);
+        Assert.Contains("Button [tap] \"View receipt\"", screen);
+        foreach (var other in new[] { "Start charging", "Stop charging", "I forgot about this session", "Submit feedback" }) Assert.DoesNotContain($"\"{other}\"", screen);
+    }
+
+    [Fact]
+    public void Todays_charge_later_today_can_be_edited_and_a_missed_one_asks_what_happened()
+    {
+        using var app = MyCharge();
+        MoveToday(DateTime.Now.AddMinutes(40), DateTime.Now.AddMinutes(100));
+        var screen = app.Run("pull", "wait 1");
+        Assert.Contains("LaterToday", screen);
+        Assert.Contains("Button [tap] \"Edit\"", screen);
+        Assert.Contains("Button [tap] \"Directions\"", screen);
+        foreach (var other in new[] { "Start charging", "Stop charging", "View receipt", "Submit feedback" }) Assert.DoesNotContain($"\"{other}\"", screen);
+
+        MoveToday(DateTime.Today, DateTime.Now.AddMinutes(-1)); // not started before its end: the server marks it expired
+        screen = app.Run("pull", "wait 1");
+        Assert.Contains("Missed", screen);
+        Assert.Contains("I forgot about this session", screen);
+        foreach (var other in new[] { "Edit", "Directions", "Start charging", "Stop charging", "View receipt" }) Assert.DoesNotContain($"\"{other}\"", screen);
+
+        Assert.Contains("Label \"Please select a reason\"", app.Run("tap Submit feedback"));
+        Assert.Contains("Please tell us more about what happened", app.Run("tap Something else", "tap Submit feedback"));
         Assert.Contains("Feedback submitted", app.Run("tap I forgot about this session", "tap Submit feedback"));
         Assert.Equal("I forgot about this session", (string)MauiSession.Dealer()["support"]!.AsArray().Last()!["description"]!);
     }

@@ -58,17 +58,20 @@ namespace Mopups.Services
         public event EventHandler<PopupPage> Pushed;
         public event EventHandler<PopupPage> Popped;
 
+        // As on Android, the popup's view goes on the window above the main page, whichever page that becomes, and the popup joins the stack when the view's posted callback runs.
         public Task PushAsync(PopupPage page, bool? animate = null)
         {
-            lock (_stack)
-            {
-                if (_stack.Contains(page)) throw new InvalidOperationException("The page has been pushed already. Pop or remove the page before to push it again");
-                _stack.Add(page);
-            }
+            lock (_stack) if (_stack.Contains(page)) throw new InvalidOperationException("The page has been pushed already. Pop or remove the page before to push it again");
             page.Parent = Application.Current;
-            page.SendAppearing();
-            Pushed?.Invoke(this, page);
-            return Task.CompletedTask;
+            var added = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+            Microsoft.Maui.ApplicationModel.MainThread.BeginInvokeOnMainThread(() =>
+            {
+                lock (_stack) _stack.Add(page);
+                page.SendAppearing();
+                Pushed?.Invoke(this, page);
+                added.SetResult();
+            });
+            return added.Task;
         }
 
         public Task PopAsync(bool? animate = null)
