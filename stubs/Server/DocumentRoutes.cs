@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 
 namespace CustomerApp.Server
 {
@@ -63,16 +65,18 @@ namespace CustomerApp.Server
         void MapDocuments()
         {
             H("ListElectronicDocument", b => { var c = Cust(b); return HsOk(Arr(c["documents"]).OrderByDescending(d => S(d, "DocumentDate")).Select(d => Doc(c, d))); });
-            H("DownloadElectronicDocument", b =>
+            // A document's file by its token (customer:document), as the app downloads it and as the receipt address of a payment's notification opens it.
+            byte[] DocFile(string token)
             {
-                var t = (V(b, "FileToken") ?? "").Split(':');
+                var t = (token ?? "").Split(':');
                 var c = Customers.FirstOrDefault(x => S(x, "NAME_ID") == t[0]);
                 var d = c == null ? null : Arr(c["documents"]).FirstOrDefault(x => t.Length > 1 && S(x, "DocumentNo") == t[1]);
-                if (d == null) return HsNo("ไม่พบเอกสาร");
+                if (d == null) return null;
                 var p = Arr(c["policies"]).First(x => S(x, "POLICY_ID") == S(d, "POLICY_ID"));
-                return HsOk(new { FileByte = Pdf($"LORNEVIA Happy Life - {S(d, "DocumentType")} {S(d, "DocumentNo")}", $"Policy {S(p, "POLICY")}", $"Date {S(d, "DocumentDate")}", $"Customer {S(c, "NAME_ID")}"),
-                    FileName = S(d, "DocumentNo") + ".pdf", ContentType = "application/pdf" });
-            });
+                return Pdf($"LORNEVIA Happy Life - {S(d, "DocumentType")} {S(d, "DocumentNo")}", $"Policy {S(p, "POLICY")}", $"Date {S(d, "DocumentDate")}", $"Customer {S(c, "NAME_ID")}");
+            }
+            H("DownloadElectronicDocument", b => DocFile(V(b, "FileToken")) is byte[] f ? HsOk(new { FileByte = f, FileName = V(b, "FileToken").Split(':')[1] + ".pdf", ContentType = "application/pdf" }) : HsNo("ไม่พบเอกสาร"));
+            app.MapGet(HS + "lornevia/ElectronicDocument", (string token) => { lock (Db) return DocFile(token) is byte[] f ? Results.File(f, "application/pdf") : Results.NotFound(); });
             H("GetDataPersonalHistoryStatement", b =>
             {
                 var c = Cust(b);

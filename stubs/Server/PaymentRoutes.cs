@@ -1,5 +1,6 @@
 // Stand-in for the insurer's payment services and its payment gateway pages: amounts due, pay options, orders, their settlement.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
@@ -12,7 +13,7 @@ namespace CustomerApp.Server
         JsonObject Order(JsonNode b) { var v = Strs(b).ToHashSet(); return Arr(Db["orders"]).FirstOrDefault(o => v.Contains(S(o, "ORDER_REF")) || v.Contains(S(o, "token"))); }
         static readonly string[] Kinds = { "PPM", "PMI", "LNP", "LNA", "ADH" };
         static object[] Lines(JsonObject p, string type) => Kinds.Where(k => type == "P" && k == "ADH" ? S(p, "PRODUCT_TYPE") == "UNL" : (decimal)p["DUE"][k] != 0 && (type == null || k.StartsWith(type.Substring(0, 1))))
-            .OrderBy(k => k != "ADH").Select(k => (object)new { COPS_ID = (long)p["POLICY_ID"] * 10 + Array.IndexOf(Kinds, k), AMOUNT_TYPE = k, AMOUNT = (double)p["DUE"][k], POL_YR = (int)p["POL_YR"], POL_LT = (int)p["POL_LT"], STATUS_CODE = S(p, "STATUS_CODE"), SUBSTATUS_CODE = S(p, "SUBSTATUS_CODE") }).ToArray();
+            .OrderBy(k => k != "ADH").Select(k => (object)new { COPS_ID = (long)p["POLICY_ID"] * 10 + Array.IndexOf(Kinds, k), AMOUNT_TYPE = k, AMOUNT = (decimal)p["DUE"][k], POL_YR = (int)p["POL_YR"], POL_LT = (int)p["POL_LT"], STATUS_CODE = S(p, "STATUS_CODE"), SUBSTATUS_CODE = S(p, "SUBSTATUS_CODE") }).ToArray();
 
         // Settles a paid order: the amounts leave what is due, the payment and its receipt are recorded, the next due date moves on.
         void Settle(JsonObject o)
@@ -22,6 +23,10 @@ namespace CustomerApp.Server
             var c = Customers.First(x => S(x, "NAME_ID") == S(o, "NAME_ID"));
             var p = Arr(c["policies"]).First(x => S(x, "POLICY_ID") == S(o, "POLICY_ID"));
             foreach (var l in Arr(o["LINES"])) p["DUE"][S(l, "AMOUNT_TYPE")] = decimal.Parse(Math.Max(0, (decimal)p["DUE"][S(l, "AMOUNT_TYPE")] - (decimal)l["AMOUNT"]).ToString("0.##"));
+            if (o["ALLOCATION"] is JsonObject a) foreach (var (k, v) in a) (p["ALLOCATION"] ??= new JsonObject())[k] = v.DeepClone();
+            var no = "R" + S(o, "ORDER_REF").Substring(2);
+            List(p, "PAYMENTS").Insert(0, new JsonObject { ["PAY_DT"] = DateTime.Today.ToString("yyyy-MM-dd"), ["AMOUNT"] = (decimal)o["AMOUNT"], ["POL_YR"] = (int)p["POL_YR"], ["POL_LT"] = (int)p["POL_LT"],
+                ["CHANNEL"] = S(Arr(Db["payOptions"]).FirstOrDefault(x => S(x, "PAY_OPTION") == S(o, "PAY_OPTION")), "DESCRIPTION") ?? S(o, "PAY_OPTION"), ["RECEIPT_NO"] = no });
             if (Arr(o["LINES"]).Any(l => S(l, "AMOUNT_TYPE") == "PPM"))
             {
                 int mode = int.Parse(S(p, "P_MODE")), lot = (int)p["POL_LT"] % mode + 1;
@@ -29,11 +34,10 @@ namespace CustomerApp.Server
                 p["POL_LT"] = lot;
                 if (lot == 1) p["POL_YR"] = (int)p["POL_YR"] + 1;
             }
-            var no = "R" + S(o, "ORDER_REF").Substring(2);
-            List(p, "PAYMENTS").Insert(0, new JsonObject { ["PAY_DT"] = DateTime.Today.ToString("yyyy-MM-dd"), ["AMOUNT"] = (decimal)o["AMOUNT"], ["POL_YR"] = (int)p["POL_YR"], ["POL_LT"] = (int)p["POL_LT"], ["CHANNEL"] = S(o, "PAY_OPTION"), ["RECEIPT_NO"] = no });
             List(c, "documents").Add(new JsonObject { ["DocumentNo"] = no, ["DocumentTitle"] = "ใบเสร็จรับเงินเบี้ยประกันภัย", ["DocumentType"] = "RECEIPT", ["DocumentDate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["POLICY_ID"] = (long)p["POLICY_ID"] });
             List(c, "notifications").Add(new JsonObject { ["NOTI_ID"] = "N" + NewId(), ["NOTIFICATION_GROUP"] = "POLICY", ["NOTIFICATION_DT"] = DateTime.Now.ToString("s"), ["TITLE"] = "ชำระเงินสำเร็จ",
-                ["MSG"] = $"ได้รับชำระเงินกรมธรรม์ {S(p, "POLICY")} จำนวน {Money(o["AMOUNT"])} บาท", ["ACTION_TYPE"] = "PAGE", ["ACTION_TITLE"] = "ดูใบเสร็จ", ["ACTION_URL"] = "DocElc", ["IMPORTANT_FLG"] = "N",
+                ["MSG"] = $"ได้รับชำระเงินกรมธรรม์ {S(p, "POLICY")} จำนวน {Money(o["AMOUNT"])} บาท", ["ACTION_TYPE"] = "Url", ["ACTION_TITLE"] = "ดูใบเสร็จ",
+                ["ACTION_URL"] = Self($"https://mba.example/HappylifeFSAPI/lornevia/ElectronicDocument?token={S(c, "NAME_ID")}:{no}"), ["IMPORTANT_FLG"] = "N",
                 ["READ_FLG"] = "N", ["FAVOURITE_FLG"] = "N", ["SAVE_FLG"] = "N", ["DELETE_FLG"] = "N" });
         }
         // A Thai QR code as the app shows it: a PNG of the text the payer's bank reads, in base64.
@@ -75,11 +79,16 @@ namespace CustomerApp.Server
                 var lines = Arr(b?["V_ONLINE_PAYMENT_Collection"]).Where(l => Kinds.Contains(V(l, "AMOUNT_TYPE"))).ToList();
                 if (!lines.Any()) return HsErr("ไม่พบรายการที่ต้องชำระ");
                 var p = Pol(new JsonObject { ["p"] = V(lines[0], "POLICY_ID") }, c);
-                decimal Amount(JsonObject l) => decimal.TryParse(V(l, "AMOUNT"), out var a) && a > 0 ? a : throw new ApiError("จำนวนเงินไม่ถูกต้อง");
+                decimal Amount(JsonObject l) => decimal.TryParse(V(l, "AMOUNT"), out var a) ? a : 0;
+                lines = lines.Where(l => Amount(l) != 0).ToList();
                 var amount = lines.Sum(Amount);
+                if (amount <= 0) return HsErr("จำนวนเงินไม่ถูกต้อง");
                 string refNo = "OR" + NewId(), opt = V(b, "PAY_OPTION"), token = Guid.NewGuid().ToString("N"), pay = $"https://svc.example/PaymentGatewayOnline/Main/Success?orderRef={refNo}";
                 var o = new JsonObject { ["ORDER_REF"] = refNo, ["token"] = token, ["NAME_ID"] = S(c, "NAME_ID"), ["POLICY_ID"] = (long)p["POLICY_ID"], ["AMOUNT"] = amount,
-                    ["PAY_OPTION"] = opt, ["STATUS"] = "W", ["LINES"] = new JsonArray(lines.Select(l => (JsonNode)new JsonObject { ["AMOUNT_TYPE"] = V(l, "AMOUNT_TYPE"), ["AMOUNT"] = Amount(l) }).ToArray()) };
+                    ["PAY_OPTION"] = opt, ["STATUS"] = "W", ["LINES"] = new JsonArray(lines.Select(l => (JsonNode)new JsonObject { ["AMOUNT_TYPE"] = V(l, "AMOUNT_TYPE"), ["AMOUNT"] = Amount(l) }).ToArray()),
+                    // A new fund allocation asked with the payment (AFR_FLG), by premium type: it holds once the payment settles.
+                    ["ALLOCATION"] = V(b, "AFR_FLG") != "Y" ? null : new JsonObject(Arr(b["UL_Premium_Collection"]).Where(u => u["PREMIUM_FUND"] is JsonArray).Select(u => KeyValuePair.Create(V(u, "PREMIUM_TYPE"),
+                        (JsonNode)new JsonArray(Arr(u["PREMIUM_FUND"]).Select(f => (JsonNode)new JsonObject { ["FUND_CODE"] = S(FundInfo(V(f, "FUND_CODE")), "FUND_CODE"), ["ALLOCATION"] = double.Parse(V(f, "RQ_PROPORTION")) }).ToArray())))) };
                 List(Db, "orders").Add(o);
                 // Mobile banking opens the bank's own page for the order; Thai QR carries the address the payer's bank opens.
                 if (V(b, "MOBILE_PLATFORM") != null) token = Self($"https://mba.example/HappyLifeSCB/Home/Index?orderRef={refNo}");

@@ -30,7 +30,7 @@ namespace CustomerApp.Server
         {
             PPM = (decimal)p["DUE"]["PPM"], PMI = (decimal)p["DUE"]["PMI"], LNP = (decimal)p["DUE"]["LNP"], LNA = (decimal)p["DUE"]["LNA"], ADH = (decimal)p["DUE"]["ADH"],
             TOTAL = new[] { "PPM", "PMI", "LNP", "LNA" }.Sum(k => (decimal)p["DUE"][k]), P_MODE_DESC = S(p, "P_MODE_DESC"), POL_YR = (int)p["POL_YR"], POL_LT = (int)p["POL_LT"],
-            ISU_DT = S(p, "ISU_DT"), DESCRIPTION = $"เบี้ยปีที่ {p["POL_YR"]} งวดที่ {p["POL_LT"]} ครบกำหนด {ThaiDate(S(p, "NXTDUE_DT"))}", PREMIUM_NOTIC_TOKEN = S(p, "POLICY_ID"), NXTDUE_DT_STR = ThaiDate(S(p, "NXTDUE_DT")),
+            ISU_DT = ThaiDate(S(p, "NXTDUE_DT")), DESCRIPTION = $"เบี้ยปีที่ {p["POL_YR"]} งวดที่ {p["POL_LT"]} ครบกำหนด {ThaiDate(S(p, "NXTDUE_DT"))}", PREMIUM_NOTIC_TOKEN = S(p, "POLICY_ID"), NXTDUE_DT_STR = ThaiDate(S(p, "NXTDUE_DT")),
             V_CREDIT_PREMIUM_RESULT = p["CREDIT_CARD"]?.DeepClone()
         };
         object PolicyItem(JsonObject p) => new
@@ -177,8 +177,10 @@ namespace CustomerApp.Server
                 var p = PolAny(b);
                 var mine = Arr(p["FUNDS"]).Select(Fund).ToArray();
                 if (mine.Length == 0) return HsErr("กรมธรรม์นี้ไม่ใช่กรมธรรม์ยูนิตลิงค์");
+                // The allocation a settled payment asked for, by premium type (basic, regular top-up, ad hoc top-up); else the funds' own.
+                JsonObject[] Alloc(string type) => p["ALLOCATION"]?[type] is JsonArray a ? Arr(a).Select(f => { var o = FundOut(FundInfo(S(f, "FUND_CODE"))); o["PROPORTION"] = (double)f["ALLOCATION"]; return o; }).ToArray() : mine;
                 return J(new { status = true, textError = (string)null, output = new { policyUNLType = S(p, "TITLE"), policyText = $"กรมธรรม์เลขที่ {S(p, "POLICY")} มูลค่ากรมธรรม์ {Money(mine.Sum(f => (decimal)f["FUND_VALUE"]))} บาท",
-                    fundData = Arr(Db["funds"]).Select(FundOut), AFRData = mine, BASIC = mine, REGULAR = mine, ADHOC = mine, VulnerablePerson = false } });
+                    fundData = Arr(Db["funds"]).Select(FundOut), AFRData = mine, BASIC = Alloc("BP"), REGULAR = Alloc("RT"), ADHOC = Alloc("AT"), VulnerablePerson = false } });
             };
             H("v2/GetCustomerFundAllocation", allocation);
             Post("/mba.example/JavaAPI/fund/fundAllocation", allocation, HsErr);

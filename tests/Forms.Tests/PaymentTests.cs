@@ -95,9 +95,12 @@ public class PaymentTests
 
         Assert.Contains("page: PayMentFrom", app.Run("tap tabIPayment", "tap ชำระเบี้ย", "tap SelectBankPay", "tap RECURRING"));
         Assert.Contains("กรุณากรอกหมายเลขบัตรให้ถูกต้อง", app.Run("tap btnSubmit"));
-        app.Run("answer ตกลง", "tap CheckType1", "pick pickTypeCradits Visa", "pick pickContractBank 1", "type entryNum1 4111", "type entryNum2 1111", "type entryNum3 1111",
+        var insured = app.Run("answer ตกลง", "pick pickRelation ผู้เอาประกัน");
+        Assert.Contains("#entryFullNameTH", insured);
+        Assert.DoesNotContain("#entryOther", insured);
+        app.Run("tap CheckType1", "pick pickTypeCradits Visa", "pick pickContractBank 1", "type entryNum1 4111", "type entryNum2 1111", "type entryNum3 1111",
             "type entryNum4 1111", "type entryCardName SOMCHAI JAIDEE", "pick pickMouth 11", "pick pickYear 3", "type entryFullNameTH สมชาย ใจดี", "type entryFullNameEN SOMCHAI JAIDEE",
-            "pick pickRelation ผู้เอาประกัน", "tap LbShowCondition", "tap GdSubmitClick");
+            "tap LbShowCondition", "tap GdSubmitClick");
         var done = app.Run("tap btnSubmit");
         Assert.Contains("page: InsertCreditSuccess", done);
         Assert.Contains("ขอชำระเบี้ยประกันของกรมธรรม์เลขที่ T1234567", done);
@@ -146,7 +149,7 @@ public class PaymentTests
     }
 
     [Fact]
-    public void A_new_fund_allocation_must_total_100_percent_and_shows_in_the_summary()
+    public async Task A_new_fund_allocation_must_total_100_percent_goes_on_to_payment_and_holds_for_the_next_one()
     {
         using var app = new FormsSession();
         app.LogIn(Tile);
@@ -161,6 +164,16 @@ public class PaymentTests
         Assert.Contains("#ProRP3 \"20 %\"", summary);
         Assert.Contains("#FundATU3 \"HL-MM", summary);
         Assert.Contains("#ProATU3 \"10 %\"", summary);
+
+        Assert.Contains("page: SelectPayment", app.Run("tap NextButton"));
+        var order = Regex.Match(app.Run("tap BM", "tap SelectBankPay"), @"orderRef=(OR\d+)").Groups[1].Value;
+        Assert.Contains("จำนวนเงิน 70,000 บาท", app.Run($"open https://links.example/payment/bay/{order}?processingStatus=SUCCESS&transactionReference=KMA1"));
+        Assert.Equal(0, await Owed("U7654321"));
+        if (app.Run("tap SelectBankPay", "tap MenuHome").Contains("popup: PopupEvent")) app.Run("tap ImageClose");
+        var next = app.Run("tap " + Tile, "tap tabATUPayment", "tap ชำระเบี้ย", "type Entry1 10000", "tap CheckRole", "tap SelectBankPay");
+        Assert.Contains("page: FundAllocationATU", next);
+        Assert.Contains("#fundName3 \"HL-MM", next);
+        Assert.Contains("#Entry3 \"10\"", next);
     }
 
     [Fact]
