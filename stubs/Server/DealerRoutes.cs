@@ -281,7 +281,7 @@ namespace CustomerApp.Server
             }, true);
             D("POST", "/support", (u, b, r) =>
             {
-                foreach (var k in new[] { "customerName", "emailAddress", "issueType", "description" })
+                foreach (var k in new[] { "customerName", "emailAddress", "issueType" })
                     if (string.IsNullOrWhiteSpace(Txt(b, k))) throw Bad(k + " is required");
                 var t = (JsonObject)b.DeepClone();
                 t["reference"] = "SR-" + NewId(); t["received"] = Iso(DateTime.Now); t["userEmail"] = S(u, "email");

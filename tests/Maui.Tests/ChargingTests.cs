@@ -151,12 +151,16 @@ public class ChargingTests
     public void Todays_charge_later_today_can_be_edited_and_a_missed_one_asks_what_happened()
     {
         using var app = MyCharge();
-        MoveToday(DateTime.Now.AddMinutes(40), DateTime.Now.AddMinutes(100));
-        var screen = app.Run("pull", "wait 1");
-        Assert.Contains("LaterToday", screen);
-        Assert.Contains("Button [tap] \"Edit\"", screen);
-        Assert.Contains("Button [tap] \"Directions\"", screen);
-        foreach (var other in new[] { "Start charging", "Stop charging", "View receipt", "Submit feedback" }) Assert.DoesNotContain($"\"{other}\"", screen);
+        string screen;
+        if (DateTime.Now.AddMinutes(40).Date == DateTime.Today) // a booking more than 30 minutes on is today's only until 23:20
+        {
+            MoveToday(DateTime.Now.AddMinutes(40), DateTime.Now.AddMinutes(100));
+            screen = app.Run("pull", "wait 1");
+            Assert.Contains("LaterToday", screen);
+            Assert.Contains("Button [tap] \"Edit\"", screen);
+            Assert.Contains("Button [tap] \"Directions\"", screen);
+            foreach (var other in new[] { "Start charging", "Stop charging", "View receipt", "Submit feedback" }) Assert.DoesNotContain($"\"{other}\"", screen);
+        }
 
         MoveToday(DateTime.Today, DateTime.Now.AddMinutes(-1)); // not started before its end: the server marks it expired
         screen = app.Run("pull", "wait 1");

@@ -168,7 +168,7 @@ public class MyCarTests
         Assert.Contains(renewal.ToString("dd/MM/yyyy"), app.Run($"answer {renewal:yyyy-MM-dd}"));
         Assert.Equal(renewal, (DateTime)Car(Focus)["insurance"]!["insuranceRenewal"]!);
 
-        app.Run("tap Edit road tax date", "tap Delete reminder");
+        app.Run("wait 3", "tap Edit road tax date", "tap Delete reminder"); // the last snackbar's three seconds first: the app's own CloseAnyOpenSnackBar would close the next one
         Assert.Contains("Road tax reminder deleted", app.Run("tap Delete reminder"));
         Assert.Null(Car(Focus)["insurance"]!["taxDue"]);
 
