@@ -6,11 +6,6 @@ public partial class DeleteAccountPage
     {
         InitializeComponent();
         BindingContext = vm;
-        vm.ErrorsChanged += (_, _) =>
-        {
-            ErrorLabel.Text = vm.GetErrors(nameof(vm.Issue)).OfType<System.ComponentModel.DataAnnotations.ValidationResult>().FirstOrDefault()?.ErrorMessage;
-            ErrorLabel.IsVisible = ErrorLabel.Text != null;
-        };
     }
 
     private void TapGestureRecognizer_OnTapped(object sender, TappedEventArgs e)
