@@ -81,6 +81,8 @@ namespace CustomerApp.Model
 
     public partial class UL_Fund_Change
     {
+        public UL_Fund_Change Copy() => (UL_Fund_Change)MemberwiseClone();
+
         public string FUND_CATE_CODE { get; set; }
         public string FUND_CATE_DESC { get; set; }
         public string FUND_ORDER { get; set; }

@@ -490,7 +490,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                         await PopupExtension.ShowLoading();
 
                         int index = 1;
-                        ATU_Fund = UlFlg.RTU_Fund.ToList();
+                        ATU_Fund = UlFlg.RTU_Fund.Select(f => f.Copy()).ToList();
                         foreach (var item in ATU_Fund)
                         {
                             item.FUND_SHEET_STATUS = false;
@@ -601,7 +601,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                         await PopupExtension.ShowLoading();
 
                         int index = 1;
-                        ATU_Fund = UlFlg.RP_Fund.ToList();
+                        ATU_Fund = UlFlg.RP_Fund.Select(f => f.Copy()).ToList();
                         foreach (var item in ATU_Fund)
                         {
                             item.FUND_SHEET_STATUS = false;
