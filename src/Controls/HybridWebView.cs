@@ -353,7 +353,7 @@ namespace CustomerApp.Controls
 
                 var dispatchScript = GenerateDispatchScript(eventName, "TOKEN_UPDATE_SUCCESS", $"token: '{accessToken}'");
                 MainThread.BeginInvokeOnMainThread(() => {
-                    if (Source is UrlWebViewSource { Url: not null } urlWebViewSource && urlWebViewSource.Url.Contains("selnevo.com"))
+                    if (Source is UrlWebViewSource { Url: not null } urlWebViewSource && Uri.TryCreate(urlWebViewSource.Url, UriKind.Absolute, out var sourceUri) && (sourceUri.Host.Equals("selnevo.com", StringComparison.OrdinalIgnoreCase) || sourceUri.Host.EndsWith(".selnevo.com", StringComparison.OrdinalIgnoreCase) || urlWebViewSource.Url.StartsWith(LoggingHttpClientHandler.ServerAddress("https://www.selnevo.com/"))))
                     {
                         ExecuteJavaScriptAsync(dispatchScript, nameof(InvokeRequestToken)).SafeFireAndForget();
                     }
