@@ -40,14 +40,20 @@ namespace CustomerApp.Controls
                 span.AddGestureRecognizers();
         }
 
+        private TapGestureRecognizer _tapGestureRecognizer;
+
         void AddGestureRecognizers()
         {
+            if (_tapGestureRecognizer != null)
+                return;
+
             // Primary = Left Click
             // Secondary = Right Click
             // Tertiary = Middle Click
             TapGestureRecognizer tapGestureRecognizer = new() {Buttons = ButtonsMask.Primary};
             tapGestureRecognizer.Tapped += TapGestureRecognizer_Tapped;
             GestureRecognizers.Add(tapGestureRecognizer);
+            _tapGestureRecognizer = tapGestureRecognizer;
         }
 
         private void TapGestureRecognizer_Tapped(object sender, TappedEventArgs e)
