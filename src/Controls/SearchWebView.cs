@@ -7,7 +7,7 @@ public sealed class SearchWebView : HybridWebView
 	{
 		Source = new UrlWebViewSource
 		{
-			Url = Services.Api.LoggingHttpClientHandler.ServerAddress("https://www.selnevo.com/?utm_source=mobileApp&amp;utm_medium=search-car&amp;disable_enquire=1&amp;mobile_app=true&amp;utf8=%E2%9C%93")
+			Url = Services.Api.LoggingHttpClientHandler.ServerAddress("https://www.selnevo.com/?utm_source=mobileApp&utm_medium=search-car&disable_enquire=1&mobile_app=true&utf8=%E2%9C%93")
 		};
 	}
 }
