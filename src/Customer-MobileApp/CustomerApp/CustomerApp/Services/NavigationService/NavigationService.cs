@@ -91,7 +91,7 @@ public class NavigationService : INavigationService
         if (await HandleTabbedViewModels<TViewModel, object>(null))
             return;
 
-        if (HandleExistingPage<TViewModel, object>(null) is not null)
+        if (HandleExistingPage<TViewModel>() is not null)
             return;
 
         var page = ResolvePage<TViewModel>();
