@@ -32,7 +32,7 @@ namespace CustomerApp.Views.CustomerProfile
                     data.Pay2 = ConvertToOnlyNumber(Entry2.Text);
 
                     var Py = new V_payment();
-                    Py.PAY_OPTION = bankData.PAY_OPTION;
+                    Py.PAY_OPTION = bankData?.PAY_OPTION;
                     Py.V_ONLINE_PAYMENT_Collection = lstVpay;
 
 
@@ -90,6 +90,10 @@ namespace CustomerApp.Views.CustomerProfile
                                                 Ref2 = resource["REF2"].ToString();
                                             }
                                         }
+                                        else
+                                        {
+                                            throw new Exception(jsonsRef["textError"]?.ToString());
+                                        }
                                     }
                                 }
 
@@ -143,6 +147,10 @@ namespace CustomerApp.Views.CustomerProfile
                                                 DeeplinkIOS = resourceORDER_REF["DeeplinkIOS"].ToString();
                                             }
                                         }
+                                    }
+                                    else
+                                    {
+                                        throw new Exception(jsonsORDER_REF["textError"]?.ToString());
                                     }
                                 }
 
