@@ -145,8 +145,10 @@ namespace CustomerApp.Views.HappyLifeClub
 
         private async void btOk_ClickedAsync()
         {
+            _code = "";
             await GetCode();
-            await Navigation.PushAsync(new PrivilegeCode(_code),false);
+            if (_code != "")
+                await Navigation.PushAsync(new PrivilegeCode(_code),false);
         }
 
         private async Task GetCode()
@@ -209,7 +211,7 @@ namespace CustomerApp.Views.HappyLifeClub
                             string[] splitFullname = fullName.Split(' ');
 
                             name = splitFullname[0];
-                            surname = splitFullname[1];
+                            surname = splitFullname.Length > 1 ? splitFullname[1] : "N";
                             member_no = resourceSer["MEMBER_NO"].ToString() == "" ? "N" : resourceSer["MEMBER_NO"].ToString();
                             iDCard_no = resourceSer["BARCODE"].ToString() == "" ? "N": resourceSer["BARCODE"].ToString();
 
