@@ -1,4 +1,5 @@
 // The dealer app's map control, as MapExtensions moves it (animations finish at once); its pins come from ItemsSource and report the item tapped.
+using System.Collections.Specialized;
 using Microsoft.Maui.Controls.Maps;
 using Microsoft.Maui.Maps;
 
@@ -10,10 +11,9 @@ public class CustomMap : Microsoft.Maui.Controls.Maps.Map
 
     public CustomMap()
     {
-        PropertyChanged += (_, e) =>
+        ((INotifyCollectionChanged)Pins).CollectionChanged += (_, e) =>
         {
-            if (e.PropertyName != nameof(ItemsSource) && e.PropertyName != nameof(ItemTemplate)) return;
-            foreach (var pin in Pins)
+            foreach (Pin pin in e.NewItems ?? Array.Empty<Pin>())
                 pin.MarkerClicked += (sender, _) => CustomMarkerClicked?.Invoke(this, ((Pin)sender!).BindingContext);
         };
     }
