@@ -25,9 +25,21 @@ public class DataCache : IDataCache
 
     private record Entry(DateTime ExpiresUtc, JsonNode? Data);
 
-    private Dictionary<string, Entry> Entries => _entries ??= File.Exists(_path)
-        ? JsonSerializer.Deserialize<Dictionary<string, Entry>>(File.ReadAllText(_path)) ?? new()
-        : new();
+    private Dictionary<string, Entry> Entries => _entries ??= Load();
+
+    private Dictionary<string, Entry> Load()
+    {
+        try
+        {
+            return File.Exists(_path)
+                ? JsonSerializer.Deserialize<Dictionary<string, Entry>>(File.ReadAllText(_path)) ?? new()
+                : new();
+        }
+        catch (JsonException)
+        {
+            return new();
+        }
+    }
 
     public T? GetCacheIfAvailable<T>(string key, bool forceRefresh) =>
         forceRefresh || IsExpired(key) ? default : GetData<T>(key);
