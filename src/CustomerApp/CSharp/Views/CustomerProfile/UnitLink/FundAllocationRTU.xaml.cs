@@ -302,6 +302,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                 {
                     if (VulnerabilityFlg && !RTU_Fund[0].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
+                        Entry1.Text = e.OldTextValue;
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
                     }
                     else
