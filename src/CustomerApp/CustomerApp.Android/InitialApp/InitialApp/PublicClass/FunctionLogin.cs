@@ -302,7 +302,7 @@ namespace CustomerApp.PublicClass
                                     #endregion
                                     #region NewMenuPage
                                     case "NewMenuPage":
-                                        Application.Current.MainPage.Navigation.InsertPageBefore(new PageSetting(), Application.Current.MainPage.Navigation.NavigationStack.Last());
+                                        Application.Current.MainPage.Navigation.InsertPageBefore(new NewMenuPage(), Application.Current.MainPage.Navigation.NavigationStack.Last());
                                         Application.Current.MainPage.Navigation.RemovePage(Application.Current.MainPage.Navigation.NavigationStack[Application.Current.MainPage.Navigation.NavigationStack.Count - 3]);
                                         break;
                                     #endregion
@@ -334,7 +334,7 @@ namespace CustomerApp.PublicClass
                                     #endregion
                                     #region NewMenuPage
                                     case "NewMenuPage2":
-                                        Application.Current.MainPage.Navigation.InsertPageBefore(new PageSetting(), Application.Current.MainPage.Navigation.NavigationStack.Last());
+                                        Application.Current.MainPage.Navigation.InsertPageBefore(new NewMenuPage(), Application.Current.MainPage.Navigation.NavigationStack.Last());
                                         Application.Current.MainPage.Navigation.RemovePage(Application.Current.MainPage.Navigation.NavigationStack[
                                             Application.Current.MainPage.Navigation.NavigationStack.Count - 3]);
                                         break;
