@@ -60,7 +60,7 @@ namespace CustomerApp.Model
                     list.Add(new SubEmergencyCallModel { EmergencyCallID = 6, GroupID = 2, EmergencyCallName = "สายด่วนกรมเจ้าท่า", EmergencyCallNumber = "1199", PhoneCall = "1199" });
                     list.Add(new SubEmergencyCallModel { EmergencyCallID = 7, GroupID = 2, EmergencyCallName = "กรมควบคุมมลพิษ", EmergencyCallNumber = "1650", PhoneCall = "1650" });
                     list.Add(new SubEmergencyCallModel { EmergencyCallID = 8, GroupID = 2, EmergencyCallName = "กรมป้องกันและบรรเทาสาธารณภัย", EmergencyCallNumber = "1784", PhoneCall = "1784" });
-                    list.Add(new SubEmergencyCallModel { EmergencyCallID = 9, GroupID = 2, EmergencyCallName = "กองอำนวยการรักษาความมั่นคงภายในราชอาณาจักร", EmergencyCallNumber = "0-2241-2051", PhoneCall = "024412051" });
+                    list.Add(new SubEmergencyCallModel { EmergencyCallID = 9, GroupID = 2, EmergencyCallName = "กองอำนวยการรักษาความมั่นคงภายในราชอาณาจักร", EmergencyCallNumber = "0-2241-2051", PhoneCall = "022412051" });
                     list.Add(new SubEmergencyCallModel { EmergencyCallID = 10, GroupID = 2, EmergencyCallName = "ศูนย์ปราบปรามการโจรกรรมรถยนต์ รถจักรยานยนต์", EmergencyCallNumber = "1192", PhoneCall = "1192" });
                     list.Add(new SubEmergencyCallModel { EmergencyCallID = 11, GroupID = 2, EmergencyCallName = "ศูนย์สนับสนุนการปฏิบัติการฉุกเฉินสารเคมี", EmergencyCallNumber = "0-2298-2387, 08-6130-2386", PhoneCall = "022982387" });
                     break;
