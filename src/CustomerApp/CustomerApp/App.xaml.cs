@@ -742,7 +742,7 @@ namespace CustomerApp
                     Device.BeginInvokeOnMainThread(async () =>
                     {
                         await Current.MainPage.DisplayAlert("แจ้งเตือน", "แอพนี้ห้ามเปิดจาก เครื่อง root", "ตกลง");
-                        System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
+                        System.Diagnostics.Process.GetCurrentProcess().Kill();
                     });
                 }
                 else if (DependencyService.Get<IHardwareSecurity>().IsInEmulator() && !IsProduction)
@@ -843,7 +843,7 @@ namespace CustomerApp
                         await MainPage.DisplayAlert("New Version", "You need to update LORNEVIA Happy Life to the latest version.\r\nPlease go to " + storeName + " to update.", "OK");
                         if (resultCheckVersion.Url.IsNotNull())
                             await Utility.OpenExternalBrowser(resultCheckVersion.Url);
-                        System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
+                        System.Diagnostics.Process.GetCurrentProcess().Kill();
                     }
                     else
                     {
