@@ -354,8 +354,8 @@ namespace CustomerApp.Utilitys
             custom = custom ?? hospitalname;
             if (screen_name.IsNotNull()) { param.Add("event_label", "screen-" + screen_name); }
             if (planName.IsNotNull()) { param.Add("plan_name", planName); }
-            if (policy.IsNotNull()) { param.Add("event_label", "policy-" + policy); }
-            if (custom.IsNotNull()) { param.Add("event_label", custom); }
+            if (policy.IsNotNull()) { param["event_label"] = "policy-" + policy; }
+            if (custom.IsNotNull()) { param["event_label"] = custom; }
             if (gender.IsNotNull()) { param.Add("gender", gender ?? ""); }
             if (room_rate.IsNotNull()) { param.Add("room_rate", room_rate ?? ""); }
             if (province.IsNotNull()) { param.Add("province", province ?? ""); }
