@@ -349,7 +349,7 @@ namespace CustomerApp.Views.HappyLifeClub
             }
             catch (Exception ex)
             {
-                throw ex;
+                await DisplayAlert("แจ้งเตือน", ex.Message, "OK");
             }
             finally
             {
@@ -552,7 +552,7 @@ namespace CustomerApp.Views.HappyLifeClub
                             PrivilegeModel temp_check = _ListResponse_Data.Where(w => w.PrivilegesId == DataDeatil.PrivilegesId).FirstOrDefault();
                             if (temp_check != null)
                             {
-                                _ListResponse_Data.Remove(DataDeatil);
+                                _ListResponse_Data.Remove(temp_check);
                             }
                             else
                             {
