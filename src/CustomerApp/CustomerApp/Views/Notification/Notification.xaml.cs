@@ -491,6 +491,8 @@ namespace CustomerApp.Views.Notification
             }
             catch (Exception ex)
             {
+                IsBusy = false;
+                await PopupExtension.HideLoading();
                 await DisplayAlert("Alert", ex.Message, "OK");
             }
         }
@@ -524,6 +526,8 @@ namespace CustomerApp.Views.Notification
             }
             catch (Exception ex)
             {
+                IsBusy = false;
+                await PopupExtension.HideLoading();
                 await DisplayAlert("Alert", ex.Message, "OK");
             }
         }
