@@ -51,10 +51,7 @@ public sealed partial class ChargeBookingsViewModel : ViewModelBase, IRecipient<
     {
         Bookings = await _chargeService.GetChargeBookings(true);
 
-        if (!Bookings.Any())
-        {
-            NoBookings = true;
-        }
+        NoBookings = !Bookings.Any();
     }
 
     public void Receive(RefreshChargeDataMessage message)
