@@ -42,6 +42,9 @@ public sealed partial class PromoCardViewModel : BaseCardViewModel
 
     private void GetDimensions(IImage? image)
     {
+        if (image is null)
+            return;
+
         MainThread.BeginInvokeOnMainThread(() =>
         {
             var displayWidth = DeviceDisplayHelper.DisplayWidth - 42;
