@@ -253,6 +253,7 @@ namespace CustomerApp.Views.Components
             cancellationTokenSource.Cancel();
             // Create a new CancellationTokenSource for the new animation.
             cancellationTokenSource = new CancellationTokenSource();
+            var token = cancellationTokenSource.Token;
 
             _drawable.MaxValue = FigureMaxValue;
             var progressRatio = this.FigureMaxValue / 60;
@@ -266,12 +267,12 @@ namespace CustomerApp.Views.Components
                     _drawable.FillValue = i;
 
                     graphicsView.Invalidate();
-                    if (cancellationTokenSource.Token.IsCancellationRequested)
+                    if (token.IsCancellationRequested)
                         break;             
 
                     try
                     {
-                        await Task.Delay(5, cancellationTokenSource.Token);
+                        await Task.Delay(5, token);
                     }
                     catch(OperationCanceledException)
                     {
