@@ -379,6 +379,15 @@ namespace CustomerApp.Views.CustomerProfile.Claims.ClaimCompensated
 					{
 						label2.Margin = new Thickness(50, 10, 10, 10);
 						label1.Margin = new Thickness(50, 10, 10, 10);
+						GridClaim.Children.Add(new Label
+						{
+							Text = PublicClassConvert.StringToMoneyMinDotTwo(item.recieptAmounts),
+							TextColor = Color.FromHex("#666666"),
+							VerticalTextAlignment = TextAlignment.Center,
+							HorizontalTextAlignment = TextAlignment.Center,
+							Margin = new Thickness(50, 10, 50, 10),
+							Style = (Style)Application.Current.Resources["labelStyle"]
+						}, 2, RowIndex);
 					}
 
 					GridRadius gridRadius = new GridRadius()
