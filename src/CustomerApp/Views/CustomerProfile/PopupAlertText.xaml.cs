@@ -272,7 +272,7 @@ namespace CustomerApp.Views.CustomerProfile
             if (PopupNavigation.Instance.PopupStack.Count > 0) CloseAllPopUp(Navigation);
 
             LogIn.PopupLoginPin Nav = new LogIn.PopupLoginPin(0, NamePage);
-           
+            await Navigation.PushPopupAsync(Nav, true);
         }
 
         public static async void CloseAllPopUp(INavigation Navigation)
