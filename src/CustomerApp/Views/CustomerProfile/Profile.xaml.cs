@@ -107,6 +107,7 @@ namespace CustomerApp.Views.CustomerProfile
 		static Boolean flasShowBtn;
 		static double PositionTSc;
 		List<ItemFavorite> ListFavorite;
+		int favoriteRowCount;
 
 
 		public Profile()
@@ -242,8 +243,8 @@ namespace CustomerApp.Views.CustomerProfile
 
 		private void GETSAVEData()
 		{
-			JObjectData["INFORMATION"]["FACEBOOK"] = EnFacebook.Text;
-			JObjectData["INFORMATION"]["LINEID"] = EnLine.Text;
+			JObjectData["INFORMATION"]["FACEBOOK"] = LbFacebook.Text == "-" ? "" : LbFacebook.Text;
+			JObjectData["INFORMATION"]["LINEID"] = LbLine.Text == "-" ? "" : LbLine.Text;
 
 
 			for (int i = 0; i < JObjectData["ACTIVITY"].Count<JToken>(); i++)
@@ -405,6 +406,14 @@ namespace CustomerApp.Views.CustomerProfile
 		{
 
 
+			foreach (var child in GridFavorite.Children.OfType<CustomCheckBox>().ToList())
+				GridFavorite.Children.Remove(child);
+			while (favoriteRowCount > 0)
+			{
+				GridFavorite.RowDefinitions.RemoveAt(GridFavorite.RowDefinitions.Count - 1);
+				favoriteRowCount--;
+			}
+
 			int intrem = 0;
 			int loopnumber = 0;
 
@@ -414,6 +423,7 @@ namespace CustomerApp.Views.CustomerProfile
 				{
 					loopnumber = loopnumber + 1;
 					GridFavorite.RowDefinitions.Add(new RowDefinition { Height = new GridLength(25) });
+					favoriteRowCount++;
 					GridFavorite.Children.Add(new CustomCheckBox { ItemValue = item }, 0, loopnumber);
 				}
 				else
