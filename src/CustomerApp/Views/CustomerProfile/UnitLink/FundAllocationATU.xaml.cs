@@ -297,6 +297,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !ATU_Fund[1].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry2.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -344,6 +345,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !ATU_Fund[2].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry3.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -391,6 +393,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !ATU_Fund[3].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry4.Text = e.OldTextValue;
                     }
                     else
                     {
