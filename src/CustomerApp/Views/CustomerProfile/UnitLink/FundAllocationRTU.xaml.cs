@@ -188,6 +188,8 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
 
         private async void Refresh(int policyID)
         {
+            try
+            {
             isLoading = true;
             TotalPropo = 0;
             SL_ButtonCalc.IsVisible = false;
@@ -311,6 +313,13 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
 
             SL_ButtonCalc.IsVisible = true;
             isLoading = false;
+            }
+            catch (Exception ex)
+            {
+                isLoading = false;
+                await PopupExtension.HideLoading();
+                await DisplayAlert("แจ้งเตือน", ex.Message, "OK");
+            }
 
         }
 
