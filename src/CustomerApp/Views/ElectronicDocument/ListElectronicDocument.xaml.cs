@@ -353,6 +353,8 @@ namespace CustomerApp.Views.ElectronicDocument
             }
             catch (Exception ex)
             {
+                IsBusy = false;
+                await PopupExtension.HideLoading();
                 await DisplayAlert("Alert", ex.Message, "OK");
             }
         }
