@@ -235,6 +235,7 @@ namespace CustomerApp.Views.HappyLifeClub
 
                                 cachedImage.HeightRequest = HeightShow == null ? -1 : (double)HeightShow;
                             }
+                            FlagSize = true;
                         }
 
                 }
