@@ -25,6 +25,7 @@ namespace CustomerApp.Views.HappyLifeClub
             public string ID { get; set; }
         }
         string type = "";
+        int refreshVersion = 0;
         public Privilege()
         {
             InitializeComponent();
@@ -318,6 +319,7 @@ namespace CustomerApp.Views.HappyLifeClub
 
         private async void RefreshData(int TypeSend)
         {
+            int version = ++refreshVersion;
             try
             {
                 if (TypeSend == -1)
@@ -325,6 +327,7 @@ namespace CustomerApp.Views.HappyLifeClub
 
                     ListData = new List<Model.PrivilegeModel>();
                     var jsonData = await publicClassApi.GetDataApiAsync(publicClassApi.UrlApiEddy + "api/v1/privileges2/list/0,10000");
+                    if (version != refreshVersion) return;
 
                     for (int i = 0; i < jsonData.Count; i++)
                     {
@@ -351,6 +354,7 @@ namespace CustomerApp.Views.HappyLifeClub
                 {
 
                     var jsonData = await publicClassApi.GetDataApiAsync(publicClassApi.UrlApiEddy + "api/v1/privileges2/list/" + TypeSend.ToString() + "/0,999");
+                    if (version != refreshVersion) return;
                     ListData = new List<Model.PrivilegeModel>();
 
 
@@ -373,7 +377,7 @@ namespace CustomerApp.Views.HappyLifeClub
             }
             catch (Exception ex)
             {
-                throw ex;
+                await DisplayAlert("แจ้งเตือน", ex.Message, "OK");
             }
         }
 
