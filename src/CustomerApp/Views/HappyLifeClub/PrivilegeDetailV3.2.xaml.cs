@@ -31,7 +31,7 @@ namespace CustomerApp.Views.HappyLifeClub
 
             NavigationPage.SetHasNavigationBar(this, false);
             this.ControlTemplate = (ControlTemplate)Application.Current.Resources["TierTemplate"];
-            Title = "Tier";
+            this.Title = "Tier";
             BackgroundColor = Color.FromRgb(242, 242, 242);
             BindingContext = TabMenuModel;
 
