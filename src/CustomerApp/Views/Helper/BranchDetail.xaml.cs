@@ -84,7 +84,7 @@ namespace CustomerApp.Views.Helper
 
                 LbTel.GestureRecognizers.Add(tgrCall);
 
-                BtGoogle.CommandParameter = new HospitalCall.objName2() { Name = PublicClass.publicClassApi.JsonValueToString(jsonData["AddressTH"].ToString()) };
+                BtGoogle.CommandParameter = new HospitalCall.objName2() { Name = jsonData["AddressTH"] == null ? "-" : PublicClass.publicClassApi.JsonValueToString(jsonData["AddressTH"].ToString()) };
                 var lat = (jsonData["Latitude"]) == null ? null : (double?)double.Parse(jsonData["Latitude"].ToString());
                 var longti = (jsonData["Longitude"]) == null ? null : (double?)double.Parse(jsonData["Longitude"].ToString());
 
