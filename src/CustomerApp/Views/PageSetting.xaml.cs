@@ -167,6 +167,7 @@ namespace CustomerApp.Views
                     }
                     catch (Exception ex)
                     {
+                        FlagClick = true;
                         await DisplayAlert("แจ้งเตือน", ex.Message, "OK");
                     }
                     finally
