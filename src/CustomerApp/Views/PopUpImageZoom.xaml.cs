@@ -22,8 +22,11 @@ namespace CustomerApp.Views
             var _tapGestureRecognizer = new PanGestureRecognizer();
             _tapGestureRecognizer.PanUpdated += MovePicture;
 
+            DisPlay.GestureRecognizers.Add(_tapGestureRecognizer);
+
             var _pinchGestureRecognizer = new PinchGestureRecognizer();
             _pinchGestureRecognizer.PinchUpdated += ZoomPicture; 
+            DisPlay.GestureRecognizers.Add(_pinchGestureRecognizer);
         }
 
         private double _x;
