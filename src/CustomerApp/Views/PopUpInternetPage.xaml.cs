@@ -35,8 +35,8 @@ namespace CustomerApp.Views
 
         private async void OnButtonClicked(object sender, EventArgs args)
         {
-            CloseAllPopup();
-            await Navigation.PushAsync(new LandingPage(), false);
+            await PopupNavigation.Instance.PopAllAsync();
+            await Application.Current.MainPage.Navigation.PushAsync(new LandingPage(), false);
         }
     }
 }
