@@ -87,7 +87,7 @@ public partial class ScanRegPage : BasePage
     byte[] CropImage(MemoryStream imageStream)
     {
         // Load the original image
-        var originalBitmap = SKBitmap.Decode(imageStream.GetBuffer());
+        using var originalBitmap = SKBitmap.Decode(imageStream.GetBuffer());
 
         // Rotate the image if it's in landscape mode
         SKBitmap rotatedBitmap;
@@ -110,10 +110,14 @@ public partial class ScanRegPage : BasePage
         // Resize the image to a fixed width, keeping its aspect ratio
         int resizedWidth = 800; // Fixed width
         int resizedHeight = (int)(rotatedBitmap.Height / (float)rotatedBitmap.Width * resizedWidth);
-        var resizedBitmap = new SKBitmap(resizedWidth, resizedHeight);
+        using var resizedBitmap = new SKBitmap(resizedWidth, resizedHeight);
         using (var canvas = new SKCanvas(resizedBitmap))
         {
             canvas.DrawBitmap(rotatedBitmap, new SKRect(0, 0, resizedWidth, resizedHeight));
+        }
+        if (rotatedBitmap != originalBitmap)
+        {
+            rotatedBitmap.Dispose();
         }
 
         // Calculate the cropping rectangle for a 4:3 aspect ratio
@@ -123,7 +127,7 @@ public partial class ScanRegPage : BasePage
         int cropY = (resizedBitmap.Height - cropHeight) / 2;
 
         // Crop the image
-        var croppedBitmap = new SKBitmap(800, 600);
+        using var croppedBitmap = new SKBitmap(800, 600);
         using (var canvas = new SKCanvas(croppedBitmap))
         {
             canvas.DrawBitmap(resizedBitmap, SKRect.Create(cropX, cropY, cropWidth, cropHeight), SKRect.Create(0, 0, cropWidth, cropHeight));
@@ -146,7 +150,7 @@ public partial class ScanRegPage : BasePage
             int newHeight = (int)(originalBitmap.Height * scale);
 
             // Create a resized bitmap with new dimensions
-            var resizedBitmap = new SKBitmap(newWidth, newHeight);
+            using var resizedBitmap = new SKBitmap(newWidth, newHeight);
             using (var canvas = new SKCanvas(resizedBitmap))
             {
                 canvas.DrawBitmap(originalBitmap, new SKRect(0, 0, newWidth, newHeight));
