@@ -633,7 +633,7 @@ namespace CustomerApp.Views.HappyLifeClub
             if (FlagClick)
             {
                 FlagClick = false;
-                if (_data.Flag_Favourite == true)
+                if (_Flag_Fav == true)
                 {
 
                     try
@@ -659,6 +659,7 @@ namespace CustomerApp.Views.HappyLifeClub
                                 Fav_T.IsVisible = false;
                                 Fav_F.IsVisible = true;
                                 _data.Flag_Favourite = false;
+                                _Flag_Fav = false;
                                 _data.flag_check = true;
 
                                 var temp_check = _ListResponse_Data.Where(w => w.PrivilegesId == _data.PrivilegesId).FirstOrDefault();
@@ -685,7 +686,7 @@ namespace CustomerApp.Views.HappyLifeClub
                     catch (Exception ex)
                     {
 
-                        throw ex;
+                        await DisplayAlert("แจ้งเตือน", ex.Message, "OK");
                     }
                 }
                 else
@@ -711,6 +712,7 @@ namespace CustomerApp.Views.HappyLifeClub
                                 Fav_T.IsVisible = true;
                                 Fav_F.IsVisible = false;
                                 _data.Flag_Favourite = true;
+                                _Flag_Fav = true;
                                 _data.flag_check = true;
                                 var temp_check = _ListResponse_Data.Where(w => w.PrivilegesId == _data.PrivilegesId).FirstOrDefault();
                                 if (temp_check != null)
@@ -736,7 +738,7 @@ namespace CustomerApp.Views.HappyLifeClub
                     catch (Exception ex)
                     {
 
-                        throw ex;
+                        await DisplayAlert("แจ้งเตือน", ex.Message, "OK");
                     }
                 }
 
