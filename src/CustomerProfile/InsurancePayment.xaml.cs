@@ -22,6 +22,11 @@ namespace CustomerApp.Views.CustomerProfile
                         var sum = (double.Parse(Entry1.Text) + double.Parse(sumAmount.ToString()));
                         LbSumAll.Text = sum.ToString("#,##0.##");
                     }
+                    else
+                    {
+                        var sum = (double.Parse(sumAmount.ToString()));
+                        LbSumAll.Text = sum.ToString("#,##0.##");
+                    }
                 }
                 else if (AMOUNT_TYPE == "ADH" || payATU)
                 {

@@ -56,6 +56,7 @@ public class PaymentTests
         Assert.Contains("#LbPolicyID \"กรมธรรม์เลขที่ U7654321\"", page);
         Assert.Contains("#LbRP \"60,000 บาท\"", page);
         Assert.Contains("#LbSumAll \"70,000\"", app.Run("type Entry1 10000"));
+        Assert.Contains("#LbSumAll \"60,000\"", app.Run("type Entry1 0"));
         Assert.Contains("page: InsurancePaymentUNLDetail", app.Run("tap Image1"));
     }
 
