@@ -464,12 +464,16 @@ namespace CustomerApp.Views.CustomerProfile
                                 var downloader = Xamarin.Forms.DependencyService.Get<CustomerApp.PublicClass.IDownloader>();
                                 if (Device.RuntimePlatform == Device.iOS)
                                 {
+                                    downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
+                                    downloader.OnFileDownloaded -= OnFileDownloaded;
                                     downloader.OnFileDownloadProgressChanged += Downloader_OnFileDownloadProgressChanged;
                                     downloader.OnFileDownloaded += OnFileDownloaded;
                                     downloader.DownloadFile(fileData.fileBytes, "LORNEVIA Happy Life", fileData.fileNames);
                                 }
                                 else
                                 {
+                                    downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
+                                    downloader.OnFileDownloaded -= OnFileDownloaded;
                                     downloader.OnFileDownloadProgressChanged += Downloader_OnFileDownloadProgressChanged;
                                     downloader.OnFileDownloaded += OnFileDownloaded;
                                     downloader.DownloadFile(fileData.fileBytes, "LORNEVIA Happy Life", fileData.fileNames);
@@ -525,6 +529,9 @@ namespace CustomerApp.Views.CustomerProfile
             if (e.FileSaved)
             {
                 LoadProgerss.IsVisible = false;
+                var downloader = Xamarin.Forms.DependencyService.Get<CustomerApp.PublicClass.IDownloader>();
+                downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
+                downloader.OnFileDownloaded -= OnFileDownloaded;
             }
             else
             {
