@@ -435,13 +435,14 @@ namespace CustomerApp.Views.LogIn
                                         await Navigation.PushPopupAsync(Nav);
 
                                         await Navigation.PopAsync(false);
+                                        return;
 
                                     }
 
                                     var paramCusYYY = new { accessToken = PublicClass.UserId.MyProperty };
                                     string checkConsentInfo = await publicClassApi.PostDataApiAsync2(publicClassApi.UrlApiHappyService, "lornevia/GetCustomerConsentInfo/", paramCusYYY);
                                     var CusYYY = JObject.Parse(checkConsentInfo);
-                                    if (CusYYY != null)
+                                    if (CusYYY != null && CusYYY["status"].ToString() == "True")
                                     {
                                         //check case by status api
                                         if (CusYYY["status"].ToString() == "True")
@@ -693,6 +694,7 @@ namespace CustomerApp.Views.LogIn
                             {
                                 if (_NamePage == "NotiNews")
                                 {
+                                    await Navigation.PopPopupAsync(false);
                                 }
                                 else
                                 {
