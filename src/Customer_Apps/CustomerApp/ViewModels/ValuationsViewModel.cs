@@ -146,7 +146,7 @@ public partial class ValuationsViewModel : ViewModelFormBase, IViewModel<Purchas
 
         var mileage = (int)(CurrentMileage ?? 0);
 
-        if (await UpdateMileage(mileage).ConfigureAwait(false))
+        if (await UpdateMileage(mileage))
         {
             var valuationResponse = await _valuationService.GetValuation(_vehicle.VehicleId, _vehicle.DisplayRegistration, mileage);
             
