@@ -191,5 +191,7 @@ public class PaymentTests
         Assert.Contains("กรุณายินยอมรับทราบเงื่อนไขการขอกลับมาชำระเบี้ยประกันภัย", app.Run("tap CheckRole", "tap SelectBankPay"));
         Assert.Contains("page: FundAllocationRP", app.Run("answer OK", "tap CheckRole2", "tap SelectBankPay"));
         Assert.Contains("page: FundAllocationRTU", app.Run("tap NextButton"));
+        // The regular allocation copied into the top-up and changed there stays as it was.
+        Assert.Contains("#ProRP1 \"50 %\"", app.Run("tap RegularButton", "answer ยืนยืน", "type Entry1 30", "type Entry2 70", "tap NextButton"));
     }
 }

@@ -515,7 +515,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     {
                         await PopupExtension.ShowLoading();
                         int index = 1;
-                        RTU_Fund = UlFlg.RP_Fund.ToList();
+                        RTU_Fund = UlFlg.RP_Fund.Select(f => f.Copy()).ToList();
                         foreach (var item in RTU_Fund)
                         {
                             item.FUND_SHEET_STATUS = false;
