@@ -113,6 +113,12 @@ namespace CustomerApp.Views.LogIn
                         FlagClick = false;
                         if (!string.IsNullOrWhiteSpace(EntryPin.Text))
                         {
+                            if (paramVerifyOtp == null)
+                            {
+                                await DisplayAlert("แจ้งเตือน", "เกิดข้อผิดพลาดในการเชื่อมต่อ\nกรุณาลองใหม่ภายหลัง หรือ\nติดต่อ Call Center 02-000-0000", "OK");
+                                FlagClick = true;
+                                return;
+                            }
                             paramVerifyOtp.OTP = _otpStr;
                             var chkVerify = await VerifyOTPFunctionAsync(paramVerifyOtp.CloneObject());
                             if (chkVerify)
@@ -299,7 +305,7 @@ namespace CustomerApp.Views.LogIn
                         {
                             Device.BeginInvokeOnMainThread(() =>
                             {
-                                telAndRefLabel.Text = paramsSendOTP.PhoneNumber.Remove(2, 4).Insert(2, "XXXX") + " รหัสอ้างอิง " + resource["Ref"].ToString();
+                                telAndRefLabel.Text = (paramsSendOTP.PhoneNumber.Length >= 6 ? paramsSendOTP.PhoneNumber.Remove(2, 4).Insert(2, "XXXX") : "XXXX") + " รหัสอ้างอิง " + resource["Ref"].ToString();
                                 EntryPin.Text = "";
                                 _otpStr = EntryPin.Text;
                             });
