@@ -380,18 +380,23 @@ namespace CustomerApp.Views.Helper
                             {
                                 if (dataList.Count > 0)
                                 {
+                                    bool allDeleted = true;
                                     foreach (var items in ListData)
                                     {
                                         foreach (var delItem in dataList)
                                         {
                                             if (items.NOTI_ID == delItem.NOTI_ID)
                                             {
-                                                Device.BeginInvokeOnMainThread(async () =>
+                                                if (!await UpdateNotiAsync(delItem.NOTI_ID, "FAVO", "N"))
                                                 {
-                                                    await UpdateNotiAsync(delItem.NOTI_ID, "FAVO", "N");
-                                                });
+                                                    allDeleted = false;
+                                                }
                                             }
                                         }
+                                    }
+                                    if (!allDeleted)
+                                    {
+                                        await DisplayAlert("แจ้งเตือน", "ลบข้อมูลไม่สำเร็จ", "ตกลง");
                                     }
                                 }
                             }
