@@ -126,6 +126,18 @@ public class PaymentTests
     }
 
     [Fact]
+    public async Task A_Thai_QR_page_left_before_it_is_paid_stops_checking_the_payment()
+    {
+        using var app = new FormsSession();
+        app.LogIn(Tile);
+
+        var qr = Regex.Match(Pay(app, "ชำระเบี้ย", "TQ"), "#ImageQR \"QR code: (\\S+)\"").Groups[1].Value;
+        app.Run("back");
+        Assert.Contains("ชำระเงินสำเร็จ", await Http.GetStringAsync(qr));
+        Assert.DoesNotContain("PaySuccess", app.Run("wait 11"));
+    }
+
+    [Fact]
     public async Task A_cancelled_bank_payment_ends_on_the_sorry_page_and_the_premium_stays_due()
     {
         using var app = new FormsSession();

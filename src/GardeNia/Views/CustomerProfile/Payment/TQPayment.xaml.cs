@@ -62,6 +62,10 @@ namespace CustomerApp.Views.CustomerProfile.Payment
 
             Device.StartTimer(TimeSpan.FromSeconds(1), () =>
             {
+                if (cts.IsCancellationRequested)
+                {
+                    return false;
+                }
                 _countSeconds -= 1;
                 countCheck += 1;
                 var t = TimeSpan.FromSeconds(_countSeconds);
@@ -85,6 +89,22 @@ namespace CustomerApp.Views.CustomerProfile.Payment
         private void TimerStop()
         {
             Interlocked.Exchange(ref _CancellationTokenSource, new CancellationTokenSource()).Cancel();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            if (_countSeconds > 0)
+            {
+                TimerStop();
+                TimerStart();
+            }
+        }
+
+        protected override void OnDisappearing()
+        {
+            TimerStop();
+            base.OnDisappearing();
         }
 
         #region Properties
