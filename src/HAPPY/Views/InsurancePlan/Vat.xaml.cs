@@ -199,7 +199,7 @@ namespace CustomerApp.Views.InsurancePlan
                                         thisData = new V_PRODUCT_MODEL();
                                         thisData = recomData;
                                         stackMain.Children.Clear();
-                                        stackMain.Children.Add(CreateStack1());
+                                        CreateStack1();
                                         long sumValue = thisData.V_TAX_DISCOUNT.TAX_DISCOUNT_LIFE + thisData.V_TAX_DISCOUNT.TAX_DISCOUNT_HEALTH + thisData.V_TAX_DISCOUNT.TAX_DISCOUNT_PENSION;
                                         long sumLimit = thisData.V_TAX_DISCOUNT.LIMIT_TAX_LIFE_AND_HEALTH + thisData.V_TAX_DISCOUNT.LIMIT_TAX_DISCOUNT_PENSION;
                                         lb1.Text = PublicClassConvert.TextCommaInt(sumValue.ToString()) + " /";
@@ -284,7 +284,6 @@ namespace CustomerApp.Views.InsurancePlan
                 ColumnSpacing = 0,
                 RowSpacing = 5,
             };
-            stack.Children.Add(gridBarLeft);
             var columnLife = new Xamarin.Forms.ColumnDefinition { Width = new Xamarin.Forms.GridLength(lifeData, Xamarin.Forms.GridUnitType.Star) };
             var columnHealth = new Xamarin.Forms.ColumnDefinition { Width = new Xamarin.Forms.GridLength(healthData, Xamarin.Forms.GridUnitType.Star) };
             var columnLimit = new Xamarin.Forms.ColumnDefinition { Width = new Xamarin.Forms.GridLength(lifeLimit, Xamarin.Forms.GridUnitType.Star) };
@@ -519,7 +518,6 @@ namespace CustomerApp.Views.InsurancePlan
                 ColumnSpacing = 0,
                 RowSpacing = 5,
             };
-            stack1.Children.Add(gridBarLeft2);
             var column1 = new Xamarin.Forms.ColumnDefinition { Width = new Xamarin.Forms.GridLength(Data, Xamarin.Forms.GridUnitType.Star) };
             var column2 = new Xamarin.Forms.ColumnDefinition { Width = new Xamarin.Forms.GridLength(limit2, Xamarin.Forms.GridUnitType.Star) };
             gridBarLeft2.ColumnDefinitions.Add(column1);
