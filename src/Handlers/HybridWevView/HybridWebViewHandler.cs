@@ -29,16 +29,25 @@ public sealed class HybridWebViewHandler : WebViewHandler, IHybridWebViewHandler
         mauiWebView.Settings.DomStorageEnabled = true;
         mauiWebView.Settings.SetSupportMultipleWindows(true);
 
-        Mapper.AppendToMapping("WebViewClient", (handler, _) =>
+        if (!_webViewClientMapped)
         {
-            handler.PlatformView.SetWebViewClient(new JavascriptWebViewClient(this, VirtualView?.DocumentStart, VirtualView?.DocumentEnd));
-        });
+            _webViewClientMapped = true;
+            Mapper.AppendToMapping("WebViewClient", (handler, _) =>
+            {
+                if (handler is HybridWebViewHandler hybridHandler)
+                {
+                    handler.PlatformView.SetWebViewClient(new JavascriptWebViewClient(hybridHandler, hybridHandler.VirtualView?.DocumentStart, hybridHandler.VirtualView?.DocumentEnd));
+                }
+            });
+        }
 
         var jsBridge = new JsBridgeAndroid(this);
         mauiWebView.AddJavascriptInterface(jsBridge, "AndroidInterface");
 
         return mauiWebView;
     }
+
+    private static bool _webViewClientMapped;
 
     public IHybridWebView VirtualView => base.VirtualView as IHybridWebView;
 
