@@ -160,7 +160,8 @@ namespace CustomerApp.Views.HappyLifeClub
                 sum += (i + 1) * ((byte)data[i] - 32);
 
             }
-            char res = (char)(sum % 103 + 32);
+            int val = sum % 103;
+            char res = (char)(val < 95 ? val + 32 : val + 100);
             return res;
 
         }
