@@ -16,6 +16,7 @@ namespace CustomerApp.Views.TermsPrivacyConsent
     public partial class TermsLaunchPage : ContentPage
     {
         string consentCode;
+        bool consentSubmitted;
         private ConsentServiceResponseModel data = new ConsentServiceResponseModel();
 
         public TermsLaunchPage()
@@ -124,7 +125,8 @@ namespace CustomerApp.Views.TermsPrivacyConsent
                 if (publicClassApi.CheckConnect())
                 {
                     await SubmitConsentAsync();
-                    Application.Current.MainPage = new Controls.CustomNavigationPage(new LandingPage());
+                    if (consentSubmitted || data.ConsentStatus != null)
+                        Application.Current.MainPage = new Controls.CustomNavigationPage(new LandingPage());
                 }
                 else
                 {
@@ -142,7 +144,8 @@ namespace CustomerApp.Views.TermsPrivacyConsent
                 if (publicClassApi.CheckConnect())
                 {
                     await SubmitConsentAsync();
-                    Application.Current.MainPage = new Controls.CustomNavigationPage(new LandingPage());
+                    if (consentSubmitted || data.ConsentStatus != null)
+                        Application.Current.MainPage = new Controls.CustomNavigationPage(new LandingPage());
                 }
                 else
                 {
@@ -154,6 +157,7 @@ namespace CustomerApp.Views.TermsPrivacyConsent
 
         private async Task SubmitConsentAsync()
         {
+            consentSubmitted = false;
             try
             {
                 ConsentServiceRequestModel param = new ConsentServiceRequestModel();
@@ -194,6 +198,7 @@ namespace CustomerApp.Views.TermsPrivacyConsent
                                 return;
                             }
                             var consentTransId = dts.ConsentTransId;
+                            consentSubmitted = true;
                         }
                         else
                         {
