@@ -432,10 +432,14 @@ public class NotificationService : BaseApiService, INotificationService
     {
         var installationId = _preferences.Get("InstallationId", string.Empty);
 
-        _preferences.Set("InstallationId", string.Empty);
-
         if (string.IsNullOrWhiteSpace(installationId)) return new Status(true, ApiErrorType.None, null);
-        return await RemoteRequestAsync(() => Api.DeleteHubDevice(installationId));
+        var deleteResponse = await RemoteRequestAsync(() => Api.DeleteHubDevice(installationId));
+        if (deleteResponse.Success)
+        {
+            _preferences.Set("InstallationId", string.Empty);
+        }
+
+        return deleteResponse;
     }
 
     public async Task<Status> UpdateNotificationSettingsAsync(int settingType, bool pushEnabled, int reminderDuration)
