@@ -3,5 +3,5 @@ namespace CustomerApp.Models;
 public class SelectableHour
 {
 	public int Hour { get; set; }
-	public override string ToString() => $"{Hour}:00 - {Hour}:25";
+	public override string ToString() => $"{Hour}:00 - {Hour}:59";
 }
