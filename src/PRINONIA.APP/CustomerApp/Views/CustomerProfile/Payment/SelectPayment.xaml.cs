@@ -320,7 +320,8 @@ namespace CustomerApp.Views.CustomerProfile.Payment
                         if (FlagClick)
                         {
                             FlagClick = false;
-
+                            try
+                            {
                             if (_payType == 1)
                             {
                                 if (dataS.CREDIT_CARD_FLG == "Y" && item.PAY_OPTION.Contains("RECURRING"))
@@ -402,7 +403,15 @@ namespace CustomerApp.Views.CustomerProfile.Payment
                                 Utility.SetFirebaseAnalyticParam($"click-online_payment-{item.DESCRIPTION}", planName: _planname ?? ""));
                             }
 
-                            FlagClick = true;
+                            }
+                            catch (Exception ex)
+                            {
+                                await DisplayAlert("แจ้งเตือน", ex.Message, "OK");
+                            }
+                            finally
+                            {
+                                FlagClick = true;
+                            }
                         }
                     })
                 });
