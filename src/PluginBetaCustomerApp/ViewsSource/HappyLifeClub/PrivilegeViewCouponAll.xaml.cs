@@ -172,6 +172,10 @@ namespace CustomerApp.Views.HappyLifeClub
             catch (Exception ex)
             {
                 await PopupExtension.HideLoading();
+                if (nowPage > 1)
+                    nowPage--;
+                flagLoad = true;
+                await DisplayAlert("แจ้งเตือน", ex.Message, "OK");
             }
 
         }
@@ -406,7 +410,6 @@ namespace CustomerApp.Views.HappyLifeClub
                 display_Detail_Grid.Children.Add(footer_icon_text);
                 Grid.SetColumn(display_Detail_Grid, 1);
 
-                main_grid.Children.Add(Cached_image);
                 main_grid.Children.Add(display_Detail_Grid);
                 #endregion Display Detail
 
