@@ -72,7 +72,7 @@ public sealed partial class ChangePasswordViewModel : ViewModelFormBase
             return;
         }
 
-       await NavigationService.ShowErrorPopup("Change password", "Sorry, we were unable to reset your password");
+       await MainThread.InvokeOnMainThreadAsync(() => NavigationService.ShowErrorPopup("Change password", "Sorry, we were unable to reset your password"));
     }
 
     [RelayCommand]
