@@ -534,7 +534,8 @@ public sealed partial class TodaysChargeCardViewModel : ViewModelFormBase
         
         _sessionTimer = new Timer
         {
-            Interval = interval
+            Interval = interval,
+            AutoReset = false
         };
 
         _sessionTimer.Elapsed += handler;
