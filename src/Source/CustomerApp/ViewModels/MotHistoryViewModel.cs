@@ -131,6 +131,8 @@ public partial class MotHistoryViewModel : ViewModelBase, IViewModel<MotPageData
 
 		if (_vehicle == null)
 		{
+			CurrentState = "Success";
+			IsBusy = false;
 			return;
 		}
 
