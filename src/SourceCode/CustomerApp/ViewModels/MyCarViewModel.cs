@@ -694,6 +694,7 @@ public partial class MyCarViewModel : ViewModelBase, IRecipient<UpdateDashboardM
         ActiveProductsCount = vehicleAddOns?.Count ?? 0;
         if (allProducts.Any())
         {
+            ShouldShowProductsCard = true;
             MyProducts = allProducts.Take(3).ToList();
         }
         else
@@ -729,7 +730,14 @@ public partial class MyCarViewModel : ViewModelBase, IRecipient<UpdateDashboardM
         var vehicleInfo = VehicleInfos[index];
         ShowOrderType(vehicleInfo.OrderType);
 
-        await Task.Delay(vehicleInfo.OrderType == CustomerApp.Enums.OrderType.Pending ? 0 : 200, _cancellationTokenSource.Token).ConfigureAwait(false);
+        try
+        {
+            await Task.Delay(vehicleInfo.OrderType == CustomerApp.Enums.OrderType.Pending ? 0 : 200, _cancellationTokenSource.Token).ConfigureAwait(false);
+        }
+        catch (OperationCanceledException)
+        {
+            return;
+        }
 
         if (_cancellationTokenSource.IsCancellationRequested)
         {
