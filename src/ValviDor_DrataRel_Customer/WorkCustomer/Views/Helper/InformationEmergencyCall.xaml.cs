@@ -86,7 +86,9 @@ namespace CustomerApp.Views.Helper
             if (FlagClick)
             {
                 FlagClick = false;
-                await Navigation.PushAsync(new DetailEmergencyCall(e.SelectedItem), false);
+                var selected = e.SelectedItem;
+                lstView.SelectedItem = null;
+                await Navigation.PushAsync(new DetailEmergencyCall(selected), false);
                 FlagClick = true;
             }
         }
