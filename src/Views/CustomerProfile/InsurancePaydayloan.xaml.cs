@@ -21,6 +21,7 @@ namespace CustomerApp.Views.CustomerProfile
         IEventTracker eventTracker;
         BankModel bankData = new BankModel();
         int _Ty = 0;
+        EventHandler _selectBankPayHandler;
         string _Planname = string.Empty;
         public InsurancePaydayloan(int id, string planname)
         {
@@ -296,7 +297,9 @@ namespace CustomerApp.Views.CustomerProfile
                     CREDIT_CARD_FLG = dataPayment.CREDIT_CARD_FLG
                 };
 
-                SelectBankPay.Clicked += (s, e) => SelectBankPay_Clicked(Data, lst);
+                SelectBankPay.Clicked -= _selectBankPayHandler;
+                _selectBankPayHandler = (s, e) => SelectBankPay_Clicked(Data, lst);
+                SelectBankPay.Clicked += _selectBankPayHandler;
             }
             catch (Exception ex)
             {
