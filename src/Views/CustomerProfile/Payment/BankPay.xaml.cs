@@ -114,6 +114,7 @@ namespace CustomerApp.Views.CustomerProfile.Payment
         {
             if (e.Url.Contains("scbeasy://"))
             {
+                e.Cancel = true;
                 if (Device.RuntimePlatform == "Android")
                 {
                     try
