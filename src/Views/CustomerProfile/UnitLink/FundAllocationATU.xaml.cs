@@ -327,7 +327,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
             catch (Exception ex)
             {
 
-                throw ex;
+                await DisplayAlert("แจ้งเตือน", ex.Message, "OK");
             }
         }
 
