@@ -580,22 +580,22 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     {
                         if (!string.IsNullOrEmpty(new_aFRData_FEE.columnROP0464))
                         {
-                            AFRData1_1f += new_aFRData_FEE.columnROP0464;
+                            AFRData1_1f = new_aFRData_FEE.columnROP0464;
                         }
 
                         if (!string.IsNullOrEmpty(new_aFRData_FEE.columnROP0722))
                         {
-                            AFRData1_2f += new_aFRData_FEE.columnROP0722;
+                            AFRData1_2f = new_aFRData_FEE.columnROP0722;
                         }
 
                         if (!string.IsNullOrEmpty(new_aFRData_FEE.columnROP1237))
                         {
-                            AFRData1_3f += new_aFRData_FEE.columnROP1237;
+                            AFRData1_3f = new_aFRData_FEE.columnROP1237;
                         }
 
                         if (!string.IsNullOrEmpty(new_aFRData_FEE.columnROP0464))
                         {
-                            AFRData1_4f += new_aFRData_FEE.columnROP0464;
+                            AFRData1_4f = new_aFRData_FEE.columnROP0464;
                         }
 
                         LbFeetotal1.Text = AFRData1_1f + "%";
@@ -768,7 +768,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                                 {
                                     for (int c = 0; c <= RP_Fund.Count - 1; c++)
                                     {
-                                        if (!string.IsNullOrEmpty(UlFlg.FUND + ";" + varid))
+                                        if ((UlFlg.FUND + ";" + varid).Split(';').Contains(RP_Fund[c].FUND_CODE))
                                         {
                                             RP_Fund[c].Flag = true;
                                         }
