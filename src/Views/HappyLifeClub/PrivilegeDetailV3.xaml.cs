@@ -422,6 +422,7 @@ namespace CustomerApp.Views.HappyLifeClub
             catch (Exception ex)
             {
                 _ = publicClassApi.SendLogSentry("privilege-redeem", ex);
+                FlagClick = true;
                 await DisplayAlert("Error", ex.Message, "ตกลง");
             }
         }
