@@ -223,7 +223,8 @@ namespace CustomerApp.Views.HappyLifeClub
             {
                 checksum += (i + 1) * ((byte)(data[i]) - 32);
             }
-            return (char)((checksum % 103) + 32);
+            int value = checksum % 103;
+            return (char)(value < 95 ? value + 32 : value + 100);
         }
 
         public bool ShowNavigationLogin(INavigation Navigation)
