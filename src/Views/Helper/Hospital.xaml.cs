@@ -366,6 +366,7 @@ namespace CustomerApp.Views.Helper
                     ShowData = listHospitalData.Where(x => x.IsPartner == "false").ToList();
                     if (IndexShow == 0)
                     {
+                        IndexShowPin = 0;
                         Device.StartTimer(TimeSpan.FromMilliseconds(10), () =>
                         {
                             return RenderPin(ShowData);
