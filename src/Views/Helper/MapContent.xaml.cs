@@ -3,6 +3,7 @@ using PanCardView;
 using PanCardView.Interfaces;
 using Rg.Plugins.Popup.Extensions;
 using System;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.Geolocator;
@@ -86,7 +87,7 @@ namespace CustomerApp.Views.Helper
                 var locator = CrossGeolocator.Current;
                 locator.DesiredAccuracy = 50;
 
-                var position = locator.GetLastKnownLocationAsync().Result;
+                var position = Task.Run(() => locator.GetLastKnownLocationAsync()).Result;
                 if (position == null)
                 {
                     Longitude = 0;
