@@ -27,7 +27,7 @@ namespace CustomerApp.Views.InsurancePlan
 			BindingContext = data;
 			TabMenuModel = new MainMenuModel();
 			TabMenuModel.MenuTapCommand = new Command(OnTabMenuTapped);
-			FlagClick = false;
+			FlagClick = true;
 			Task.Run(async () =>
 			{
 				var memberinfo = await DataAccessService.GetMemberData();
