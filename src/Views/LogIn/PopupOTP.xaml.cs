@@ -66,7 +66,7 @@ namespace CustomerApp.Views.LogIn
 
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            telAndRefLabel.Text = paramsSendOTP.PhoneNumber.Remove(2, 4).Insert(2, "XXXX") + " รหัสอ้างอิง " + _otpRef;
+                            telAndRefLabel.Text = (paramsSendOTP.PhoneNumber.Length >= 6 ? paramsSendOTP.PhoneNumber.Remove(2, 4).Insert(2, "XXXX") : "XXXX") + " รหัสอ้างอิง " + _otpRef;
 
                             EntryPin.Text = "";
                             _otpStr = EntryPin.Text;
@@ -341,7 +341,7 @@ namespace CustomerApp.Views.LogIn
                         {
                             Device.BeginInvokeOnMainThread(() =>
                             {
-                                telAndRefLabel.Text = paramsSendOTP.PhoneNumber.Remove(2, 4).Insert(2, "XXXX") + " รหัสอ้างอิง " + resource["Ref"].ToString();
+                                telAndRefLabel.Text = (paramsSendOTP.PhoneNumber.Length >= 6 ? paramsSendOTP.PhoneNumber.Remove(2, 4).Insert(2, "XXXX") : "XXXX") + " รหัสอ้างอิง " + resource["Ref"].ToString();
 
                                 EntryPin.Text = "";
                                 _otpStr = EntryPin.Text;
