@@ -22,6 +22,7 @@ namespace CustomerApp.Views.TermsPrivacyConsent
         bool FlagClick;
         bool submitFlag;
         string pageType;
+        string previousStatus;
         public ConsentDetailPage(ConsentServiceResponseModel _data, string _pageType = null)
         {
             FlagClick = true;
@@ -93,6 +94,7 @@ namespace CustomerApp.Views.TermsPrivacyConsent
                             listSubmit[1].FLAG = false;
                             cancelFlag.ClearValue(Controls.CustomCheckBoxCircle.ItemValueProperty);
                             cancelFlag.SetValue(Controls.CustomCheckBoxCircle.ItemValueProperty, listSubmit[1]);
+                            previousStatus = data.ConsentStatus;
                             data.ConsentStatus = "Y";
                             submitFlag = true;
                             if (string.IsNullOrWhiteSpace(pageType))
@@ -121,6 +123,7 @@ namespace CustomerApp.Views.TermsPrivacyConsent
                             listSubmit[0].FLAG = false;
                             acceptFlag.ClearValue(Controls.CustomCheckBoxCircle.ItemValueProperty);
                             acceptFlag.SetValue(Controls.CustomCheckBoxCircle.ItemValueProperty, listSubmit[0]);
+                            previousStatus = data.ConsentStatus;
                             data.ConsentStatus = "N";
                             submitFlag = false;
                             if (string.IsNullOrWhiteSpace(pageType))
@@ -135,6 +138,7 @@ namespace CustomerApp.Views.TermsPrivacyConsent
         }
         async Task SubmitConsentAsync()
         {
+            bool saved = false;
             try
             {
                 await PopupExtension.ShowLoading();
@@ -192,6 +196,7 @@ namespace CustomerApp.Views.TermsPrivacyConsent
                                 return;
                             }
                             int nn = dts.ConsentTransId;
+                            saved = true;
                             await DisplayAlert("Alert", "บันทึกข้อมูลแล้ว", "OK");
                             RefresData();
                         }
@@ -215,6 +220,12 @@ namespace CustomerApp.Views.TermsPrivacyConsent
             finally
             {
                 await PopupExtension.HideLoading();
+                if (!saved)
+                {
+                    data.ConsentStatus = previousStatus;
+                    submitFlag = !submitFlag;
+                    RefresData();
+                }
             }
         }
 
