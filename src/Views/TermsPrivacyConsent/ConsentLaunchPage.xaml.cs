@@ -211,12 +211,22 @@ namespace CustomerApp.Views.TermsPrivacyConsent
                                     }
                                 }
                                 var result = await SubmitConsentAsync(UrlApi, param);
+                                if (!result.Item1)
+                                {
+                                    await PopupExtension.HideLoading();
+                                    await DisplayAlert("Alert", result.Item2, "OK");
+                                    FlagClick = true;
+                                    return;
+                                }
                             }
                         }
                     }
                     catch (Exception ex)
                     {
                         await PopupExtension.HideLoading();
+                        await DisplayAlert("Alert", ex.Message, "OK");
+                        FlagClick = true;
+                        return;
                     }
                     finally
                     {
