@@ -102,6 +102,10 @@ namespace CustomerApp.Views.CustomerProfile
                                     }
                                     jsonData = null;
                                 }
+                                else
+                                {
+                                    throw new Exception("ไม่สามารถทำรายการได้ กรุณาลองใหม่อีกครั้ง");
+                                }
                             }
                             fValue = null;
                             rRef = null;
@@ -163,6 +167,10 @@ namespace CustomerApp.Views.CustomerProfile
 
                                 }
                                 jsonData = null;
+                            }
+                            else
+                            {
+                                throw new Exception("ไม่สามารถทำรายการได้ กรุณาลองใหม่อีกครั้ง");
                             }
                         }
 
