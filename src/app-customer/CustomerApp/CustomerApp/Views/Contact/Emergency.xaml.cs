@@ -67,30 +67,6 @@ namespace CustomerApp.Views.Contact
             LbCall.GestureRecognizers.Add(NoneLink);
             btCall.Clicked += BtCall_Clicked;
 
-            LbCall.GestureRecognizers.Add(new TapGestureRecognizer
-            {
-                Command = new Command(async () =>
-                {
-
-                    if (Device.RuntimePlatform == "Android")
-                    {
-                        permisStatus = await CheckAllowPermissions.CheckStatus(Plugin.Permissions.Abstractions.Permission.Phone);
-                    }
-                    if (permisStatus)
-                    {
-                        string tel = PhonewordTranslator.ToNumber("025550100");
-                        if (!string.IsNullOrWhiteSpace(tel))
-                        {
-
-                            IDialer dialer = DependencyService.Get<IDialer>();
-                            if (dialer != null)
-                                dialer.makeCall(tel);
-
-                        }
-                    }
-                })
-            });
-
         }
         void RefreshData()
         {
