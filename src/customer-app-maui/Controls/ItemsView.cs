@@ -110,7 +110,7 @@ public class ItemsView : Grid
 			for (var i = 0; i < ItemsSource.Count(); i++)
 			{
 				rowDefinitions.Add(new RowDefinition { Height = AutoRow ? GridLength.Auto : GridLength.Star });
-				if (HasSeparator)
+				if (Columns == 1 && HasSeparator)
 					rowDefinitions.Add(new RowDefinition { Height = 1 });
 			}
 
