@@ -41,6 +41,10 @@ namespace CustomerApp.Views.CustomerProfile.Payment
 			timerStart = true;
 			Device.StartTimer(TimeSpan.FromSeconds(1), () =>
 			{
+				if (cancelToken.IsCancellationRequested)
+				{
+					return false;
+				}
 				_countSeconds--;
 				countCheck++;
 
