@@ -49,7 +49,7 @@ namespace CustomerApp.Views.InsurancePlan
             {
                 SetRtl();
             }
-            LocalizationResourceManager.Current.PropertyChanged += delegate { SetRtl(); };
+            LocalizationResourceManager.Current.PropertyChanged += delegate { if (LocalizationResourceManager.Current.IsRtl) SetRtl(); };
             MainMenuModel TabMenuModel = (MainMenuModel)this.FindByName("TabMenuModel");
             TabMenuModel.SetMenuSelection(1);
         }
@@ -77,6 +77,7 @@ namespace CustomerApp.Views.InsurancePlan
                     var stackLayoutItem = new StackLayout();
                     stackLayoutItem.HorizontalOptions = LayoutOptions.FillAndExpand;
                     stackLayoutItem.Orientation = StackOrientation.Vertical;
+                    stackLayoutItem.BindingContext = item;
 
                     stackLayoutItem.Spacing = 0;
 
