@@ -173,6 +173,8 @@ namespace CustomerApp.Views.PersonalHistoryStatement
             }
             catch (Exception ex)
             {
+                IsBusy = false;
+                await PopupExtension.HideLoading();
                 await DisplayAlert("Alert", ex.Message, "OK");
             }
             finally
