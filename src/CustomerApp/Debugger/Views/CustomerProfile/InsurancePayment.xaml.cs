@@ -20,6 +20,8 @@ namespace CustomerApp.Views.CustomerProfile
 {
     public partial class InsurancePayment : ContentPage
     {
+        EventHandler _selectBankPayHandler;
+
         private async void Refresh(int policyID)
         {
             try
@@ -375,7 +377,9 @@ namespace CustomerApp.Views.CustomerProfile
                 }
 
                 SumAllPay();
-                this.SelectBankPay.Clicked += (s, e) => SelectBankPay_Clicked(Data, lst);
+                this.SelectBankPay.Clicked -= _selectBankPayHandler;
+                _selectBankPayHandler = (s, e) => SelectBankPay_Clicked(Data, lst);
+                this.SelectBankPay.Clicked += _selectBankPayHandler;
             }
             catch (Exception ex)
             {
