@@ -19,6 +19,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !RP_Fund[3].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry4.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -71,6 +72,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !RP_Fund[4].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry5.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -121,6 +123,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !RP_Fund[5].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry6.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -171,6 +174,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !RP_Fund[6].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry7.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -223,6 +227,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !RP_Fund[7].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry8.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -273,6 +278,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !RP_Fund[8].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry9.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -323,6 +329,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !RP_Fund[9].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry10.Text = e.OldTextValue;
                     }
                     else
                     {

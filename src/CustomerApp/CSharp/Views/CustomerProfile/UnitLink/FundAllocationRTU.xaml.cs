@@ -353,6 +353,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                 {
                     if (VulnerabilityFlg && !RTU_Fund[1].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
+                        Entry2.Text = e.OldTextValue;
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
                     }
                     else
@@ -402,6 +403,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                 {
                     if (VulnerabilityFlg && !RTU_Fund[2].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
+                        Entry3.Text = e.OldTextValue;
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
                     }
                     else

@@ -24,6 +24,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !ATU_Fund[4].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry5.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -87,6 +88,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !ATU_Fund[5].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry6.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -144,6 +146,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !ATU_Fund[6].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry7.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -199,6 +202,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !ATU_Fund[7].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry8.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -252,6 +256,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !ATU_Fund[8].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry9.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -305,6 +310,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !ATU_Fund[9].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry10.Text = e.OldTextValue;
                     }
                     else
                     {

@@ -323,6 +323,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !RP_Fund[0].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry1.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -376,6 +377,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !RP_Fund[1].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry2.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -429,6 +431,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !RP_Fund[2].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry3.Text = e.OldTextValue;
                     }
                     else
                     {

@@ -22,6 +22,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !RTU_Fund[3].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry4.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -75,6 +76,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !RTU_Fund[4].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry5.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -128,6 +130,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !RTU_Fund[5].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry6.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -181,6 +184,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !RTU_Fund[6].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry7.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -234,6 +238,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !RTU_Fund[7].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry8.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -287,6 +292,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !RTU_Fund[8].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry9.Text = e.OldTextValue;
                     }
                     else
                     {
@@ -340,6 +346,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                     if (VulnerabilityFlg && !RTU_Fund[9].FUND_SHEET_STATUS && !FlagRefresh && !FlagRefreshSelect)
                     {
                         await DisplayAlert("แจ้งเตือน", "กรุณาศึกษาข้อมูล Fund Fact Sheet ก่อนทำรายการ", "OK");
+                        Entry10.Text = e.OldTextValue;
                     }
                     else
                     {
