@@ -72,6 +72,8 @@ namespace CustomerApp.Views
                 if (Device.RuntimePlatform == Device.iOS)
                 {
                     IDownloader downloader = DependencyService.Get<IDownloader>();
+                    downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
+                    downloader.OnFileDownloaded -= OnFileDownloaded;
                     downloader.OnFileDownloadProgressChanged += Downloader_OnFileDownloadProgressChanged;
                     downloader.OnFileDownloaded += OnFileDownloaded; ;
                     downloader.DownloadFile(_URL, "LORNEVIA Happy Life", "");
@@ -110,6 +112,9 @@ namespace CustomerApp.Views
             if (e.FileSaved)
             {
                 LoadProgerss.IsVisible = false;
+                var downloader = DependencyService.Get<IDownloader>();
+                downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
+                downloader.OnFileDownloaded -= OnFileDownloaded;
             }
             else
                 DisplayAlert("แจ้งเตือน", "กำลังบันทึกไฟล์อยู่", "Close");

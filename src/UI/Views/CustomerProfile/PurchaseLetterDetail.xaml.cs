@@ -383,12 +383,16 @@ namespace CustomerApp.Views.CustomerProfile
                                 var downloader = DependencyService.Get<IDownloader>();
                                 if (Device.RuntimePlatform == "iOS")
                                 {
+                                    downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
+                                    downloader.OnFileDownloaded -= OnFileDownloaded;
                                     downloader.OnFileDownloadProgressChanged += Downloader_OnFileDownloadProgressChanged;
                                     downloader.OnFileDownloaded += OnFileDownloaded;
                                     downloader.DownloadFile(fileData.FileData, "LORNEVIA Happy Life", fileData.FileName);
                                 }
                                 else
                                 {
+                                    downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
+                                    downloader.OnFileDownloaded -= OnFileDownloaded;
                                     downloader.OnFileDownloadProgressChanged += Downloader_OnFileDownloadProgressChanged;
                                     downloader.OnFileDownloaded += OnFileDownloaded;
                                     downloader.DownloadFile(fileData.FileData, "LORNEVIA Happy Life", fileData.FileName);
@@ -451,6 +455,9 @@ namespace CustomerApp.Views.CustomerProfile
             if (e.FileSaved == true)
             {
                 LoadProgerss.IsVisible = false;
+                var downloader = DependencyService.Get<IDownloader>();
+                downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
+                downloader.OnFileDownloaded -= OnFileDownloaded;
             }
             else
             {

@@ -357,12 +357,16 @@ namespace CustomerApp.Views.CustomerProfile
                                 CustomerApp.PublicClass.IDownloader downloader = DependencyService.Get<PublicClass.IDownloader>();
                                 if (Device.RuntimePlatform == "iOS")
                                 {
+                                    downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
+                                    downloader.OnFileDownloaded -= OnFileDownloaded;
                                     downloader.OnFileDownloadProgressChanged += Downloader_OnFileDownloadProgressChanged;
                                     downloader.OnFileDownloaded += OnFileDownloaded;
                                     downloader.DownloadFile(fileData.FileData, "LORNEVIA Happy Life", fileData.FileName);
                                 }
                                 else
                                 {
+                                    downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
+                                    downloader.OnFileDownloaded -= OnFileDownloaded;
                                     downloader.OnFileDownloadProgressChanged += Downloader_OnFileDownloadProgressChanged;
                                     downloader.OnFileDownloaded += OnFileDownloaded;
                                     downloader.DownloadFile(fileData.FileData, "LORNEVIA Happy Life", fileData.FileName);
@@ -420,6 +424,9 @@ namespace CustomerApp.Views.CustomerProfile
             if (e.FileSaved)
             {
                 LoadProgerss.IsVisible = false;
+                CustomerApp.PublicClass.IDownloader downloader = DependencyService.Get<PublicClass.IDownloader>();
+                downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
+                downloader.OnFileDownloaded -= OnFileDownloaded;
             }
             else
             {

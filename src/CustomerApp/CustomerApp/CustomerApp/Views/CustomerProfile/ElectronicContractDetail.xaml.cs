@@ -478,12 +478,16 @@ namespace CustomerApp.Views.CustomerProfile
                                 IDownloader downloader = DependencyService.Get<IDownloader>();
                                 if (Device.RuntimePlatform == "iOS")
                                 {
+                                    downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
+                                    downloader.OnFileDownloaded -= OnFileDownloaded;
                                     downloader.OnFileDownloadProgressChanged += Downloader_OnFileDownloadProgressChanged;
                                     downloader.OnFileDownloaded += OnFileDownloaded;
                                     downloader.DownloadFile(fileData.fileBytes, "LORNEVIA Happy Life", fileData.fileNames);
                                 }
                                 else
                                 {
+                                    downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
+                                    downloader.OnFileDownloaded -= OnFileDownloaded;
                                     downloader.OnFileDownloadProgressChanged += Downloader_OnFileDownloadProgressChanged;
                                     downloader.OnFileDownloaded += OnFileDownloaded;
                                     downloader.DownloadFile(fileData.fileBytes, "LORNEVIA Happy Life", fileData.fileNames);
@@ -541,6 +545,9 @@ namespace CustomerApp.Views.CustomerProfile
             if (e.FileSaved)
             {
                 LoadProgerss.IsVisible = false;
+                var downloader = DependencyService.Get<IDownloader>();
+                downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
+                downloader.OnFileDownloaded -= OnFileDownloaded;
             }
             else
             {
