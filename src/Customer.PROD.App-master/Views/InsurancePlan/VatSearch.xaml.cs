@@ -303,7 +303,10 @@ namespace CustomerApp.Views.InsurancePlan
                     if (FlagClick == true)
                     {
                         FlagClick = false;
-                        Device.OpenUri(new Uri(item.URL));
+                        if (Uri.TryCreate(item.URL, UriKind.Absolute, out Uri productUri))
+                        {
+                            Device.OpenUri(productUri);
+                        }
                         FlagClick = true;
                     }
 
