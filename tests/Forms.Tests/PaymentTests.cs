@@ -56,6 +56,7 @@ public class PaymentTests
         Assert.Contains("#LbPolicyID \"กรมธรรม์เลขที่ U7654321\"", page);
         Assert.Contains("#LbRP \"60,000 บาท\"", page);
         Assert.Contains("#LbSumAll \"70,000\"", app.Run("type Entry1 10000"));
+        Assert.Contains("#LbSumAll \"60,000\"", app.Run("type Entry1 0"));
         Assert.Contains("page: InsurancePaymentUNLDetail", app.Run("tap Image1"));
     }
 
@@ -125,6 +126,18 @@ public class PaymentTests
     }
 
     [Fact]
+    public async Task A_Thai_QR_page_left_before_it_is_paid_stops_checking_the_payment()
+    {
+        using var app = new FormsSession();
+        app.LogIn(Tile);
+
+        var qr = Regex.Match(Pay(app, "ชำระเบี้ย", "TQ"), "#ImageQR \"QR code: (\\S+)\"").Groups[1].Value;
+        app.Run("back");
+        Assert.Contains("ชำระเงินสำเร็จ", await Http.GetStringAsync(qr));
+        Assert.DoesNotContain("PaySuccess", app.Run("wait 11"));
+    }
+
+    [Fact]
     public async Task A_cancelled_bank_payment_ends_on_the_sorry_page_and_the_premium_stays_due()
     {
         using var app = new FormsSession();
@@ -190,5 +203,7 @@ public class PaymentTests
         Assert.Contains("กรุณายินยอมรับทราบเงื่อนไขการขอกลับมาชำระเบี้ยประกันภัย", app.Run("tap CheckRole", "tap SelectBankPay"));
         Assert.Contains("page: FundAllocationRP", app.Run("answer OK", "tap CheckRole2", "tap SelectBankPay"));
         Assert.Contains("page: FundAllocationRTU", app.Run("tap NextButton"));
+        // The regular allocation copied into the top-up and changed there stays as it was.
+        Assert.Contains("#ProRP1 \"50 %\"", app.Run("tap RegularButton", "answer ยืนยืน", "type Entry1 30", "type Entry2 70", "tap NextButton"));
     }
 }
