@@ -1,4 +1,4 @@
-// Issue 9: the Forms app's log-in, PIN, OTP, registration, consent, terms, tutorial, settings, my information and tabs, run on the device with the server stand-in.
+// The Forms app's log-in, PIN, OTP, registration, consent, terms, tutorial, settings, my information and tabs, run on the device with the server stand-in.
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Json;

@@ -1,4 +1,4 @@
-// Issue 12: the Forms app's claims (how to claim, claim forms, medical claim status and history, compensation claims), from the Claim hub.
+// The Forms app's claims (how to claim, claim forms, medical claim status and history, compensation claims), from the Claim hub.
 using System;
 using System.Globalization;
 using System.Linq;

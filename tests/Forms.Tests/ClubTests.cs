@@ -1,4 +1,4 @@
-// Issue 14: HAPPY LIFE CLUB on the Forms app: the hub, privileges, coupons and redeeming, tiers and cards, favourites, events and activities, e-magazine, member barcode and insured card.
+// HAPPY LIFE CLUB on the Forms app: the hub, privileges, coupons and redeeming, tiers and cards, favourites, events and activities, e-magazine, member barcode and insured card.
 using System;
 using System.Linq;
 using System.Net.Http;

@@ -1,4 +1,4 @@
-// Issue 13: the Forms app's electronic documents (list, filter, file), personal history statements (list, filter, each detail page) and e-receipt sign-up, run on the device with the server stand-in.
+// The Forms app's electronic documents (list, filter, file), personal history statements (list, filter, each detail page) and e-receipt sign-up, run on the device with the server stand-in.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Issue 15: hospitals, emergency and contact calls, send message, Lornevia EveryCare, notifications (paging, swipe, detail, image, badge), tapped push notifications and app links.
+// Hospitals, emergency and contact calls, send message, Lornevia EveryCare, notifications (paging, swipe, detail, image, badge), tapped push notifications and app links.
 using System.Linq;
 using System.Net.Http;
 using System.Text;

@@ -1,4 +1,4 @@
-// Issue 11: premiums due, payment pages, paying by card, bank, Thai QR and mobile banking, and unit-linked fund allocation, from the payment tile.
+// Premiums due, payment pages, paying by card, bank, Thai QR and mobile banking, and unit-linked fund allocation, from the payment tile.
 using System.Linq;
 using System.Net.Http;
 using System.Text;

@@ -1,4 +1,4 @@
-// Issue 16: insurance plan calculators, web and PDF views, no network, and the start-up version check, run from the start of the Forms app with the server stand-in.
+// Insurance plan calculators, web and PDF views, no network, and the start-up version check, run from the start of the Forms app with the server stand-in.
 using System;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Issue 10: policies, insured card, benefits, e-loan and e-withdraw, e-service and health services, and the analytics call forms, run from the start of the Forms app with the server stand-in.
+// Policies, insured card, benefits, e-loan and e-withdraw, e-service and health services, and the analytics call forms, run from the start of the Forms app with the server stand-in.
 using System;
 using System.IO;
 using System.Linq;

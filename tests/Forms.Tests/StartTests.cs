@@ -1,4 +1,4 @@
-// Issue 4: the Forms app, started from App on the device with the server stand-in, shows the landing page with its tiles and the server's banners.
+// The Forms app, started from App on the device with the server stand-in, shows the landing page with its tiles and the server's banners.
 using System.Net.Http;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;

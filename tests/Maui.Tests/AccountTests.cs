@@ -1,4 +1,4 @@
-// Issue 17: the MAUI app's first run, log-in, forgotten and changed password, sign-out, More, notifications and their settings, privacy, support, delete account and update.
+// The MAUI app's first run, log-in, forgotten and changed password, sign-out, More, notifications and their settings, privacy, support, delete account and update.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Issue 19: EV charging in the MAUI app — My charge, booking a charge, editing and cancelling, today's charge, the history and receipts.
+// EV charging in the MAUI app — My charge, booking a charge, editing and cancelling, today's charge, the history and receipts.
 using System;
 using System.Linq;
 using System.Net.Http;

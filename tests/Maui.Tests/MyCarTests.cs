@@ -1,4 +1,4 @@
-// Issue 18: My car in the MAUI app — the dashboard's cards, MOT, mileage, servicing, reminders, finance, vehicle menu, products, valuations, search and scan, gifts and rewards.
+// My car in the MAUI app — the dashboard's cards, MOT, mileage, servicing, reminders, finance, vehicle menu, products, valuations, search and scan, gifts and rewards.
 using System;
 using System.Collections.Generic;
 using System.IO;

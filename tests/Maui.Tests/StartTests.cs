@@ -1,4 +1,4 @@
-// Issue 6: the MAUI app, started through MainApplication and MainActivity on the device, shows the terms on a first run, then the tabs.
+// The MAUI app, started through MainApplication and MainActivity on the device, shows the terms on a first run, then the tabs.
 using Xunit;
 
 namespace Maui.Tests;
