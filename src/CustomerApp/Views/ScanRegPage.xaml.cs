@@ -122,7 +122,7 @@ public partial class ScanRegPage : BasePage
 
         // Calculate the cropping rectangle for a 4:3 aspect ratio
         int cropWidth = 800; // Fixed width 
-        int cropHeight = (int)(600); // 4:3 aspect ratio
+        int cropHeight = 600; // 4:3 aspect ratio
         int cropX = (resizedBitmap.Width - cropWidth) / 2;
         int cropY = (resizedBitmap.Height - cropHeight) / 2;
 

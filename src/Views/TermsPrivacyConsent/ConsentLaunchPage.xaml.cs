@@ -77,7 +77,7 @@ namespace CustomerApp.Views.TermsPrivacyConsent
                 CustomCheckBoxCircle currentBind = sender as CustomCheckBoxCircle;
                 ItemCheckBox item = currentBind.ItemValue as ItemCheckBox;
 
-                ConsentServiceResponseModel parentContext = (((BindableObject)currentBind).BindingContext) as ConsentServiceResponseModel;
+                ConsentServiceResponseModel parentContext = (currentBind.BindingContext) as ConsentServiceResponseModel;
                 if (item.FLAG)
                 {
                     item.FLAG = true;
@@ -112,7 +112,7 @@ namespace CustomerApp.Views.TermsPrivacyConsent
                 CustomCheckBoxCircle currentBind = sender as CustomCheckBoxCircle;
                 ItemCheckBox item = currentBind.ItemValue as ItemCheckBox;
 
-                ConsentServiceResponseModel parentContext = (((BindableObject)currentBind).BindingContext) as ConsentServiceResponseModel;
+                ConsentServiceResponseModel parentContext = (currentBind.BindingContext) as ConsentServiceResponseModel;
                 if (item.FLAG)
                 {
                     item.FLAG = true;

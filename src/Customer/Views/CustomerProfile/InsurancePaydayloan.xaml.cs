@@ -249,7 +249,7 @@ namespace CustomerApp.Views.CustomerProfile
                     {
                         data.Pay1 = Entry1.Text;
                         data.Pay2 = Entry2.Text;
-                        await Navigation.PushAsync(new SelectPayment((object)data, (object)lstVpay, _id, 2, _Planname, null), false);
+                        await Navigation.PushAsync(new SelectPayment(data, lstVpay, _id, 2, _Planname, null), false);
                         FlagClick = true;
                     }
 

@@ -53,7 +53,7 @@ namespace CustomerApp.Views.HappyLifeClub
 
             On<iOS>().SetUseSafeArea(true);
 
-            TabMenuModel = MainControl.SetResposiveMainMenu(TabMenuModel, Navigation, "Privilege", (ContentPage)this, true, false, true);
+            TabMenuModel = MainControl.SetResposiveMainMenu(TabMenuModel, Navigation, "Privilege", this, true, false, true);
             SetBinding();
         }
 
@@ -63,7 +63,7 @@ namespace CustomerApp.Views.HappyLifeClub
 
             On<iOS>().SetUseSafeArea(true);
 
-            TabMenuModel = MainControl.SetResposiveMainMenu(TabMenuModel, Navigation, "Privilege", (ContentPage)this, true, false, true);
+            TabMenuModel = MainControl.SetResposiveMainMenu(TabMenuModel, Navigation, "Privilege", this, true, false, true);
             _check_Type = check_Type;
             SetBinding(check_Type);
         }

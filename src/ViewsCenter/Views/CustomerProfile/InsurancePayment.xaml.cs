@@ -256,7 +256,7 @@ namespace CustomerApp.Views.CustomerProfile
                         InsurancePayment.FlagClick = true;
                         return;
                     }
-                    await this.Navigation.PushAsync((Page)new SelectPayment(data, lstVpay, _id, 1, LbTitle.Text), false);
+                    await this.Navigation.PushAsync(new SelectPayment(data, lstVpay, _id, 1, LbTitle.Text), false);
                     InsurancePayment.FlagClick = true;
                 }
                 else

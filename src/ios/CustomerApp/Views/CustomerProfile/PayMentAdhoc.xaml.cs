@@ -196,7 +196,7 @@ namespace CustomerApp.Views.CustomerProfile
             Main_Grid.BackgroundColor = Color.Transparent;
             Main_Grid.RoundedCornerRadius = 8;
 
-            GridRadius NewGridHtmlView = (GridRadius)Main_Grid;
+            GridRadius NewGridHtmlView = Main_Grid;
 
             var MainGrid = new Grid
             {
@@ -233,7 +233,7 @@ namespace CustomerApp.Views.CustomerProfile
             Main_Grid.BackgroundColor = Color.Transparent;
             Main_Grid.RoundedCornerRadius = 8;
 
-            GridRadius NewGridHtmlView = (GridRadius)Main_Grid;
+            GridRadius NewGridHtmlView = Main_Grid;
 
             var MainGrid = new Grid
             {
@@ -340,7 +340,7 @@ namespace CustomerApp.Views.CustomerProfile
             Main_Grid.BackgroundColor = Color.Transparent;
             Main_Grid.RoundedCornerRadius = 8;
 
-            GridRadius NewGridHtmlView = (GridRadius)Main_Grid;
+            GridRadius NewGridHtmlView = Main_Grid;
 
             var MainGrid = new Grid
             {
