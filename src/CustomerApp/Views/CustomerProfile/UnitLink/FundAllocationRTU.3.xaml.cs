@@ -45,9 +45,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
 
                 var data1 = new { policyNumber = publicClassApi.EncryptQueryString(policyID.ToString()), customerGuId = UserId.MyProperty };
                 var getResp = await publicClassApi.PostDataApiAsync2(publicClassApi.UrlApiHappyService, "lornevia/v2/GetCustomerFundAllocation", data1);
-                var cacheItem = getResp;
-                string strRes = cacheItem;
-                FundAllocationModel_Res jssObj = (FundAllocationModel_Res)JsonConvert.DeserializeObject<FundAllocationModel_Res>(strRes);
+                FundAllocationModel_Res jssObj = JsonConvert.DeserializeObject<FundAllocationModel_Res>(getResp);
 
                 if (jssObj.status)
                 {
@@ -129,9 +127,7 @@ namespace CustomerApp.Views.CustomerProfile.UnitLink
                                     };
 
                                     var respFundsheet = await publicClassApi.PostDataApiAsync2(publicClassApi.UrlApiHappyService, "lornevia/Validate/FundFactSheetFile", log);
-                                    var cacheItem2 = respFundsheet;
-                                    string strRes2 = cacheItem2;
-                                    FundFactSheetLog_RES jssObj2 = (FundFactSheetLog_RES)JsonConvert.DeserializeObject<FundFactSheetLog_RES>(strRes2);
+                                    FundFactSheetLog_RES jssObj2 = JsonConvert.DeserializeObject<FundFactSheetLog_RES>(respFundsheet);
                                     if (jssObj2.status)
                                     {
                                         if (jssObj2.output.FundCodeRT != null && jssObj2.output.FundCodeRT.Any())
