@@ -71,7 +71,7 @@ public partial class PrivacySettingsViewModel : ViewModelBase
 			{
 				new StandardMenuItemGroup(-1, PrivacyMenuGroupOption.NoOption.GetDescription(), string.Empty,
 					new CheckboxMenuItem(
-						1,
+						(int)PrivacyMenuOption.ShareAnalytics,
 						PrivacyMenuOption.ShareAnalytics.GetDescription(),
 						AnalyticsConsent,
 						AnalyticsToggled),
@@ -104,7 +104,7 @@ public partial class PrivacySettingsViewModel : ViewModelBase
 		{
 			new StandardMenuItemGroup(-1, PrivacyMenuGroupOption.NoOption.GetDescription(), string.Empty,
 				new CheckboxMenuItem(
-					1,
+					(int)PrivacyMenuOption.ShareAnalytics,
 					PrivacyMenuOption.ShareAnalytics.GetDescription(),
 					AnalyticsConsent,
 					AnalyticsToggled),

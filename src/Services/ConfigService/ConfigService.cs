@@ -79,7 +79,7 @@ public class ConfigService : IConfigService
     private void InitialSetup()
     {
         var configSettings = new FirebaseRemoteConfigSettings.Builder()
-            .SetMinimumFetchIntervalInSeconds(3600)
+            .SetMinimumFetchIntervalInSeconds(ConfigConstants.FetchInterval)
             .Build();
             
         var defaults = new Dictionary<string, Java.Lang.Object>();
