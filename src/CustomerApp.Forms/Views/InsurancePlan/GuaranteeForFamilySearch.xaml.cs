@@ -38,14 +38,14 @@ namespace CustomerApp.Views.InsurancePlan
                         {
                             Height = new OnIdiom<GridLength> { Phone = new GridLength(149.06), Tablet = new GridLength(225) }
                         },
-                        new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("auto")},
-                        new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") },
-                        new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("40") },
+                        new RowDefinition { Height = GridLength.Auto },
+                        new RowDefinition { Height = GridLength.Star },
+                        new RowDefinition { Height = new GridLength(40) },
                     },
                     
                     ColumnDefinitions =
                     {
-                        new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") },
+                        new ColumnDefinition { Width = GridLength.Star },
                     },
                 };
 
@@ -53,7 +53,7 @@ namespace CustomerApp.Views.InsurancePlan
                 CachedImage CachedImage = new CachedImage();
                 CachedImage.SetValue(Grid.ColumnProperty, 0);
                 CachedImage.SetValue(Grid.RowProperty, 0);
-                CachedImage.SetBinding(CachedImage.SourceProperty, new Binding("Image", mode: BindingMode.Default, converter: null, converterParameter: null, stringFormat: null, source: null));
+                CachedImage.SetBinding(CachedImage.SourceProperty, new Binding("Image"));
                 CachedImage.SetValue(CachedImage.MarginProperty, new Thickness(0, 0, 0, 0));
                 CachedImage.SetValue(CachedImage.AspectProperty, Aspect.AspectFit);
                 CachedImage.SetValue(CachedImage.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
@@ -66,7 +66,7 @@ namespace CustomerApp.Views.InsurancePlan
                 Label lblTitle = new Label();
                 lblTitle.SetValue(Grid.ColumnProperty, 0);
                 lblTitle.SetValue(Grid.RowProperty, 1);
-                lblTitle.SetBinding(Label.TextProperty, new Binding("Title", mode: BindingMode.Default, converter: null, converterParameter: null, stringFormat: null, source: null));
+                lblTitle.SetBinding(Label.TextProperty, new Binding("Title"));
                 lblTitle.SetValue(Label.MarginProperty, new Thickness(10));
                 lblTitle.FontSize = 30;
                 lblTitle.TextColor = Color.FromHex("#0A5DAB");
@@ -79,19 +79,19 @@ namespace CustomerApp.Views.InsurancePlan
                 gridItem.SetValue(Grid.MarginProperty, new Thickness(10, 0, 10, 0));
                 gridItem.SetValue(Grid.RowSpacingProperty, 2d);
 
-                gridItem.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
-                gridItem.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
-                gridItem.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
-                gridItem.RowDefinitions.Add(new RowDefinition { Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
+                gridItem.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                gridItem.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                gridItem.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+                gridItem.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
 
-                gridItem.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("Auto") });
-                gridItem.ColumnDefinitions.Add(new ColumnDefinition { Width = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("*") });
+                gridItem.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+                gridItem.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
 
                 Image imgRight11 = new Image();
                 imgRight11.SetValue(Grid.ColumnProperty, 0);
                 imgRight11.SetValue(Grid.RowProperty, 0);
-                imgRight11.Source = (ImageSource)new Xamarin.Forms.ImageSourceConverter().ConvertFromInvariantString("VectorSmart1");
+                imgRight11.Source = "VectorSmart1";
                 imgRight11.WidthRequest = 15;
                 imgRight11.HeightRequest = 15;
                 imgRight11.Margin = new Thickness(0, 2, 0, 0);
@@ -101,7 +101,7 @@ namespace CustomerApp.Views.InsurancePlan
                 Label lblFamilyName11 = new Label();
                 lblFamilyName11.SetValue(Grid.ColumnProperty, 1);
                 lblFamilyName11.SetValue(Grid.RowProperty, 0);
-                lblFamilyName11.SetBinding(Label.TextProperty, new Binding("Description1", mode: BindingMode.Default, converter: null, converterParameter: null, stringFormat: null, source: null));
+                lblFamilyName11.SetBinding(Label.TextProperty, new Binding("Description1"));
                 lblFamilyName11.SetValue(Label.MarginProperty, new Thickness(0, 0, 0, 0));
                 lblFamilyName11.Style = Application.Current.Resources["labelBoldStyle"] as Style;
                 lblFamilyName11.VerticalTextAlignment = TextAlignment.Start;
@@ -112,7 +112,7 @@ namespace CustomerApp.Views.InsurancePlan
                 Image imgRight22 = new Image();
                 imgRight22.SetValue(Grid.ColumnProperty, 0);
                 imgRight22.SetValue(Grid.RowProperty, 1);
-                imgRight22.Source = (ImageSource)new Xamarin.Forms.ImageSourceConverter().ConvertFromInvariantString("VectorSmart1");
+                imgRight22.Source = "VectorSmart1";
                 imgRight22.WidthRequest = 15;
                 imgRight22.HeightRequest = 15;
                 imgRight22.Margin = new Thickness(0, 2, 0, 0);
@@ -122,7 +122,7 @@ namespace CustomerApp.Views.InsurancePlan
                 Label lblFamilyName22 = new Label();
                 lblFamilyName22.SetValue(Grid.ColumnProperty, 1);
                 lblFamilyName22.SetValue(Grid.RowProperty, 1);
-                lblFamilyName22.SetBinding(Label.TextProperty, new Binding("Description2", mode: BindingMode.Default, converter: null, converterParameter: null, stringFormat: null, source: null));
+                lblFamilyName22.SetBinding(Label.TextProperty, new Binding("Description2"));
                 lblFamilyName22.SetValue(Label.MarginProperty, new Thickness(0, 0, 0, 0));
                 lblFamilyName22.Style = Application.Current.Resources["labelBoldStyle"] as Style;
                 lblFamilyName22.VerticalTextAlignment = TextAlignment.Start;
@@ -134,7 +134,7 @@ namespace CustomerApp.Views.InsurancePlan
                 Image imgRight33 = new Image();
                 imgRight33.SetValue(Grid.ColumnProperty, 0);
                 imgRight33.SetValue(Grid.RowProperty, 2);
-                imgRight33.Source = (ImageSource)new Xamarin.Forms.ImageSourceConverter().ConvertFromInvariantString("VectorSmart1");
+                imgRight33.Source = "VectorSmart1";
                 imgRight33.WidthRequest = 15;
                 imgRight33.HeightRequest = 15;
                 imgRight33.Margin = new Thickness(0, 2, 0, 0);
@@ -144,7 +144,7 @@ namespace CustomerApp.Views.InsurancePlan
                 Label lblFamilyName33 = new Label();
                 lblFamilyName33.SetValue(Grid.ColumnProperty, 1);
                 lblFamilyName33.SetValue(Grid.RowProperty, 2);
-                lblFamilyName33.SetBinding(Label.TextProperty, new Binding("Description3", mode: BindingMode.Default, converter: null, converterParameter: null, stringFormat: null, source: null));
+                lblFamilyName33.SetBinding(Label.TextProperty, new Binding("Description3"));
                 lblFamilyName33.SetValue(Label.MarginProperty, new Thickness(0, 0, 0, 0));
                 lblFamilyName33.Style = Application.Current.Resources["labelBoldStyle"] as Style;
                 lblFamilyName33.VerticalTextAlignment = TextAlignment.Start;
@@ -155,7 +155,7 @@ namespace CustomerApp.Views.InsurancePlan
                 Image imgRight44 = new Image();
                 imgRight44.SetValue(Grid.ColumnProperty, 0);
                 imgRight44.SetValue(Grid.RowProperty, 3);
-                imgRight44.Source = (ImageSource)new Xamarin.Forms.ImageSourceConverter().ConvertFromInvariantString("VectorSmart1");
+                imgRight44.Source = "VectorSmart1";
                 imgRight44.WidthRequest = 15;
                 imgRight44.HeightRequest = 15;
                 imgRight44.Margin = new Thickness(0, 2, 0, 0);
@@ -165,7 +165,7 @@ namespace CustomerApp.Views.InsurancePlan
                 Label lblFamilyName44 = new Label();
                 lblFamilyName44.SetValue(Grid.ColumnProperty, 1);
                 lblFamilyName44.SetValue(Grid.RowProperty, 3);
-                lblFamilyName44.SetBinding(Label.TextProperty, new Binding("Description4", mode: BindingMode.Default, converter: null, converterParameter: null, stringFormat: null, source: null));
+                lblFamilyName44.SetBinding(Label.TextProperty, new Binding("Description4"));
                 lblFamilyName44.SetValue(Label.MarginProperty, new Thickness(0, 0, 0, 0));
                 lblFamilyName44.Style = Application.Current.Resources["labelBoldStyle"] as Style;
                 lblFamilyName44.VerticalTextAlignment = TextAlignment.Start;
@@ -204,7 +204,7 @@ namespace CustomerApp.Views.InsurancePlan
 
                 TapGestureRecognizer image_tapped = new TapGestureRecognizer();
                 image_tapped.Tapped += ProductDetail_Tapped;
-                image_tapped.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("URL", mode: BindingMode.Default, converter: null, converterParameter: null, stringFormat: null, source: null));
+                image_tapped.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("URL"));
                 grid1.GestureRecognizers.Add(image_tapped);
 
                 gridCard1.Children.Add(grid1);
