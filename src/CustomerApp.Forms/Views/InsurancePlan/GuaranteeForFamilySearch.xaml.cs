@@ -1,9 +1,15 @@
-using System.Json;
-using CustomerApp;
-using CustomerApp.Model;
-using CustomerApp.Views;
 using CustomerApp.Controls;
+using CustomerApp.Model;
+using CustomerApp.PublicClass;
 using FFImageLoading.Forms;
+using System;
+using System.Collections.Generic;
+using CustomerApp.Utilitys.Extensions;
+using Newtonsoft.Json;
+using PanCardView;
+using PanCardView.Commands;
+using PanCardView.EventArgs;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -12,208 +18,439 @@ namespace CustomerApp.Views.InsurancePlan
 {
     public partial class GuaranteeForFamilySearch : ContentPage
     {
-        public DataTemplate LoadDataTemplate()
+        private View CreateStack(ProductRecommendationModel item)
         {
-            return new DataTemplate(() =>
+
+            var res_stackMain = new StackLayout
             {
-                var root = new Frame
-                {
-                    VerticalOptions = LayoutOptions.Center,
-                    HorizontalOptions = LayoutOptions.Center,
-                    Padding = new Thickness(0, 0, 0, 0),
-                    HasShadow = false,
-                    IsClippedToBounds = true,
-                    CornerRadius = 10,
-                    WidthRequest = new OnIdiom<double> { Phone = 265, Tablet = 400 },
-                };
+                Orientation = StackOrientation.Horizontal,
 
-                Grid gridCard1 = new Grid
+                Margin = new Thickness(5, 0, 5, 0),
+                Opacity = itemCount == 0 ? 1 : 0.5,
+                BindingContext = new PLAN_ID_MODEL
                 {
-                    RowSpacing = 0,
-                    BackgroundColor = Color.White,
-                    HorizontalOptions = LayoutOptions.FillAndExpand,
-                    RowDefinitions =
+                    PLAND_ID = item.PlanID
+                }
+            };
+            var tgr = new TapGestureRecognizer();
+            tgr.Tapped += Tgr_Tapped;
+            res_stackMain.GestureRecognizers.Add(tgr);
+
+            var res_group = new GridRadius()
+            {
+                Margin = new Thickness(0, 0, 0, 0),
+                BackgroundColor = Color.Transparent,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                RoundedCornerRadius = 10
+            };
+            if (Device.RuntimePlatform == "Android")
+            {
+                if (Device.Idiom == TargetIdiom.Tablet)
+                {
+                    res_group.Margin = new Thickness(0, 0, 0, 0);
+                    res_group.RoundedCornerRadius = 4;
+                }
+
+            }
+
+            res_stackMain.Children.Add(res_group);
+
+            var res_content = new Grid()
+            {
+                BackgroundColor = Color.White,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                WidthRequest = 265,
+                RowSpacing = 0
+            };
+            if (Device.Idiom == TargetIdiom.Tablet)
+            {
+                res_content.WidthRequest = 400;
+            }
+
+            res_content.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+
+            if (Device.Idiom == TargetIdiom.Tablet)
+            {
+                res_content.RowDefinitions.Add(new RowDefinition { Height = new GridLength(225, GridUnitType.Absolute) });
+            }
+            else
+            {
+                res_content.RowDefinitions.Add(new RowDefinition { Height = new GridLength(149.06, GridUnitType.Absolute) });
+            }
+
+            res_content.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) }); //Title
+            res_content.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+            res_content.RowDefinitions.Add(new RowDefinition { Height = new GridLength(40, GridUnitType.Absolute) }); // ถาม
+
+            res_group.Children.Add(res_content);
+
+            #region Image
+            var originalimage = new CachedImage
+            {
+                Source = item.Image,
+                Margin = new Thickness(0, 0, 0, 0),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                Aspect = Aspect.AspectFit,
+                LoadingPlaceholder = "default_Product",
+                ErrorPlaceholder = "default_Product",
+            };
+
+            if (Device.Idiom == TargetIdiom.Tablet)
+            {
+                originalimage.WidthRequest = 400;
+            }
+            else
+            {
+                originalimage.WidthRequest = 265;
+            }
+
+            res_content.Children.Add(originalimage, 0, 0);
+
+            #endregion
+
+            #region 1
+            var origintitle = new Label
+            {
+                Text = item.Title,
+                Margin = new Thickness(10, 10, 10, 20),
+                FontSize = 30,
+                Style = (Style)Application.Current.Resources["labelBoldStyle"],
+                TextColor = Color.FromHex("#0A5DAB")
+            };
+            res_content.Children.Add(origintitle, 0, 1);
+
+            #endregion
+
+            #region 2
+            var stackContent = new StackLayout
+            {
+                Orientation = StackOrientation.Vertical,
+                VerticalOptions = LayoutOptions.StartAndExpand,
+                Margin = new Thickness(0, 0, 0, 20),
+                Spacing = 5
+            };
+
+            res_content.Children.Add(stackContent, 0, 2);
+
+            StackLayout stackContent1 = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                Margin = new Thickness(10, 0, 10, 0)
+            };
+
+            stackContent.Children.Add(stackContent1);
+
+            stackContent1.Children.Add(IconBullet());
+
+
+            Label labelContent1 = new Label
+            {
+                Margin = new Thickness(0, 0, 0, 0),
+                Style = (Style)Application.Current.Resources["labelBoldStyle"],
+                Text = item.Description1
+            };
+
+            stackContent1.Children.Add(labelContent1);
+
+            StackLayout stackContent2 = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                Margin = new Thickness(10, 0, 10, 0)
+            };
+
+            stackContent.Children.Add(stackContent2);
+
+            stackContent2.Children.Add(IconBullet());
+
+
+            Label labelContent2 = new Label
+            {
+                Margin = new Thickness(0, 0, 0, 0),
+                Style = (Style)Application.Current.Resources["labelBoldStyle"],
+                Text = item.Description2
+            };
+
+            stackContent2.Children.Add(labelContent2);
+
+            StackLayout stackContent3 = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                Margin = new Thickness(10, 0, 10, 0)
+            };
+
+            stackContent.Children.Add(stackContent3);
+
+            stackContent3.Children.Add(IconBullet());
+
+
+            Label labelContent3 = new Label
+            {
+                Margin = new Thickness(0, 0, 0, 0),
+                Style = (Style)Application.Current.Resources["labelBoldStyle"],
+                Text = item.Description3
+            };
+
+            stackContent3.Children.Add(labelContent3);
+
+            StackLayout stackContent4 = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                Margin = new Thickness(10, 0, 10, 0)
+            };
+
+            stackContent.Children.Add(stackContent4);
+
+            stackContent4.Children.Add(IconBullet());
+
+
+            Label labelContent4 = new Label
+            {
+                Margin = new Thickness(0, 0, 0, 0),
+                Style = (Style)Application.Current.Resources["labelBoldStyle"],
+                Text = item.Description4
+            };
+
+            stackContent4.Children.Add(labelContent4);
+
+            #endregion
+
+            #region 3
+            var stacForAsk = new StackLayout
+            {
+                Orientation = StackOrientation.Vertical,
+                VerticalOptions = LayoutOptions.End,
+                Margin = new Thickness(0, 0, 0, 0),
+            };
+
+            res_content.Children.Add(stacForAsk, 0, 3);
+
+            var frameForAsk = new StackLayout
+            {
+                Margin = new Thickness(0, -3, 0, 0),
+                BackgroundColor = Color.FromHex("#0057a8"),
+                VerticalOptions = LayoutOptions.End
+            };
+
+            stacForAsk.Children.Add(frameForAsk);
+
+            var labelAsk = new Label
+            {
+                Margin = new Thickness(0, 5, 0, 0),
+                FontSize = 32,
+                HorizontalOptions = LayoutOptions.CenterAndExpand,
+                Style = (Style)Application.Current.Resources["labelBoldStyle"],
+                Text = "สนใจผลิตภัณฑ์",
+                TextColor = Color.White
+            };
+
+            frameForAsk.Children.Add(labelAsk);
+
+            frameForAsk.GestureRecognizers.Add(new TapGestureRecognizer
+            {
+                Command = new Command(async () =>
+                {
+                    if (FlagClick)
                     {
-                        new RowDefinition
+                        FlagClick = false;
+                        if (Uri.TryCreate(item.URL, UriKind.Absolute, out Uri productUri))
                         {
-                            Height = new OnIdiom<GridLength> { Phone = new GridLength(149.06), Tablet = new GridLength(225) }
-                        },
-                        new RowDefinition { Height = GridLength.Auto },
-                        new RowDefinition { Height = GridLength.Star },
-                        new RowDefinition { Height = new GridLength(40) },
-                    },
-                    
-                    ColumnDefinitions =
-                    {
-                        new ColumnDefinition { Width = GridLength.Star },
-                    },
-                };
-
-
-                CachedImage CachedImage = new CachedImage();
-                CachedImage.SetValue(Grid.ColumnProperty, 0);
-                CachedImage.SetValue(Grid.RowProperty, 0);
-                CachedImage.SetBinding(CachedImage.SourceProperty, new Binding("Image"));
-                CachedImage.SetValue(CachedImage.MarginProperty, new Thickness(0, 0, 0, 0));
-                CachedImage.SetValue(CachedImage.AspectProperty, Aspect.AspectFit);
-                CachedImage.SetValue(CachedImage.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
-                CachedImage.SetValue(CachedImage.LoadingPlaceholderProperty, new FFImageLoading.Forms.ImageSourceConverter().ConvertFromInvariantString("default_Product"));
-                CachedImage.SetValue(CachedImage.ErrorPlaceholderProperty, new FFImageLoading.Forms.ImageSourceConverter().ConvertFromInvariantString("default_Product"));
-                CachedImage.SetValue(CachedImage.WidthRequestProperty, (double)new OnIdiom<double> { Phone = 265, Tablet = 400 });
-
-                gridCard1.Children.Add(CachedImage);
-
-                Label lblTitle = new Label();
-                lblTitle.SetValue(Grid.ColumnProperty, 0);
-                lblTitle.SetValue(Grid.RowProperty, 1);
-                lblTitle.SetBinding(Label.TextProperty, new Binding("Title"));
-                lblTitle.SetValue(Label.MarginProperty, new Thickness(10));
-                lblTitle.FontSize = 30;
-                lblTitle.TextColor = Color.FromHex("#0A5DAB");
-                lblTitle.Style = Application.Current.Resources["labelBoldStyle"] as Style;
-                lblTitle.FontAttributes = FontAttributes.None;
-                gridCard1.Children.Add(lblTitle);
-
-
-                Grid gridItem = new Grid();
-                gridItem.SetValue(Grid.MarginProperty, new Thickness(10, 0, 10, 0));
-                gridItem.SetValue(Grid.RowSpacingProperty, 2d);
-
-                gridItem.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-                gridItem.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-                gridItem.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-                gridItem.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-
-                gridItem.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
-                gridItem.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-
-
-                Image imgRight11 = new Image();
-                imgRight11.SetValue(Grid.ColumnProperty, 0);
-                imgRight11.SetValue(Grid.RowProperty, 0);
-                imgRight11.Source = "VectorSmart1";
-                imgRight11.WidthRequest = 15;
-                imgRight11.HeightRequest = 15;
-                imgRight11.Margin = new Thickness(0, 2, 0, 0);
-                imgRight11.VerticalOptions = LayoutOptions.Start;
-                gridItem.Children.Add(imgRight11);
-
-                Label lblFamilyName11 = new Label();
-                lblFamilyName11.SetValue(Grid.ColumnProperty, 1);
-                lblFamilyName11.SetValue(Grid.RowProperty, 0);
-                lblFamilyName11.SetBinding(Label.TextProperty, new Binding("Description1"));
-                lblFamilyName11.SetValue(Label.MarginProperty, new Thickness(0, 0, 0, 0));
-                lblFamilyName11.Style = Application.Current.Resources["labelBoldStyle"] as Style;
-                lblFamilyName11.VerticalTextAlignment = TextAlignment.Start;
-                gridItem.Children.Add(lblFamilyName11);
-
-
-
-                Image imgRight22 = new Image();
-                imgRight22.SetValue(Grid.ColumnProperty, 0);
-                imgRight22.SetValue(Grid.RowProperty, 1);
-                imgRight22.Source = "VectorSmart1";
-                imgRight22.WidthRequest = 15;
-                imgRight22.HeightRequest = 15;
-                imgRight22.Margin = new Thickness(0, 2, 0, 0);
-                imgRight22.VerticalOptions = LayoutOptions.Start;
-                gridItem.Children.Add(imgRight22);
-
-                Label lblFamilyName22 = new Label();
-                lblFamilyName22.SetValue(Grid.ColumnProperty, 1);
-                lblFamilyName22.SetValue(Grid.RowProperty, 1);
-                lblFamilyName22.SetBinding(Label.TextProperty, new Binding("Description2"));
-                lblFamilyName22.SetValue(Label.MarginProperty, new Thickness(0, 0, 0, 0));
-                lblFamilyName22.Style = Application.Current.Resources["labelBoldStyle"] as Style;
-                lblFamilyName22.VerticalTextAlignment = TextAlignment.Start;
-                gridItem.Children.Add(lblFamilyName22);
-
-
-
-
-                Image imgRight33 = new Image();
-                imgRight33.SetValue(Grid.ColumnProperty, 0);
-                imgRight33.SetValue(Grid.RowProperty, 2);
-                imgRight33.Source = "VectorSmart1";
-                imgRight33.WidthRequest = 15;
-                imgRight33.HeightRequest = 15;
-                imgRight33.Margin = new Thickness(0, 2, 0, 0);
-                imgRight33.VerticalOptions = LayoutOptions.Start;
-                gridItem.Children.Add(imgRight33);
-
-                Label lblFamilyName33 = new Label();
-                lblFamilyName33.SetValue(Grid.ColumnProperty, 1);
-                lblFamilyName33.SetValue(Grid.RowProperty, 2);
-                lblFamilyName33.SetBinding(Label.TextProperty, new Binding("Description3"));
-                lblFamilyName33.SetValue(Label.MarginProperty, new Thickness(0, 0, 0, 0));
-                lblFamilyName33.Style = Application.Current.Resources["labelBoldStyle"] as Style;
-                lblFamilyName33.VerticalTextAlignment = TextAlignment.Start;
-                gridItem.Children.Add(lblFamilyName33);
-
-
-
-                Image imgRight44 = new Image();
-                imgRight44.SetValue(Grid.ColumnProperty, 0);
-                imgRight44.SetValue(Grid.RowProperty, 3);
-                imgRight44.Source = "VectorSmart1";
-                imgRight44.WidthRequest = 15;
-                imgRight44.HeightRequest = 15;
-                imgRight44.Margin = new Thickness(0, 2, 0, 0);
-                imgRight44.VerticalOptions = LayoutOptions.Start;
-                gridItem.Children.Add(imgRight44);
-
-                Label lblFamilyName44 = new Label();
-                lblFamilyName44.SetValue(Grid.ColumnProperty, 1);
-                lblFamilyName44.SetValue(Grid.RowProperty, 3);
-                lblFamilyName44.SetBinding(Label.TextProperty, new Binding("Description4"));
-                lblFamilyName44.SetValue(Label.MarginProperty, new Thickness(0, 0, 0, 0));
-                lblFamilyName44.Style = Application.Current.Resources["labelBoldStyle"] as Style;
-                lblFamilyName44.VerticalTextAlignment = TextAlignment.Start;
-                gridItem.Children.Add(lblFamilyName44);
-
-
-
-                StackLayout stack = new StackLayout();
-                stack.SetValue(Grid.ColumnProperty, 0);
-                stack.SetValue(Grid.RowProperty, 2);
-                stack.SetValue(Grid.MarginProperty, new Thickness(0, 0, 0, 20));
-                stack.SetValue(Grid.VerticalOptionsProperty, LayoutOptions.StartAndExpand);
-                stack.SetValue(StackLayout.SpacingProperty, 5d);
-                stack.Children.Add(gridItem);
-
-                gridCard1.Children.Add(stack);
-
-
-                StackLayout grid1 = new StackLayout();
-                grid1.SetValue(Grid.ColumnProperty, 0);
-                grid1.SetValue(Grid.RowProperty, 3);
-                grid1.SetValue(Grid.VerticalOptionsProperty, LayoutOptions.End);
-                grid1.SetValue(Grid.MarginProperty, new Thickness(0, -3, 0, 0));
-                grid1.BackgroundColor = Color.FromHex("#0057A8");
-
-
-                Label lblProduct = new Label();
-                lblProduct.Text = "สนใจผลิตภัณฑ์";
-                lblProduct.Style = Application.Current.Resources["labelBoldStyle"] as Style;
-                lblProduct.TextColor = Color.White;
-                lblProduct.FontSize = 32;
-                lblProduct.HorizontalOptions = LayoutOptions.CenterAndExpand;
-                lblProduct.Margin = new Thickness(0, 5, 0, 0);
-
-                grid1.Children.Add(lblProduct);
-
-                TapGestureRecognizer image_tapped = new TapGestureRecognizer();
-                image_tapped.Tapped += ProductDetail_Tapped;
-                image_tapped.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("URL"));
-                grid1.GestureRecognizers.Add(image_tapped);
-
-                gridCard1.Children.Add(grid1);
-                root.Content = gridCard1;
-
-                return root;
+                            Device.OpenUri(productUri);
+                        }
+                        FlagClick = true;
+                    }
+                })
             });
+            #endregion
 
+            return res_stackMain;
+        }
 
+        private void Tgr_Tapped(object sender, EventArgs e)
+        {
+            var res = sender as StackLayout;
+            ScrollTop.ScrollToAsync(res, ScrollToPosition.Center, false);
+            res.Opacity = 1;
+            foreach (View view in stackMain.Children)
+            {
+                if (view == res)
+                {
+                    view.Opacity = 1;
+                }
+                else
+                {
+                    view.Opacity = 0.5;
+                }
+            }
+
+            var value = stackMain.Children.IndexOf(res);
+
+            lb6.Text = RecomData.V_PRODUCT_RECOMMEND_Collection[value].OLD_SUMM.ToString().TextCommaInt() + " บาท";
+            lb7.Text = RecomData.V_PRODUCT_RECOMMEND_Collection[value].RECOMMEND_SUMM.ToString().TextCommaInt() + " บาท";
+            lb8.Text = RecomData.SUMM_FAM_RECOMMAND_FIX.ToString().TextCommaInt() + " บาท";
+
+            stackBar.Children.Clear();
+            ListCreateStackBar = new List<long>();
+            ListCreateStackBar.Add(RecomData.V_PRODUCT_RECOMMEND_Collection[value].OLD_SUMM);
+            ListCreateStackBar.Add(RecomData.V_PRODUCT_RECOMMEND_Collection[value].RECOMMEND_SUMM);
+            ListCreateStackBar.Add(RecomData.SUMM_FAM_RECOMMAND_FIX.Value);
+
+            stackBar.Children.Add(CreateBar(ListCreateStackBar));
+        }
+
+        public StackLayout CreateBar(List<long> data)
+        {
+            var count = 0;
+            StackLayout main = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                Margin = new Thickness(15, 0, 15, 0),
+            };
+            Grid stack = new Grid()
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.CenterAndExpand,
+                RowSpacing = 5,
+                ColumnSpacing = 0
+            };
+
+            var count_sum = data[0] + data[1] + data[2];
+            var value = (Convert.ToDouble(data[0]) / Convert.ToDouble(data[2])) * 100;
+            if (double.IsNaN(value) || double.IsInfinity(value))
+            {
+                value = 0;
+            }
+            var value1 = (Convert.ToDouble(data[1]) / Convert.ToDouble(data[2])) * 100;
+            if (double.IsNaN(value1) || double.IsInfinity(value1))
+            {
+                value1 = 0;
+            }
+
+            var value2 = 100 - (value + value1);
+
+            if (value > 100)
+            {
+                value = 100;
+                value1 = 0;
+                value2 = 0;
+            }
+
+            if (value1 > 100)
+            {
+                value1 = 100 - value;
+                value2 = 0;
+            }
+
+            if (value + value1 > 100)
+            {
+                value1 = 100 - value;
+                value2 = 0;
+            }
+
+            ColumnDefinition col1 = new ColumnDefinition { Width = new GridLength(value, GridUnitType.Star) };
+            ColumnDefinition col2 = new ColumnDefinition { Width = new GridLength(value1, GridUnitType.Star) };
+            ColumnDefinition col3 = new ColumnDefinition { Width = new GridLength(value2, GridUnitType.Star) };
+            stack.ColumnDefinitions.Add(col1);
+            stack.ColumnDefinitions.Add(col2);
+            stack.ColumnDefinitions.Add(col3);
+
+            stack.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
+            stack.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Auto) });
+
+            main.Children.Add(stack);
+
+            var box = new BoxView
+            {
+                BackgroundColor = Color.FromHex("#c9c9c9"),
+                HeightRequest = 10
+            };
+
+            stack.Children.Add(box, 0, 1);
+
+            foreach (var item in data)
+            {
+                stack.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Auto) });
+                var box1 = new BoxView();
+                switch (count)
+                {
+
+                    case 0:
+                        box1.BackgroundColor = Color.FromHex("#c7d744");
+                        break;
+                    case 1:
+                        box1.BackgroundColor = Color.FromHex("#00a6e6");
+                        break;
+                    default:
+                        box1.BackgroundColor = Color.FromHex("#c9c9c9");
+                        break;
+                }
+                box1.HeightRequest = 10;
+                stack.Children.Add(box1, count, 1);
+                count++;
+
+                Grid.SetColumnSpan(box, data.Count + 1);
+            }
+
+            return main;
+        }
+
+        private async void Popup_Disappearing(object sender, EventArgs e)
+        {
+            if (Premium.PremiumGua != 0)
+            {
+                lb2.Text = Premium.PremiumGua.ToString().TextCommaInt() + " บาท";
+                ParamData.PREMIUM = Premium.PremiumGua;
+                await ScrollTop.ScrollToAsync(0, 0, false);
+                await LoadData();
+            }
+            else
+            {
+                lb2.Text = OldPremium.PremiumGua.ToString().TextCommaInt() + " บาท";
+                Premium = OldPremium.Clone() as PREMIUM_VALUE_MODEL;
+                ParamData.PREMIUM = Premium.PremiumGua;
+                await ScrollTop.ScrollToAsync(0, 0, false);
+                await LoadData();
+            }
+        }
+
+        private Image IconBullet()
+        {
+            return new Image()
+            {
+                Margin = new Thickness(0, 2, 0, 0),
+                HeightRequest = 15,
+                Source = "VectorSmart1",
+                WidthRequest = 15,
+                VerticalOptions = LayoutOptions.Start
+            };
+        }
+
+        private void Product_List_ItemAppearing(CardsView view, ItemAppearingEventArgs args)
+        {
+            int value = view.SelectedIndex;
+
+            lb6.Text = RecomData.V_PRODUCT_RECOMMEND_Collection[value].OLD_SUMM.ToString().TextCommaInt() + " บาท";
+            lb7.Text = RecomData.V_PRODUCT_RECOMMEND_Collection[value].RECOMMEND_SUMM.ToString().TextCommaInt() + " บาท";
+            lb8.Text = RecomData.SUMM_FAM_RECOMMAND_FIX.ToString().TextCommaInt() + " บาท";
+
+            stackBar.Children.Clear();
+            ListCreateStackBar = new List<long>();
+            ListCreateStackBar.Add(RecomData.V_PRODUCT_RECOMMEND_Collection[value].OLD_SUMM);
+            ListCreateStackBar.Add(RecomData.V_PRODUCT_RECOMMEND_Collection[value].RECOMMEND_SUMM);
+            ListCreateStackBar.Add(RecomData.SUMM_FAM_RECOMMAND_FIX.Value);
+
+            stackBar.Children.Add(CreateBar(ListCreateStackBar));
+        }
+
+        private void ProductDetail_Tapped(object sender, EventArgs e)
+        {
+            var parameter = ((TappedEventArgs)e).Parameter;
+            var productDetail = parameter as string;
+            if (productDetail.IsNotNull())
+            {
+                Device.OpenUri(new Uri(productDetail));
+                return;
+            }
         }
     }
 }
