@@ -355,18 +355,16 @@ namespace CustomerApp.Views.CustomerProfile
                                 PURCHASELETTER_DOWNLOAD_DATA_MODEL fileData = new PURCHASELETTER_DOWNLOAD_DATA_MODEL();
                                 fileData = JsonConvert.DeserializeObject<PURCHASELETTER_DOWNLOAD_DATA_MODEL>(ListData.ToString());
                                 CustomerApp.PublicClass.IDownloader downloader = DependencyService.Get<PublicClass.IDownloader>();
+                                downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
+                                downloader.OnFileDownloaded -= OnFileDownloaded;
                                 if (Device.RuntimePlatform == "iOS")
                                 {
-                                    downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
-                                    downloader.OnFileDownloaded -= OnFileDownloaded;
                                     downloader.OnFileDownloadProgressChanged += Downloader_OnFileDownloadProgressChanged;
                                     downloader.OnFileDownloaded += OnFileDownloaded;
                                     downloader.DownloadFile(fileData.FileData, "LORNEVIA Happy Life", fileData.FileName);
                                 }
                                 else
                                 {
-                                    downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
-                                    downloader.OnFileDownloaded -= OnFileDownloaded;
                                     downloader.OnFileDownloadProgressChanged += Downloader_OnFileDownloadProgressChanged;
                                     downloader.OnFileDownloaded += OnFileDownloaded;
                                     downloader.DownloadFile(fileData.FileData, "LORNEVIA Happy Life", fileData.FileName);

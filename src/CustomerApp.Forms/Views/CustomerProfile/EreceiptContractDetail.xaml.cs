@@ -462,18 +462,16 @@ namespace CustomerApp.Views.CustomerProfile
                                 fileData = JsonConvert.DeserializeObject<EDOCUMENT_DOWNLOAD_DATA_MODEL>(jsonDoc["output"].ToString());
 
                                 var downloader = Xamarin.Forms.DependencyService.Get<CustomerApp.PublicClass.IDownloader>();
+                                downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
+                                downloader.OnFileDownloaded -= OnFileDownloaded;
                                 if (Device.RuntimePlatform == Device.iOS)
                                 {
-                                    downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
-                                    downloader.OnFileDownloaded -= OnFileDownloaded;
                                     downloader.OnFileDownloadProgressChanged += Downloader_OnFileDownloadProgressChanged;
                                     downloader.OnFileDownloaded += OnFileDownloaded;
                                     downloader.DownloadFile(fileData.fileBytes, "LORNEVIA Happy Life", fileData.fileNames);
                                 }
                                 else
                                 {
-                                    downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
-                                    downloader.OnFileDownloaded -= OnFileDownloaded;
                                     downloader.OnFileDownloadProgressChanged += Downloader_OnFileDownloadProgressChanged;
                                     downloader.OnFileDownloaded += OnFileDownloaded;
                                     downloader.DownloadFile(fileData.fileBytes, "LORNEVIA Happy Life", fileData.fileNames);

@@ -381,18 +381,16 @@ namespace CustomerApp.Views.CustomerProfile
 
                                 
                                 var downloader = DependencyService.Get<IDownloader>();
+                                downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
+                                downloader.OnFileDownloaded -= OnFileDownloaded;
                                 if (Device.RuntimePlatform == "iOS")
                                 {
-                                    downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
-                                    downloader.OnFileDownloaded -= OnFileDownloaded;
                                     downloader.OnFileDownloadProgressChanged += Downloader_OnFileDownloadProgressChanged;
                                     downloader.OnFileDownloaded += OnFileDownloaded;
                                     downloader.DownloadFile(fileData.FileData, "LORNEVIA Happy Life", fileData.FileName);
                                 }
                                 else
                                 {
-                                    downloader.OnFileDownloadProgressChanged -= Downloader_OnFileDownloadProgressChanged;
-                                    downloader.OnFileDownloaded -= OnFileDownloaded;
                                     downloader.OnFileDownloadProgressChanged += Downloader_OnFileDownloadProgressChanged;
                                     downloader.OnFileDownloaded += OnFileDownloaded;
                                     downloader.DownloadFile(fileData.FileData, "LORNEVIA Happy Life", fileData.FileName);
