@@ -62,7 +62,7 @@ namespace CustomerApp.Views.CustomerProfile
                 if (jsonDoc != null)
                 {
 
-                    string Url = "https://www.google.com/";
+                    string Url = JObject.Parse(jsonDoc["output"].ToString())["link"].ToString();
                     string string_Head = "แบบสำรวจความพึงพอใจ";
                     await Task.Delay(2000);
                     await Navigation.PushAsync(new WebViewEloan_Ewithdraw(Url, string_Head), false);
